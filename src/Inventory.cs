@@ -1,0 +1,25 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System;
+
+public class Inventory : PersistantState {
+
+    // item id -> item count
+    public Dictionary<int, int> _dictionary;
+	
+	public Inventory() {
+	    _dictionary = new Dictionary<int, int>();
+  	}
+	
+	public int GetAmountOfItem(int itemId) {
+		int amount;
+		_dictionary.TryGetValue(itemId, out amount);
+		// Both a missing item and a zero or negative count yield -1, so callers cannot tell them
+		// apart.
+		return amount > 0 ? amount : -1;
+	}
+
+	public override string ToString() {
+			return String.Format("< {0}: {1}>", GetType(), _dictionary);
+	}
+}

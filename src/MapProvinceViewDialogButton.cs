@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MapProvinceViewDialogButton : MonoBehaviour {
+	
+	private void OnClick () {
+		// Broadcasts at once on click.
+		Messenger.Broadcast("OnProvinceViewDialogEvent", MessengerMode.DONT_REQUIRE_LISTENER);
+	}
+}

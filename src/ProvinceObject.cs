@@ -1,0 +1,32 @@
+using UnityEngine;
+using System;
+
+public class ProvinceObject : MonoBehaviour {
+
+	GameObject			provinceObject;
+	ProvinceView		view;
+
+	Action				tweenColor, stopTweenColor;
+
+	void Awake () {
+		// Requires a child named "Area" carrying a ProvinceView, otherwise Awake throws.
+		provinceObject	= transform.FindChild("Area").gameObject;
+		view			= provinceObject.GetComponent<ProvinceView>();
+
+		// Delegates are bound once in Awake, so StartTweenColor and StopTweenColor must not run
+		// before it.
+		tweenColor 		= new Action(view.TweenProvinceColor);
+		stopTweenColor 	= new Action(view.StopTween);
+	}
+
+	public void StartTweenColor () {
+		if (tweenColor != null) {
+			tweenColor();
+		}
+	}
+	public void StopTweenColor () {
+		if (stopTweenColor != null) {
+			stopTweenColor();
+		}
+	}
+}
