@@ -6,7 +6,7 @@ public class ProvinceObject : MonoBehaviour {
 	GameObject			provinceObject;
 	ProvinceView		view;
 
-	Action				tweenColor, stopTweenColor;
+	System.Action				tweenColor, stopTweenColor;
 
 	void Awake () {
 		// Requires a child named "Area" carrying a ProvinceView, otherwise Awake throws.
@@ -15,8 +15,8 @@ public class ProvinceObject : MonoBehaviour {
 
 		// Delegates are bound once in Awake, so StartTweenColor and StopTweenColor must not run
 		// before it.
-		tweenColor 		= new Action(view.TweenProvinceColor);
-		stopTweenColor 	= new Action(view.StopTween);
+		tweenColor 		= new System.Action(view.TweenProvinceColor);
+		stopTweenColor 	= new System.Action(view.StopTween);
 	}
 
 	public void StartTweenColor () {

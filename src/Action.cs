@@ -1,0 +1,5 @@
+/// <summary>
+/// Base of every request to the game server; ActionEncoding finds the encoder by the concrete class.
+/// </summary>
+public abstract class Action {
+}

@@ -1,0 +1,16 @@
+/// <summary>
+/// No content: game, player and user travel in the auth block.
+/// </summary>
+public class DummyActionEncoder : ISpecificActionEncoder {
+	
+	public void WriteContentForAction(BinaryMelmeraWriter writer, Action action, int protocolMajorVersion, int protocolMinorVersion) {
+	}
+	
+	public ActionType MessageType() {
+		return ActionType.UPDATE;
+	}
+	
+	public string ActionName() {
+		return "DummyAction";
+	}
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// Logs the user of the auth block in to its game and nation.
+/// </summary>
+public class LoginAction : Action {
+}
