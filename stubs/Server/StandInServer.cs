@@ -1,0 +1,102 @@
+// Stand-in for the game's web backend and game server: starts both on 127.0.0.1 and holds their in-memory users and games.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+
+public class StandInUser
+{
+	public int id;
+	public string csid;
+	public string password;
+	public string name;
+	public string sessionToken;
+	public string authTstamp;
+	public int golddollars;
+	public List<int> games = new List<int>();
+	public List<StandInInvitation> invitations = new List<StandInInvitation>();
+}
+
+public class StandInInvitation
+{
+	public int gameId;
+	public int senderId;
+	public string senderName;
+	public string password;
+	public long timestamp;	// s
+}
+
+public class StandInServer
+{
+	public const int DEFAULT_BACKEND_PORT = 18080;
+	public const int DEFAULT_GAME_PORT = 18081;
+	public const string HOST = "127.0.0.1";
+
+	/// <summary>Held by every request while it reads or changes the state below.</summary>
+	public readonly object gate = new object();
+	public readonly Dictionary<int, StandInUser> users = new Dictionary<int, StandInUser>();
+	public readonly Dictionary<int, World> games = new Dictionary<int, World>();
+	public readonly int backendPort;
+	public readonly int gamePort;
+	public readonly string worldPath;
+	public Backend backend;
+	public GameServer gameServer;
+
+	StandInServer(int backendPort, int gamePort, string worldPath)
+	{
+		this.backendPort = backendPort;
+		this.gamePort = gamePort;
+		this.worldPath = worldPath;
+	}
+
+	/// <summary>
+	/// Starts the backend (HTTP, base URL http://127.0.0.1:backendPort/) and the game server (TCP on
+	/// gamePort) in this process and returns; both serve on background threads.
+	/// </summary>
+	public static StandInServer Start(int backendPort, int gamePort)
+	{
+		StandInServer server = new StandInServer(backendPort, gamePort, Path.Combine(AppContext.BaseDirectory, "StandInWorld.json"));
+		server.gameServer = new GameServer(server);
+		server.backend = new Backend(server);
+		return server;
+	}
+
+	public static void Main(string[] args)
+	{
+		int backendPort = args.Length > 0 ? int.Parse(args[0]) : DEFAULT_BACKEND_PORT;
+		int gamePort = args.Length > 1 ? int.Parse(args[1]) : DEFAULT_GAME_PORT;
+		Start(backendPort, gamePort);
+		Console.WriteLine("backend http://{0}:{1}/  game server {0}:{2}", HOST, backendPort, gamePort);
+		Thread.Sleep(Timeout.Infinite);
+	}
+
+	public World NewGame(bool isPrivate, string password)
+	{
+		World world = World.Load(worldPath);
+		world.gameId = games.Count == 0 ? 1 : games.Keys.Max() + 1;
+		world.isPrivate = isPrivate;
+		world.password = password;
+		world.startTime = World.Now();
+		games[world.gameId] = world;
+		return world;
+	}
+
+	/// <summary>The nation's user in a game, if a user plays it.</summary>
+	public StandInUser UserOfNation(World world, int nationId)
+	{
+		WorldNation nation = world.Nation(nationId);
+		StandInUser user;
+		return nation != null && users.TryGetValue(nation.userId, out user) ? user : null;
+	}
+
+	/// <summary>Frees the user's nation in a game and drops the game from the user's list.</summary>
+	public void Leave(StandInUser user, World world)
+	{
+		WorldNation nation = world.NationOfUser(user.id);
+		if (nation != null) {
+			nation.userId = 0;
+		}
+		user.games.Remove(world.gameId);
+	}
+}
