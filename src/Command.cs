@@ -1,0 +1,5 @@
+/// <summary>
+/// An order an army carries out (Army._commands).
+/// </summary>
+public class Command {
+}
