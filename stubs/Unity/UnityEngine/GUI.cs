@@ -1,0 +1,25 @@
+// Stand-ins for Unity's immediate-mode GUI (nothing is drawn; buttons are never pressed).
+namespace UnityEngine
+{
+	public static class GUI
+	{
+		public delegate void WindowFunction(int id);
+
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }
+		public static void DragWindow() { }
+		public static bool Button(Rect position, string text) { return false; }
+		public static void Label(Rect position, string text) { }
+	}
+
+	public class GUILayoutOption { }
+
+	public static class GUILayout
+	{
+		public static void Label(string text, params GUILayoutOption[] options) { }
+		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+		public static void BeginHorizontal(params GUILayoutOption[] options) { }
+		public static void EndHorizontal() { }
+		public static void BeginVertical(params GUILayoutOption[] options) { }
+		public static void EndVertical() { }
+	}
+}
