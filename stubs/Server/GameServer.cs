@@ -1,5 +1,6 @@
 // Stand-in for the game server: reads the client's framed actions over TCP on 127.0.0.1 and answers with states, an ok integer or an error, applied to its worlds.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -143,6 +144,66 @@ public class GameServer
 		}
 		long now = World.Now();
 		world.Advance(now);
+		WorldNation nation = world.Nation(nationId);
+		try {
+			switch (actionName) {
+			case "LoginAction":
+				nation.lastLogin = now;
+				return Ok(nationId);
+			case "ActivateGameAction":
+			case "DummyAction":
+				return Ok(0);
+			case "LeaveGameAction":
+				server.Leave(user, world);
+				return Ok(0);
+			case "UpdateGameStateAction": {
+				List<KeyValuePair<GameStateType, long>> requested = new List<KeyValuePair<GameStateType, long>>();
+				for (int count = reader.ConsumeInt(); count > 0; count--) {
+					GameStateType type = (GameStateType)reader.ConsumeInt();
+					requested.Add(new KeyValuePair<GameStateType, long>(type, reader.ConsumeLong()));
+				}
+				return GameStates.Reply(server, world, user, nationId, requested, now);
+			}
+			case "ArmyAction": {
+				int armyId = reader.ConsumeInt();
+				int targetId = reader.ConsumeInt();
+				int infantry = reader.ConsumeInt();
+				int tanks = reader.ConsumeInt();
+				user.golddollars -= world.Move(nationId, armyId, targetId, infantry, tanks, reader.ConsumeBool(), user.golddollars, now);
+				return Ok(0);
+			}
+			case "ProvinceAction": {
+				List<int> ids = new List<int>();
+				for (int count = reader.ConsumeInt(); count > 0; count--) {
+					ids.Add(reader.ConsumeInt());
+				}
+				int production = reader.ConsumeInt();
+				user.golddollars -= world.Produce(nationId, ids, production, reader.ConsumeInt(), user.golddollars, now);
+				return Ok(0);
+			}
+			case "PremiumAction": {
+				int offerId = reader.ConsumeInt();
+				reader.ConsumeInt();
+				user.golddollars -= world.Speedup(nationId, offerId, reader.ConsumeInt(), user.golddollars, now);
+				return Ok(0);
+			}
+			case "MessageAction": {
+				int receiverId = reader.ConsumeInt();
+				string title = reader.ConsumeString();
+				world.Send(nationId, receiverId, title, reader.ConsumeString(), now);
+				return Ok(0);
+			}
+			case "ReadMessageAction":
+				world.OwnMessage(nationId, reader.ConsumeLong()).read = true;
+				return Ok(0);
+			case "DeleteMessageAction":
+				world.OwnMessage(nationId, reader.ConsumeLong()).deleted = true;
+				return Ok(0);
+			}
+		}
+		catch (InvalidOperationException e) {
+			return Error(e.Message);
+		}
 		return Error("unknown action " + actionName);
 	}
 }
