@@ -26,6 +26,9 @@ namespace UnityEngine
 
 		internal static GameObject[] SceneObjects() { return objects.ToArray(); }
 
+		/// <summary>The scene's root objects, in the order they were made.</summary>
+		public static GameObject[] Roots() { return objects.FindAll(go => go.transform.parent == null).ToArray(); }
+
 		/// <summary>Advances one frame by deltaTime seconds: Start, FixedUpdate, Update, coroutines, LateUpdate,
 		/// end-of-frame coroutines, then the destroys of the frame.</summary>
 		public static void Step(float deltaTime)

@@ -1,0 +1,101 @@
+// The start: does Unity's part for the scripts and no more. It loads the scene, runs frames on the real clock
+// and reads the console commands of DESIGN.md "Input and the screen" from standard input.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Globalization;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+	const float FrameSeconds = 1f / 30;
+
+	public static int Main(string[] args)
+	{
+		string url = args.Length > 0 ? args[0] : "http://127.0.0.1:18080/";
+		Scene.Load(url);
+
+		var commands = new BlockingCollection<string>();
+		var reader = new Thread(() =>
+		{
+			string line;
+			while ((line = Console.ReadLine()) != null) commands.Add(line);
+			commands.CompleteAdding();
+		}) { IsBackground = true };
+		reader.Start();
+
+		var clock = Stopwatch.StartNew();
+		double last = 0, waitUntil = 0;
+		while (!Engine.QuitRequested)
+		{
+			double now = clock.Elapsed.TotalSeconds;
+			Engine.Step((float)(now - last));
+			last = now;
+			if (now >= waitUntil)
+			{
+				if (commands.IsCompleted) break;
+				if (commands.TryTake(out string command))
+				{
+					try { waitUntil = now + Run(command.Trim()); }
+					catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+				}
+			}
+			double spent = clock.Elapsed.TotalSeconds - now;
+			if (spent < FrameSeconds) Thread.Sleep(TimeSpan.FromSeconds(FrameSeconds - spent));
+		}
+		return 0;
+	}
+
+	/// <summary>Runs one command; returns the seconds of frames to run before the next one.</summary>
+	static double Run(string command)
+	{
+		string[] words = command.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) return 0;
+		string rest = words.Length > 1 ? words[1] : "";
+		switch (words[0])
+		{
+			case "show": Console.Write(Show()); break;
+			case "click": Click(rest); break;
+			case "wait": return double.Parse(rest, CultureInfo.InvariantCulture);
+			case "pause": Engine.Pause(true); break;
+			case "resume": Engine.Pause(false); break;
+			case "offline": Engine.Reachability = NetworkReachability.NotReachable; break;
+			case "online": Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork; break;
+			case "quit": Engine.QuitRequested = true; break;
+			default: Console.WriteLine("commands: show, click <path>, wait <seconds>, pause, resume, offline, online, quit"); break;
+		}
+		return 0;
+	}
+
+	/// <summary>NGUI's touch: OnPress(true), OnPress(false) and OnClick to the object's scripts.</summary>
+	static void Click(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		if (go == null) { Console.WriteLine("no active object " + path); return; }
+		Collider collider = go.GetComponent<Collider>();
+		if (collider != null && !collider.enabled) { Console.WriteLine(path + " is disabled"); return; }
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
+
+	/// <summary>The active scene tree, one object a line, with what each shows.</summary>
+	public static string Show()
+	{
+		var sb = new StringBuilder();
+		foreach (GameObject root in Engine.Roots()) Show(root, 0, sb);
+		return sb.ToString();
+	}
+
+	static void Show(GameObject go, int depth, StringBuilder sb)
+	{
+		if (!go.activeInHierarchy) return;
+		sb.Append(' ', depth * 2).Append(go.name);
+		TextMesh mesh = go.GetComponent<TextMesh>();
+		if (mesh != null) sb.Append("  \"").Append(mesh.text).Append('"');
+		sb.Append('\n');
+		foreach (Transform child in go.transform) Show(child.gameObject, depth + 1, sb);
+	}
+}
