@@ -165,6 +165,7 @@ public class SocketConnection
 				connectionDelegate.ConnectedToServer(this);
 			}
         } catch (Exception e) {
+			connectDone.Set();
             if(connectionDelegate!=null){
 				connectionDelegate.ConnectionError(this);
 			}
