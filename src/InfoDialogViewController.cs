@@ -336,7 +336,7 @@ public class InfoDialogViewController : MonoBehaviour {
 	/// Confirm prompt. A button whose flag is false is deactivated; an enabled button with a null
 	/// or empty message keeps whatever message the prefab already has.
 	/// </summary>
-	public void ShowInfoWindow(string text, bool okButton, bool noButton, string onOkBroadcast, string onNoBroadcast) {
+	public void ShowInfoWindow(string text, bool okButton, bool noButton, string onOkBroadcast, string onNoBroadcast="") {
 		this.destroyTime = -1;
 		this.currentTime = 0f;
 		
