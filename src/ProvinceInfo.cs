@@ -1,9 +1,5 @@
 using System;
-using Assets.Scripts.Model;
 using UnityEngine;
-using SylaZo.Event;
-using SylaZo.Models;
-using SylaZo;
 
 public class ProvinceInfo : MonoBehaviour
 {

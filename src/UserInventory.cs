@@ -1,6 +1,5 @@
 using System.Collections;
 using SimpleJSON;
-using Mono.Xml;
 
 class UserInventory {
 
