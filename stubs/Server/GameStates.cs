@@ -50,13 +50,19 @@ public static class GameStates
 		bool any = false;
 		foreach (KeyValuePair<GameStateType, long> entry in types) {
 			BinaryMelmeraWriter content = new BinaryMelmeraWriter();
-			if (!WriteContent(content, entry.Key, server, world, user, nationId, now)) {
+			if (!WriteContent(content, entry.Key, server, world, user, nationId, now, false)) {
 				continue;
 			}
 			byte[] bytes = content.GetBuffer();
 			long hash = Hash(bytes);
 			if (hash == entry.Value) {
 				continue;
+			}
+			// The map never changes: a client holding none (hash 0) gets it with the state.
+			if (entry.Key == GameStateType.STATE_TYPE_MAP && entry.Value == 0) {
+				content = new BinaryMelmeraWriter();
+				WriteContent(content, entry.Key, server, world, user, nationId, now, true);
+				bytes = content.GetBuffer();
 			}
 			// class name, length of what follows it (type, hash, timestamp, content), type, hash, timestamp, content
 			writer.WriteString(ClassName(entry.Key));
@@ -71,7 +77,7 @@ public static class GameStates
 	}
 
 	/// <summary>Writes the content after hash and timestamp; false for a type the stand-in does not hold.</summary>
-	static bool WriteContent(BinaryMelmeraWriter w, GameStateType type, StandInServer server, World world, StandInUser user, int nationId, long now)
+	static bool WriteContent(BinaryMelmeraWriter w, GameStateType type, StandInServer server, World world, StandInUser user, int nationId, long now, bool fullMap)
 	{
 		switch (type) {
 		case GameStateType.STATE_TYPE_MOD:
@@ -179,7 +185,36 @@ public static class GameStates
 			return true;
 		}
 		case GameStateType.STATE_TYPE_MAP:
-			return false;
+			// reduced (the state alone) unless the full map is asked for
+			w.WriteBool(!fullMap);
+			if (fullMap) {
+				w.WriteInt(world.provinces.Count);
+				foreach (WorldProvince p in world.provinces) {
+					w.WriteInt(p.id);
+					w.WriteString(p.name);
+					w.WritePoint(new PointI(p.position[0], p.position[1]));
+					w.WriteByte((byte)MelmeraMagicBytes.EXT_POLYGON);
+					w.WriteInt(p.border.Length / 2);
+					foreach (int coord in p.border) {
+						w.WriteInt(coord);
+					}
+				}
+				w.WriteInt(world.seaPoints.Count);
+				foreach (WorldSeaPoint sea in world.seaPoints) {
+					w.WriteInt(sea.id);
+					w.WritePoint(new PointI(sea.position[0], sea.position[1]));
+				}
+				w.WriteInt(world.connections.Count);
+				foreach (int[] connection in world.connections) {
+					w.WriteInt(connection[0]);
+					w.WriteInt(connection[1]);
+				}
+			}
+			w.WriteInt(world.provinces.Count);
+			foreach (WorldProvince p in world.provinces) {
+				WriteProvinceState(w, world, p);
+			}
+			return true;
 		case GameStateType.STATE_TYPE_COMPLETE_WRAPPER:
 		case GameStateType.STATE_TYPE_USER_OTPIONS:
 		case GameStateType.STATE_TYPE_SPY:
@@ -194,7 +229,21 @@ public static class GameStates
 		return false;
 	}
 
+	/// <summary>As MapStateDecoder.DecodeProvinceState reads it.</summary>
 	static void WriteProvinceState(BinaryMelmeraWriter w, World world, WorldProvince p)
 	{
+		WorldArmy garrison = world.Garrison(p);
+		w.WriteInt(p.id);
+		w.WriteInt(p.owner);
+		w.WriteInt(p.production);
+		w.WriteLong(p.productionStart);
+		w.WriteLong(p.productionEnd);
+		w.WriteInt(p.repetitions);
+		w.WriteInt(garrison == null ? 0 : garrison.id);
+		w.WriteInt(2);
+		w.WriteInt(World.PRODUCTION_FACTORY);
+		w.WriteInt(p.factory);
+		w.WriteInt(World.PRODUCTION_FORTRESS);
+		w.WriteInt(p.fortress);
 	}
 }
