@@ -271,3 +271,26 @@ public class LandConnection : MapConnection{
 	}
 
 }
+
+/// <summary>
+/// The map: its provinces by id, and the connections (MapConnection items) between provinces and
+/// sea points.
+/// </summary>
+public class Map {
+	public System.Collections.Generic.Dictionary<int, Province> _provinces;
+	public ArrayList _connections;
+
+	public Map() {
+		_provinces = new System.Collections.Generic.Dictionary<int, Province>();
+		_connections = new ArrayList();
+	}
+
+	/// <summary>
+	/// null for an id that is no province.
+	/// </summary>
+	public Province ProvinceWithId(int id) {
+		Province province;
+		_provinces.TryGetValue(id, out province);
+		return province;
+	}
+}

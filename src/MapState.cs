@@ -14,6 +14,8 @@ public static class Province_upgrade_t {
   /// </summary>
   public static int PROVINCE_UPGRADE_FACTORY() {return 143;}
   public static int PROVINCE_UPGRADE_FORTRESS() {return 144;}
+  public const int PROVINCE_UPGRADE_FACTORY_LEVEL = 143;
+  public const int PROVINCE_UPGRADE_FORTRESS_LEVEL = 144;
 }
 
 public class ProvinceUpgrade {
@@ -91,5 +93,58 @@ public class ProvinceState {
 	
 	public override string ToString () {
 	    return string.Format ("<{0}: id: {1}, onwerId: {2}  production: {3}  start: {4}   end: {5} >", base.GetType (), _locationId, _ownerId, _production, _productionEventStartTime, _productionEventTime);
+	}
+}
+
+/// <summary>
+/// The state of each province by province id. Visibility is not sent by the server: the client
+/// derives it (RecalcVisibilityForPlayer).
+/// </summary>
+public class MapState : PersistantState {
+	public Dictionary<int, ProvinceState> _provinceStates;
+	// Seconds added to the server's production times; left 0, as they are compared with the
+	// client's clock less the estimated lag.
+	public double serverLag;
+
+	public MapState() {
+		_provinceStates = new Dictionary<int, ProvinceState>();
+	}
+
+	/// <summary>
+	/// null for an id without a state.
+	/// </summary>
+	public ProvinceState ProvinceStateWithId(int id) {
+		ProvinceState state;
+		_provinceStates.TryGetValue(id, out state);
+		return state;
+	}
+
+	public void SetProvinceState(ProvinceState state, int id) {
+		_provinceStates[id] = state;
+	}
+
+	/// <summary>
+	/// A nation sees its own provinces and their neighbours (Province.NeighbouringProvinces, across
+	/// land or one sea point); without a map only its own.
+	/// </summary>
+	public void RecalcVisibilityForPlayer(int nation, Map map) {
+		foreach (ProvinceState state in _provinceStates.Values) {
+			state._visible = state._ownerId == nation;
+		}
+		if (map == null) {
+			return;
+		}
+		foreach (ProvinceState state in _provinceStates.Values) {
+			Province province = map.ProvinceWithId(state._locationId);
+			if (state._ownerId != nation || province == null) {
+				continue;
+			}
+			foreach (Province neighbour in province.NeighbouringProvinces()) {
+				ProvinceState neighbourState = ProvinceStateWithId(neighbour._uid);
+				if (neighbourState != null) {
+					neighbourState._visible = true;
+				}
+			}
+		}
 	}
 }
