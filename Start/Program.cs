@@ -58,13 +58,14 @@ public static class Program
 		{
 			case "show": Console.Write(Show()); break;
 			case "click": Click(rest); break;
+			case "type": Type(rest); break;
 			case "wait": return double.Parse(rest, CultureInfo.InvariantCulture);
 			case "pause": Engine.Pause(true); break;
 			case "resume": Engine.Pause(false); break;
 			case "offline": Engine.Reachability = NetworkReachability.NotReachable; break;
 			case "online": Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork; break;
 			case "quit": Engine.QuitRequested = true; break;
-			default: Console.WriteLine("commands: show, click <path>, wait <seconds>, pause, resume, offline, online, quit"); break;
+			default: Console.WriteLine("commands: show, click <path>, type <path> <text>, wait <seconds>, pause, resume, offline, online, quit"); break;
 		}
 		return 0;
 	}
@@ -81,6 +82,16 @@ public static class Program
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 	}
 
+	/// <summary>Fills the UIInput at path with the text.</summary>
+	static void Type(string rest)
+	{
+		string[] words = rest.Split(' ', 2);
+		GameObject go = GameObject.Find(words[0]);
+		UIInput input = go == null ? null : go.GetComponent<UIInput>();
+		if (input == null) { Console.WriteLine("no active input " + words[0]); return; }
+		input.value = words.Length > 1 ? words[1] : "";
+	}
+
 	/// <summary>The active scene tree, one object a line, with what each shows.</summary>
 	public static string Show()
 	{
@@ -93,6 +104,13 @@ public static class Program
 	{
 		if (!go.activeInHierarchy) return;
 		sb.Append(' ', depth * 2).Append(go.name);
+		foreach (UIWidget widget in go.GetComponents<UIWidget>())
+		{
+			if (widget is UILabel label) sb.Append("  \"").Append(label.text).Append('"');
+			if (widget is UISprite sprite) sb.Append("  sprite ").Append(sprite.spriteName);
+			Color c = widget.color;
+			sb.Append(string.Format(CultureInfo.InvariantCulture, "  colour {0:0.##},{1:0.##},{2:0.##},{3:0.##}", c.r, c.g, c.b, c.a));
+		}
 		TextMesh mesh = go.GetComponent<TextMesh>();
 		if (mesh != null) sb.Append("  \"").Append(mesh.text).Append('"');
 		sb.Append('\n');
