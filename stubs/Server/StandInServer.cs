@@ -78,6 +78,9 @@ public class StandInServer
 		world.isPrivate = isPrivate;
 		world.password = password;
 		world.startTime = World.Now();
+		foreach (WorldNation nation in world.nations) {
+			nation.lastLogin = nation.ai ? world.startTime : 0;
+		}
 		games[world.gameId] = world;
 		return world;
 	}
