@@ -1,0 +1,5 @@
+/// <summary>
+/// A button of the password dialog: hands the entered password to its callback.
+/// </summary>
+public class ClickButtonStringPass : ClickButtonString {
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>
+/// App-wide session state: a login starts a tracked session, logged to the web backend.
+/// </summary>
+public class GlobalAppState : MonoBehaviour {
+
+	public static GlobalAppState Instance;
+
+	public System.DateTime sessionStart;
+	public bool isNewAccount;
+
+	void Awake() {
+		Instance = this;
+	}
+
+	public void StartTrackingWithNewSession(bool isNewAccount) {
+		this.isNewAccount = isNewAccount;
+		sessionStart = System.DateTime.UtcNow;
+		WebServerConnector.Instance.TrackEventWithTitle("session", isNewAccount ? "newaccount" : "login", UserManager.Instance.userCredentials);
+	}
+}
