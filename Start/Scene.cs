@@ -10,5 +10,6 @@ public static class Scene
 		if (view == null) return;
 		var scene = (GameObject)Object.Instantiate(view);
 		scene.name = view.name;
+		WebServerConnector.Instance.initialize(url);
 	}
 }
