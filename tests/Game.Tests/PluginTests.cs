@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
@@ -52,6 +55,29 @@ public class PluginTests
 			localization.SetLanguages("zz");
 			Assert.Equal("en", localization.CurrentLanguageCodeIdentifier);
 			Assert.Equal("Game #7", localization.Get("Game #%d", 7));
+		} finally {
+			UnityEngine.Object.DestroyImmediate(go);
+		}
+	}
+
+	[Fact]
+	public void InvitationsComeFromInventoryItem276NewestFirstWithoutGamesInTheList()
+	{
+		GameObject go = new GameObject("InvitationManager");
+		try {
+			InvitationManager manager = go.AddComponent<InvitationManager>();
+			string invitations = "[{\"gameID\":\"11\",\"invitingUserID\":7,\"invitingUser\":\"ann\",\"password\":\"pw\",\"tstamp\":100},"
+				+ "{\"gameID\":\"12\",\"invitingUserID\":8,\"invitingUser\":\"bob\",\"password\":\"\",\"tstamp\":300},"
+				+ "{\"gameID\":\"13\",\"invitingUserID\":9,\"invitingUser\":\"cid\",\"password\":\"\",\"tstamp\":200}]";
+			JSONArray items = JSON.Parse("[{\"itemID\":\"5\",\"item\":\"40\"},{\"itemID\":276,\"item\":" + JsonSerializer.Serialize(invitations) + "}]").AsArray;
+
+			Messenger<JSONArray>.Broadcast("OnInventoryItemsChanged", items);
+
+			Assert.Equal(new[] { "12", "13", "11" }, manager.GetAllInvitations().Cast<Invitation>().Select(i => i.gameId));
+			Invitation newest = manager.GetInvitationForGameId("12");
+			Assert.Equal(("bob", 8, ""), (newest.senderName, newest.senderSiteUserId, newest.password));
+			Dictionary<int, GameMetaInfo> games = new Dictionary<int, GameMetaInfo> { { 13, new GameMetaInfo() } };
+			Assert.Equal(new[] { "12", "11" }, manager.GetFilteredAndSortedInvitations(games).Cast<Invitation>().Select(i => i.gameId));
 		} finally {
 			UnityEngine.Object.DestroyImmediate(go);
 		}
