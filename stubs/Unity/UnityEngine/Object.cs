@@ -120,10 +120,21 @@ namespace UnityEngine
 				{
 					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) continue;
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
-					if (typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+					if (!Serialized(f.FieldType)) continue;
 					f.SetValue(to, CopyValue(f.GetValue(from), map));
 				}
 			}
+		}
+
+		/// <summary>The types Unity serializes: primitives, strings, enums, structs, its objects, [Serializable]
+		/// classes, and arrays or Lists of these; other fields keep the value the new component starts with.</summary>
+		static bool Serialized(Type t)
+		{
+			if (t.IsArray) return Serialized(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(t.GetGenericArguments()[0]);
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+			if (typeof(Delegate).IsAssignableFrom(t) || typeof(IEnumerable).IsAssignableFrom(t)) return false;
+			return t.IsValueType || t.IsSerializable;
 		}
 
 		static object CopyValue(object value, Dictionary<Object, Object> map)
