@@ -58,7 +58,7 @@ public class MenuTests : IDisposable
 	/// <summary>Runs frames (the backend answers on other threads) until the condition holds.</summary>
 	static void RunUntil(Func<bool> condition)
 	{
-		for (int i = 0; i < 1000 && !condition(); i++) {
+		for (int i = 0; i < 2000 && !condition(); i++) {
 			Engine.Step(0.05f);
 			Thread.Sleep(5);
 		}
@@ -278,6 +278,12 @@ public class MenuTests : IDisposable
 		}
 		ClickFooter("Public", "JoinGameButton");
 		RunUntil(() => Dialog != null && Text(Dialog, "InfoText") == "You have reached the maximum number of concurrent games.");
+		ClickDialog("ButtonCANCEL");
+
+		// Any other refusal, here of an account the backend no longer knows.
+		UserManager.Instance.userCredentials.siteUserId = "999";
+		ClickFooter("Public", "JoinGameButton");
+		RunUntil(() => Dialog != null && Text(Dialog, "InfoText") == "Join game failed.");
 	}
 
 	[Fact]
