@@ -7,8 +7,6 @@ namespace UnityEngine
 {
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
-
 	public enum SystemLanguage
 	{
 		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
@@ -22,27 +20,17 @@ namespace UnityEngine
 		/// <summary>Set by the host through Engine.Reachability.</summary>
 		public static NetworkReachability internetReachability { get { return Engine.Reachability; } }
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static string persistentDataPath { get { return AppContext.BaseDirectory; } }
-		public static int targetFrameRate = -1;
 
 		/// <summary>There is no browser: prints the URL.</summary>
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
-
-		public static void Quit() { Engine.QuitRequested = true; }
 	}
 
 	public static class Screen
 	{
 		public static int width = 1136;
 		public static int height = 640;
-		public static float dpi = 326;
-		public static int sleepTimeout;
 	}
-
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	public static class SystemInfo
 	{
@@ -55,7 +43,5 @@ namespace UnityEngine
 				return Convert.ToHexString(hash).ToLowerInvariant();
 			}
 		}
-		public static string deviceModel { get { return "stand-in"; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
 	}
 }

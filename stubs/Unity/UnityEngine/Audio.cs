@@ -10,15 +10,12 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1;
-		public bool loop, mute;
-		bool playing;
+		/// <summary>The blank clips have no length: a sound ends as soon as it starts.</summary>
+		public bool isPlaying { get { return false; } }
 
-		public bool isPlaying { get { return playing; } }
-
-		public void Play() { playing = true; Console.WriteLine("AudioSource plays " + (clip == null ? "nothing" : clip.name)); }
-		public void Stop() { playing = false; }
-		public void PlayOneShot(AudioClip c) { Console.WriteLine("AudioSource plays " + (c == null ? "nothing" : c.name)); }
-		public void PlayOneShot(AudioClip c, float volumeScale) { PlayOneShot(c); }
+		public void Play() { Console.WriteLine("AudioSource plays " + (clip == null ? "nothing" : clip.name)); }
+		public void Stop() { }
+		public void PlayOneShot(AudioClip c, float volumeScale) { Console.WriteLine("AudioSource plays " + (c == null ? "nothing" : c.name)); }
 	}
 
 	public class Animation : Behaviour { }
@@ -29,11 +26,7 @@ namespace UnityEngine
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
 		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
-		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0; }
-		public void SetTrigger(string name) { parameters[name] = true; }
 	}
 }

@@ -1,12 +1,10 @@
-// Stand-in for UnityEngine.Camera: an orthographic camera over the screen (no rendering).
+// Stand-in for UnityEngine.Camera: an orthographic camera (no rendering).
 namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5;
 		public bool orthographic = true;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000;
-		public Color backgroundColor;
 
 		/// <summary>The first active camera tagged MainCamera.</summary>
 		public static Camera main
@@ -23,19 +21,5 @@ namespace UnityEngine
 		}
 
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
-
-		public Vector3 ScreenToWorldPoint(Vector3 p)
-		{
-			float unit = 2 * orthographicSize / Screen.height;
-			Vector3 c = transform.position;
-			return new Vector3(c.x + (p.x - Screen.width / 2f) * unit, c.y + (p.y - Screen.height / 2f) * unit, c.z + p.z);
-		}
-
-		public Vector3 WorldToScreenPoint(Vector3 p)
-		{
-			float unit = 2 * orthographicSize / Screen.height;
-			Vector3 c = transform.position;
-			return new Vector3((p.x - c.x) / unit + Screen.width / 2f, (p.y - c.y) / unit + Screen.height / 2f, p.z - c.z);
-		}
 	}
 }

@@ -9,11 +9,7 @@ namespace UnityEngine
 		public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
 	}
 
-	public class BoxCollider : Collider
-	{
-		public Vector3 center;
-		public Vector3 size = Vector3.one;
-	}
+	public class BoxCollider : Collider { }
 
 	public class Collider2D : Collider
 	{
@@ -38,14 +34,9 @@ namespace UnityEngine
 	{
 		[SerializeField] List<Vector2[]> paths = new List<Vector2[]>();
 
-		public int pathCount { get { return paths.Count; } set { while (paths.Count < value) paths.Add(new Vector2[0]); if (paths.Count > value) paths.RemoveRange(value, paths.Count - value); } }
-		public Vector2[] points { get { return paths.Count > 0 ? paths[0] : new Vector2[0]; } set { SetPath(0, value); } }
-
-		public Vector2[] GetPath(int index) { return (Vector2[])paths[index].Clone(); }
-
 		public void SetPath(int index, Vector2[] path)
 		{
-			if (index >= paths.Count) pathCount = index + 1;
+			while (paths.Count <= index) paths.Add(new Vector2[0]);
 			paths[index] = (Vector2[])path.Clone();
 		}
 

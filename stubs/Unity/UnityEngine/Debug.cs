@@ -9,18 +9,13 @@ namespace UnityEngine
 		/// <summary>Where the log goes (a setting of the stand-in).</summary>
 		public static TextWriter Output = Console.Error;
 
-		public static bool isDebugBuild { get { return true; } }
-
 		public static void Log(object message) { Output.WriteLine(message); }
 		public static void Log(object message, Object context) { Log(message); }
-		public static void LogWarning(object message) { Output.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Output.WriteLine("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception e) { Output.WriteLine(e.ToString()); }
 		public static void LogException(Exception e, Object context) { LogException(e); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void Break() { }
 	}
 }

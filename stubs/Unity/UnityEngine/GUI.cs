@@ -6,9 +6,6 @@ namespace UnityEngine
 		public delegate void WindowFunction(int id);
 
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }
-		public static void DragWindow() { }
-		public static bool Button(Rect position, string text) { return false; }
-		public static void Label(Rect position, string text) { }
 	}
 
 	public class GUILayoutOption { }
@@ -19,7 +16,5 @@ namespace UnityEngine
 		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }
 		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void EndVertical() { }
 	}
 }

@@ -42,17 +42,6 @@ namespace UnityEngine
 
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
-		public static void DontDestroyOnLoad(Object obj) { }
-
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-
-		public static Object FindObjectOfType(Type type)
-		{
-			foreach (GameObject go in Engine.SceneObjects())
-				if (go.activeInHierarchy) { Component c = go.GetComponent(type); if (c != null) return c; }
-			return null;
-		}
-
 		public static Object Instantiate(Object original) { return Instantiate(original, null); }
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
@@ -159,18 +148,6 @@ namespace UnityEngine
 	/// <summary>Marks a private field that Instantiate copies.</summary>
 	[AttributeUsage(AttributeTargets.Field)]
 	public class SerializeField : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public class RequireComponent : Attribute { public RequireComponent(Type type) { } }
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public class ExecuteInEditMode : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class HideInInspector : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }

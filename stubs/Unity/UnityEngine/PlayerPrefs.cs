@@ -27,8 +27,7 @@ namespace UnityEngine
 						string[] p = line.Split('\t');
 						if (p.Length != 3) continue;
 						string key = Uri.UnescapeDataString(p[1]), v = Uri.UnescapeDataString(p[2]);
-						values[key] = p[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture)
-							: p[0] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+						values[key] = p[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture) : (object)v;
 					}
 				return values;
 			}
@@ -37,13 +36,10 @@ namespace UnityEngine
 		static void Set(string key, object value) { Values[key] = value; Save(); }
 
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value); }
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0); }
-		public static float GetFloat(string key, float defaultValue) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 
@@ -56,7 +52,7 @@ namespace UnityEngine
 			var sb = new StringBuilder();
 			foreach (var pair in Values)
 			{
-				string type = pair.Value is int ? "i" : pair.Value is float ? "f" : "s";
+				string type = pair.Value is int ? "i" : "s";
 				string v = Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
 				sb.Append(type).Append('\t').Append(Uri.EscapeDataString(pair.Key)).Append('\t').Append(Uri.EscapeDataString(v)).Append('\n');
 			}

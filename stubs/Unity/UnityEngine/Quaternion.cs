@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Quaternion (rotations as Unity composes them; Euler angles in degrees, Z, X, Y order).
+// Stand-in for UnityEngine.Quaternion (rotations and Euler angles in degrees, as Unity composes them).
 using System;
 
 namespace UnityEngine
@@ -10,58 +10,28 @@ namespace UnityEngine
 
 		public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
 
-		public static Quaternion AngleAxis(float angle, Vector3 axis)
+		/// <summary>Rotation by z, then x, then y degrees, as Unity composes Euler angles.</summary>
+		public static Quaternion Euler(Vector3 e)
 		{
-			Vector3 n = axis.normalized;
-			double h = angle * Mathf.Deg2Rad / 2;
-			float s = (float)Math.Sin(h);
-			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(h));
+			double x = e.x * Math.PI / 360, y = e.y * Math.PI / 360, z = e.z * Math.PI / 360;
+			return new Quaternion(0, (float)Math.Sin(y), 0, (float)Math.Cos(y)) * new Quaternion((float)Math.Sin(x), 0, 0, (float)Math.Cos(x))
+				* new Quaternion(0, 0, (float)Math.Sin(z), (float)Math.Cos(z));
 		}
-
-		public static Quaternion Euler(float x, float y, float z)
-		{
-			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
-		}
-
-		public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
 
 		public Vector3 eulerAngles
 		{
 			get
 			{
-				Vector3 f = this * Vector3.forward, u = this * Vector3.up;
-				float ex = (float)Math.Asin(Mathf.Clamp(-f.y, -1, 1)) * Mathf.Rad2Deg;
-				float ey = (float)Math.Atan2(f.x, f.z) * Mathf.Rad2Deg;
-				Quaternion noZ = Euler(ex, ey, 0);
-				Vector3 u0 = noZ * Vector3.up, r0 = noZ * Vector3.right;
-				float ez = (float)Math.Atan2(-Vector3.Dot(u, r0), Vector3.Dot(u, u0)) * Mathf.Rad2Deg;
-				return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
+				double m12 = 2 * (y * z - w * x), m10 = 2 * (x * y + w * z), m11 = 1 - 2 * (x * x + z * z);
+				double m02 = 2 * (x * z + w * y), m22 = 1 - 2 * (x * x + y * y);
+				double ex = Math.Asin(Math.Clamp(-m12, -1, 1)), ey = Math.Atan2(m02, m22), ez = Math.Atan2(m10, m11);
+				return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
 			}
 		}
 
-		static float Wrap(float a) { a %= 360; return a < 0 ? a + 360 : a; }
+		static float Degrees(double radians) { double d = radians * 180 / Math.PI % 360; return (float)(d < 0 ? d + 360 : d); }
 
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
-
-		public static Quaternion LookRotation(Vector3 forward)
-		{
-			if (forward.sqrMagnitude < 1e-10f) return identity;
-			Vector3 f = forward.normalized;
-			float yaw = (float)Math.Atan2(f.x, f.z) * Mathf.Rad2Deg;
-			float pitch = (float)Math.Asin(Mathf.Clamp(-f.y, -1, 1)) * Mathf.Rad2Deg;
-			return Euler(pitch, yaw, 0);
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return Lerp(a, b, t); }
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float sign = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w < 0 ? -1 : 1;
-			var q = new Quaternion(a.x + (sign * b.x - a.x) * t, a.y + (sign * b.y - a.y) * t, a.z + (sign * b.z - a.z) * t, a.w + (sign * b.w - a.w) * t);
-			float m = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
-			return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
-		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)
 		{

@@ -1,4 +1,4 @@
-// Stand-ins for Unity's renderers, MeshFilter, Mesh, Material, Texture and Shader (no drawing: they hold what
+// Stand-ins for Unity's renderers, MeshFilter, Mesh, Material and Texture2D (no drawing: they hold what
 // the scripts set; a renderer's bounds come from its mesh and transform).
 using System.Collections.Generic;
 
@@ -13,7 +13,6 @@ namespace UnityEngine
 		public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
 		public int sortingOrder;
 		public string sortingLayerName = "Default";
-		public bool isVisible { get { return isEnabled && gameObject.activeInHierarchy; } }
 
 		public Material sharedMaterial { get { return shared; } set { shared = value; instanced = false; } }
 
@@ -22,14 +21,11 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!instanced) { shared = shared == null ? new Material((Shader)null) : new Material(shared); instanced = true; }
+				if (!instanced) { shared = new Material(shared); instanced = true; }
 				return shared;
 			}
 			set { shared = value; instanced = true; }
 		}
-
-		public Material[] materials { get { return new[] { material }; } set { material = value.Length > 0 ? value[0] : null; } }
-		public Material[] sharedMaterials { get { return new[] { shared }; } set { sharedMaterial = value.Length > 0 ? value[0] : null; } }
 
 		/// <summary>The world box around the mesh (or the object's point where there is none).</summary>
 		public Bounds bounds
@@ -50,7 +46,7 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SpriteRenderer : Renderer { public Color color = Color.white; }
+	public class SpriteRenderer : Renderer { }
 
 	public class MeshFilter : Component
 	{
@@ -68,7 +64,6 @@ namespace UnityEngine
 
 		/// <summary>Setting the vertices recalculates the bounds, as in Unity.</summary>
 		public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); RecalculateBounds(); } }
-		public int vertexCount { get { return verts.Length; } }
 
 		public void RecalculateBounds()
 		{
@@ -79,63 +74,38 @@ namespace UnityEngine
 		}
 
 		public void RecalculateNormals() { }
-		public void Clear() { verts = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; bounds = new Bounds(); }
-	}
-
-	public class Shader : Object
-	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
 	public class Material : Object
 	{
 		public Color color = Color.white;
-		public Texture mainTexture;
-		public Shader shader;
 		public int renderQueue = 2000;
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
 		public void SetColor(string property, Color value) { if (property == "_Color") color = value; else colors[property] = value; }
-		public Color GetColor(string property) { return property == "_Color" ? color : colors.TryGetValue(property, out Color c) ? c : Color.clear; }
 
-		public Material(Shader shader) { this.shader = shader; name = shader == null ? "Default" : shader.name; }
+		internal Material() { name = "Default"; }
 
 		public Material(Material source)
 		{
 			name = source == null ? "Default" : source.name;
 			if (source == null) return;
 			color = source.color;
-			mainTexture = source.mainTexture;
-			shader = source.shader;
 			renderQueue = source.renderQueue;
 			colors = new Dictionary<string, Color>(source.colors);
 		}
-
-		internal Material() : this((Shader)null) { }
 	}
 
-	public class Texture : Object
-	{
-		public int width, height;
-	}
-
-	public class Texture2D : Texture
-	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		internal Texture2D() { }
-	}
+	public class Texture2D : Object { }
 
 	public class TextMesh : Component
 	{
 		public string text = "";
-		public Color color = Color.white;
-		public int fontSize;
 	}
 
 	public class GUIText : Behaviour
 	{
 		public string text = "";
 		public Material material;
-		public Color color = Color.white;
 	}
 }

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		Transform parentT;
@@ -16,8 +14,6 @@ namespace UnityEngine
 		public Vector3 localScale = Vector3.one;
 
 		public Transform parent { get { return parentT; } set { SetParent(value, true); } }
-
-		public Transform root { get { return parentT == null ? this : parentT.root; } }
 
 		public int childCount { get { return children.Count; } }
 
@@ -53,13 +49,7 @@ namespace UnityEngine
 
 		internal void Detach() { if (parentT != null) parentT.children.Remove(this); parentT = null; }
 
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null, true); }
-
-		public int GetSiblingIndex() { return parentT == null ? 0 : parentT.children.IndexOf(this); }
-
 		public void SetAsLastSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Add(this); } }
-
-		public void SetAsFirstSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Insert(0, this); } }
 
 		/// <summary>The child at a "a/b/c" path of names, inactive ones included; null if there is none.</summary>
 		public Transform Find(string path)
@@ -77,8 +67,6 @@ namespace UnityEngine
 
 		public Transform FindChild(string path) { return Find(path); }
 
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
-
 		public Vector3 position
 		{
 			get { return parentT == null ? localPosition : parentT.TransformPoint(localPosition); }
@@ -91,15 +79,9 @@ namespace UnityEngine
 			set { localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 lossyScale { get { return parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale); } }
-
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -115,19 +97,5 @@ namespace UnityEngine
 		}
 
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
-		public void Translate(Vector3 d) { Translate(d, Space.Self); }
-
-		public void Translate(Vector3 d, Space space) { position += space == Space.Self ? rotation * d : d; }
-
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-
-		public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
-
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-
-		public void LookAt(Vector3 target) { rotation = Quaternion.LookRotation(target - position); }
-
-		public void LookAt(Transform target) { LookAt(target.position); }
 	}
 }
