@@ -12,6 +12,9 @@ public static class Program
 {
 	const float FrameSeconds = 1f / 30;
 
+	/// <summary>While the app is in the background no frames run, as on a device.</summary>
+	static bool paused;
+
 	public static int Main(string[] args)
 	{
 		string url = args.Length > 0 ? args[0] : "http://127.0.0.1:18080/";
@@ -31,7 +34,7 @@ public static class Program
 		while (!Engine.QuitRequested)
 		{
 			double now = clock.Elapsed.TotalSeconds;
-			Engine.Step((float)(now - last));
+			if (!paused) Engine.Step((float)(now - last));
 			last = now;
 			if (now >= waitUntil)
 			{
@@ -60,8 +63,8 @@ public static class Program
 			case "click": Click(rest); break;
 			case "type": Type(rest); break;
 			case "wait": return double.Parse(rest, CultureInfo.InvariantCulture);
-			case "pause": Engine.Pause(true); break;
-			case "resume": Engine.Pause(false); break;
+			case "pause": paused = true; Engine.Pause(true); break;
+			case "resume": paused = false; Engine.Pause(false); break;
 			case "offline": Engine.Reachability = NetworkReachability.NotReachable; break;
 			case "online": Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork; break;
 			case "quit": Engine.QuitRequested = true; break;
