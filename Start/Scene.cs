@@ -11,5 +11,13 @@ public static class Scene
 		var scene = (GameObject)Object.Instantiate(view);
 		scene.name = view.name;
 		WebServerConnector.Instance.initialize(url);
+		// The game's panels wait off screen, as ApplicationController's menus do, until one slides in.
+		ApplicationController app = ApplicationController.Instance;
+		foreach (GameObject panel in new[] { app.gameUIMenu, app.provinceListMenu, app.diplomacyMenu, app.inboxMenu,
+			app.outboxMenu, app.messageMenu, app.composeMessageMenu, app.replyComposeMessageMenu })
+		{
+			panel.transform.localPosition = new Vector3(Screen.width, 0, 0);
+			NGUITools.SetActive(panel, false);
+		}
 	}
 }
