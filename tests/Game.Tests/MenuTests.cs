@@ -364,6 +364,11 @@ public class MenuTests : IDisposable
 		Engine.Reachability = NetworkReachability.NotReachable;
 		Run(0.2f);
 		Assert.Equal("No connection to Game Server. Please check your internet connection or try again later.", Text(Dialog, "InfoText"));
+		// Trying again without a connection: the failed login shows the dialog again.
+		GameObject first = Dialog;
+		ClickDialog("ButtonRetryContainer/Background");
+		Assert.True(first == null && Dialog != null);
+		Assert.Equal("No connection to Game Server. Please check your internet connection or try again later.", Text(Dialog, "InfoText"));
 		StringWriter output = new StringWriter();
 		TextWriter console = Console.Out;
 		Console.SetOut(output);
