@@ -62,13 +62,14 @@ public static class Program
 			case "show": Console.Write(Show()); break;
 			case "click": Click(rest); break;
 			case "type": Type(rest); break;
+			case "tap": Tap(rest); break;
 			case "wait": return double.Parse(rest, CultureInfo.InvariantCulture);
 			case "pause": paused = true; Engine.Pause(true); break;
 			case "resume": paused = false; Engine.Pause(false); break;
 			case "offline": Engine.Reachability = NetworkReachability.NotReachable; break;
 			case "online": Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork; break;
 			case "quit": Engine.QuitRequested = true; break;
-			default: Console.WriteLine("commands: show, click <path>, type <path> <text>, wait <seconds>, pause, resume, offline, online, quit"); break;
+			default: Console.WriteLine("commands: show, click <path>, type <path> <text>, tap <x> <y>, wait <seconds>, pause, resume, offline, online, quit"); break;
 		}
 		return 0;
 	}
@@ -93,6 +94,13 @@ public static class Program
 		UIInput input = go == null ? null : go.GetComponent<UIInput>();
 		if (input == null) { Console.WriteLine("no active input " + words[0]); return; }
 		input.value = words.Length > 1 ? words[1] : "";
+	}
+
+	/// <summary>A touch on the map at world coordinates, through the camera's MapInput.</summary>
+	static void Tap(string coordinates)
+	{
+		string[] xy = coordinates.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		Camera.main.GetComponent<MapInput>().Tap(new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
 	}
 
 	/// <summary>The active scene tree, one object a line, with what each shows.</summary>

@@ -18,8 +18,8 @@ public static class DateExtension {
 	/// <summary>
 	/// Milliseconds the last blocking round trip took; 0 before the first one ends.
 	/// </summary>
-	public static double EstimatedLag() {
+	public static long EstimatedLag() {
 		TimeSpan roundTrip = requestEnded - requestStart;
-		return roundTrip.Ticks > 0 ? roundTrip.TotalMilliseconds : 0;
+		return roundTrip.Ticks > 0 ? (long)roundTrip.TotalMilliseconds : 0;
 	}
 }

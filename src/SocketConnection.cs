@@ -299,7 +299,7 @@ public class SocketConnection
 	protected static void OnEndReadLength(IAsyncResult ar)
 	{
 		SocketConnection conn = (SocketConnection) ar.AsyncState;
-		int bytesReceived = conn.socket.EndReceive(ar);
+		int bytesReceived; try { bytesReceived = conn.socket.EndReceive(ar); } catch (Exception) { return; } // a closed connection ends its receive
 		if(bytesReceived != 4){
 		}else{
 			
@@ -321,7 +321,7 @@ public class SocketConnection
 	protected static void OnEndReadData(IAsyncResult ar)
 	{
 		SocketConnection conn = (SocketConnection) ar.AsyncState;
-		int bytesReceived = conn.socket.EndReceive(ar);
+		int bytesReceived; try { bytesReceived = conn.socket.EndReceive(ar); } catch (Exception) { return; } // a closed connection ends its receive
 		conn.numMissingBytes = conn.numMissingBytes - bytesReceived; 
 		if(conn.numMissingBytes <= 0){
 			if(conn.incommingData.Length > 2)

@@ -142,6 +142,14 @@ public class GameServer
 		if (!server.users.TryGetValue(userId, out user) || world.NationOfUser(userId) == null || world.NationOfUser(userId).id != nationId) {
 			return Error("you do not play this nation in this game");
 		}
+		if (world.switchServerTo != null) {
+			BinaryMelmeraWriter writer = new BinaryMelmeraWriter();
+			writer.WriteString("ultshared.rpc.UltSwitchServerException");
+			writer.WriteInt(0);
+			writer.WriteString(world.switchServerTo);
+			world.switchServerTo = null;
+			return writer.GetBuffer();
+		}
 		long now = World.Now();
 		world.Advance(now);
 		WorldNation nation = world.Nation(nationId);

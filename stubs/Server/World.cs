@@ -90,6 +90,7 @@ public class World
 	public bool isPrivate;
 	public string password;
 	public long startTime;
+	public string switchServerTo;	// the host the game moved to: the next request is told to switch there
 
 	public static World Load(string path)
 	{
@@ -263,13 +264,12 @@ public class World
 		if (price > golddollars) {
 			throw new InvalidOperationException("not enough golddollars for a forced march");
 		}
-		WorldArmy moving = a;
-		if (infantry < a.infantry || tanks < a.tanks) {
-			a.infantry -= infantry;
-			a.tanks -= tanks;
-			moving = new WorldArmy { id = armies.Max(x => x.id) + 1, owner = nationId, location = a.location, infantry = infantry, tanks = tanks };
-			armies.Add(moving);
-		}
+		// The marching units split off, so the province keeps its garrison, empty when all of them leave:
+		// the map reads a garrison in every own province.
+		a.infantry -= infantry;
+		a.tanks -= tanks;
+		WorldArmy moving = new WorldArmy { id = armies.Max(x => x.id) + 1, owner = nationId, location = a.location, infantry = infantry, tanks = tanks };
+		armies.Add(moving);
 		double seconds = Distance(Province(a.location).position, target.position) / armySpeed;
 		moving.target = targetId;
 		moving.forced = forced;

@@ -1,0 +1,264 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The jobs inside a game, played through the start's scene against the stand-in servers. The world:
+/// the player's nation 1 holds Northfield (1: 5 infantry, 1 tank) and Southvale (3: 3 infantry);
+/// Eastmarch (2) borders Northfield and belongs to the AI nation 2.
+/// </summary>
+public class MapTests
+{
+	static Transform Area(MapViewController map, int province)
+	{
+		return map.map.GetSelectedProvinceObject(province).transform.FindChild("Area");
+	}
+
+	[Fact]
+	public void EnteringAGameFromTheGameListDrawsTheWholeState()
+	{
+		using (var play = new MapPlay())
+		{
+			play.JoinGame();
+			play.world.Province(2).factory = 12;
+			play.Click("GameListPlay");
+			play.Until(() => MapPlay.Find("InfoTitel") != null && play.Text("InfoTitel") != "");
+			Assert.Equal(Localization.Instance.Get("Game #%d", play.world.gameId), play.Text("InfoTitel"));
+			play.Until(() => play.map.isLoaded);
+			play.Click("ShowStartGameDialog(Clone)/ButtonOK/Background");
+
+			MapViewController map = play.map;
+			Assert.True(map.communicationManager.directBlockingPipe.IsConnected() && map.communicationManager.actionConnection.IsConnected() && map.communicationManager.updateConnection.IsConnected());
+			Assert.Equal(6, map.gameState.map._provinces.Count);
+			Assert.Equal(3, map.gameState.playerState._players.Count);
+			// Provinces in their owners' colours.
+			Assert.Equal(Area(map, 2).renderer.material.color, Area(map, 4).renderer.material.color);
+			Assert.NotEqual(Area(map, 3).renderer.material.color, Area(map, 2).renderer.material.color);
+			Assert.Equal(9, MapPlay.Find("Map").GetComponentsInChildren<Transform>().Count(t => t.name == "LandLine" || t.name == "SeaLine"));
+			Assert.Equal("1/5", map.map.armyObjs[1].transform.FindChild("Count").GetComponent<TextMesh>().text);
+			Assert.NotNull(MapPlay.Find("Factory(Clone)"));
+			// The arrow bobs over Northfield, the own province with the largest garrison, selected.
+			Vector3 arrow = GameObject.FindGameObjectWithTag("Arrow").transform.position;
+			Assert.True(Mathf.Abs(Area(map, 1).renderer.bounds.center.x - arrow.x) <= 30 && Area(map, 1).renderer.bounds.center.y == arrow.y);
+			Assert.Equal(1, map.uiState.selectedProvince._uid);
+		}
+	}
+
+	[Fact]
+	public void ATapSelectsAProvinceWhoseViewShowsProductionLevelsAndTheOtherOwnProvinces()
+	{
+		using (var play = new MapPlay())
+		{
+			play.JoinGame();
+			play.world.Province(3).factory = 4;
+			play.StartGame();
+			play.Tap(50, -150);
+			Assert.Equal(3, play.map.uiState.selectedProvince._uid);
+
+			play.Click("ProvinceButton");
+			play.Frames(0.2f);
+			Assert.Equal("Southvale", play.Text("ProvinceName"));
+			Assert.Equal("4", play.Text("FactoryWindow/LevelCount"));
+			Assert.False(MapPlay.Find("StatusProgressBar") != null);
+
+			play.Click("NextButton");
+			Assert.Equal(1, play.map.uiState.selectedProvince._uid);
+			play.Click("PreviousButton");
+			Assert.Equal(3, play.map.uiState.selectedProvince._uid);
+		}
+	}
+
+	[Fact]
+	public void ChangingProductionAsksWhenSwitchingAndPaysForQueuedOrdersAndSpeedUps()
+	{
+		using (var play = new MapPlay())
+		{
+			play.JoinGame();
+			play.StartGame();
+			StandInUser user = play.server.users[UserManager.Instance.userCredentials.SiteUserIdAsInt()];
+			play.Tap(50, -150);
+			play.Click("ProvinceButton");
+			play.Click("FactoryWindow/Front");
+			play.Idle();
+			Assert.Equal(143, play.world.Province(3).production);
+
+			play.Click("FortressWindow/Front");
+			Assert.Equal(Localization.Instance.Get("You will lose the effort already spent on the ongoing production."), play.Text("InfoText"));
+			play.Click("ButtonOK");
+			play.Idle();
+			play.Click("FortressWindow/Front");
+			play.Idle();
+			Assert.Equal(144, play.world.Province(3).production);
+			Assert.Equal(1, play.world.Province(3).repetitions);
+			int golddollars = user.golddollars;
+			play.Click("FortressWindow/Front");
+			Assert.Equal(Localization.Instance.Get("Queueing this additional order will cost %d Golddollar.", 200), play.Text("InfoText"));
+			play.Click("ButtonOK");
+			play.Idle();
+			Assert.Equal(2, play.world.Province(3).repetitions);
+			Assert.Equal(golddollars - 200, user.golddollars);
+
+			play.Until(() => play.Text("StatusProgressBar/PremiumButton/Price") == "100");
+			play.Click("PremiumButton");
+			play.Idle();
+			Assert.Equal(golddollars - 300, user.golddollars);
+			Assert.Equal(1, play.world.Province(3).fortress);
+
+			UserManager.Instance.goldmarks = 0;
+			play.Click("PremiumButton");
+			Assert.Equal(Localization.Instance.Get("You don't have enough Golddollar. Please visit the shop, to buy more Golddollar."), play.Text("InfoText"));
+			play.Click("ButtonOK");
+			Assert.Same(ShopViewController.Instance, ApplicationController.Instance.currentViewController);
+		}
+	}
+
+	[Fact]
+	public void TheProvinceListsOwnProvincesWhoseRowsProduceSpeedUpAndOpenTheProvince()
+	{
+		using (var play = new MapPlay())
+		{
+			play.JoinGame();
+			play.StartGame();
+			StandInUser user = play.server.users[UserManager.Instance.userCredentials.SiteUserIdAsInt()];
+			play.Click("ProvinceListButton");
+			play.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Table/000001/Name") != null);
+			Assert.Null(MapPlay.Find("Table/000002"));
+			play.Frames(0.2f);
+			Assert.Equal("Southvale", play.Text("Table/000001/Name"));
+
+			play.Click("Table/000001/InfantryContainer/InfantryWindow/Front");
+			play.Until(() => play.world.Province(3).production == 0);
+			play.Until(() => MapPlay.Find("Table/000001/ButtonContainer/Button") != null);
+			int golddollars = user.golddollars;
+			play.Click("Table/000001/ButtonContainer/Button");
+			play.Until(() => user.golddollars < golddollars);
+
+			play.Click("Table/000001/ProvinceCell");
+			play.Until(() => ApplicationController.Instance.currentViewController == GameListViewController.Instance);
+			Assert.NotNull(MapPlay.Find("ProvinceViewDialog(Clone)"));
+			Assert.Equal(3, play.map.uiState.selectedProvince._uid);
+		}
+	}
+
+	[Fact]
+	public void ArmiesAttackAndMoveWithChosenTroopsAndTheirMarkersCountDownToArrival()
+	{
+		using (var play = new MapPlay())
+		{
+			play.JoinGame();
+			play.world.armySpeed = 40;
+			play.StartGame();
+			StandInUser user = play.server.users[UserManager.Instance.userCredentials.SiteUserIdAsInt()];
+
+			play.Tap(150, -250);
+			Assert.Equal(2, play.map.uiState.targetProvince._uid);
+			play.Click("AttackButton");
+			play.Click("SliderInfantry/LeftButton");
+			play.Click("SliderInfantry/LeftButton");
+			play.Click("ButtonAttack");
+			play.Until(() => play.world.armies.Any(a => a.owner == 1 && a.target == 2 && a.infantry == 3 && a.tanks == 1));
+
+			play.Tap(50, -250);
+			play.Until(() => play.map.OwnArmy(play.map.uiState.selectedProvince)._size == 2);
+			int golddollars = user.golddollars;
+			play.Tap(50, -150);
+			play.Click("MoveButton");
+			play.Click("SliderInfantry/LeftButton");
+			play.Click("ButtonPremium");
+			play.Click("ButtonOK");
+			play.Until(() => user.golddollars == golddollars - 10);
+			play.Until(() => play.map.gameState.armyState._armies.Values.Any(a => a.isMoving() && a._ownerId == 1 && a._size == 1));
+			Army moving = play.map.gameState.armyState._armies.Values.First(a => a.isMoving() && a._size == 1);
+			TextMesh countdown = null;
+			play.Until(() => play.map.map.armyObjs.ContainsKey(moving._unitId) && (countdown = play.map.map.armyObjs[moving._unitId].transform.FindChild("Time").GetComponent<TextMesh>()).text != "");
+			Assert.StartsWith("00:00:0", countdown.text);
+
+			play.Until(() => play.map.gameState.mapState.ProvinceStateWithId(3)._garrison._size == 4, 15);
+			play.Until(() => !play.map.map.armyObjs.ContainsKey(moving._unitId));
+		}
+	}
+
+	[Fact]
+	public void DiplomacyListsTheNationsAndCarriesMessagesBothWays()
+	{
+		using (var play = new MapPlay())
+		{
+			play.JoinGame();
+			WorldNation league = play.world.Nation(2);
+			league.ai = false;
+			league.userId = 999;
+			league.lastLogin = new System.DateTimeOffset(2026, 12, 1, 12, 0, 0, System.TimeSpan.Zero).ToUnixTimeMilliseconds();
+			play.world.Send(2, 1, "Hello", "How are you?", World.Now());
+			play.StartGame();
+
+			play.Click("DiplomacyButton");
+			play.Until(() => MenuView.Instance.isTweenEnd);
+			var cells = ApplicationController.Instance.diplomacyMenu.GetComponent<DiplomacyViewController>().cells;
+			Assert.Equal("Eastern League", cells[0].titleLabel.text);
+			Assert.Equal(Localization.Instance.Get("Owns %1$d provinces.\\n%2$@", 2, Localization.Instance.Get("Last login: %@. ", "2026-12-01")), cells[0].descriptionLabel.text);
+			Assert.EndsWith(Localization.Instance.Get(" (You)"), cells[1].titleLabel.text);
+			Assert.Equal("Island Union" + Localization.Instance.Get(" (AI)"), cells[2].titleLabel.text);
+			Assert.False(cells[2].sendMessageButton.gameObject.activeSelf);
+
+			play.Click("DiplomacyCell(Clone)/ButtonMessageContainer/Background");
+			play.Until(() => MenuView.Instance.isTweenEnd);
+			MapPlay.Find("ComposeMessage/BackgroundPanel/TitleInput").GetComponent<UIInput>().value = "Peace?";
+			play.Click("ComposeMessage/BackgroundPanel/SendButton");
+			play.Until(() => play.world.messages.Any(m => m.sender == 1 && m.receiver == 2 && m.title == "Peace?"));
+			play.Until(() => MenuView.Instance.isTweenEnd && play.map.gameState.diplomacyState._messages.Count == 2);
+
+			play.Click("OutboxButton");
+			play.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Outbox/Table/000000") != null);
+			Assert.Equal("Peace?", play.Text("Outbox/Table/000000/Discription"));
+			play.Click("Outbox/BackButton");
+			play.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("InboxButton") != null);
+
+			play.Click("InboxButton");
+			play.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Inbox/Table/000000") != null);
+			play.Click("Inbox/Table/000000/DiplomacyCell");
+			play.Until(() => MenuView.Instance.isTweenEnd && play.world.messages[0].read);
+			Assert.Equal("How are you?", MapPlay.Find("ComposeMessage/BackgroundPanel/TextInput").GetComponent<UIInput>().value);
+			play.Click("ComposeMessage/BackgroundPanel/ReplyButton");
+			play.Until(() => MenuView.Instance.isTweenEnd);
+			MapPlay.Find("ReplyComposeMessage/BackgroundPanel/TextInput").GetComponent<UIInput>().value = "Fine.";
+			play.Click("ReplyComposeMessage/BackgroundPanel/SendButton");
+			play.Until(() => play.world.messages.Any(m => m.receiver == 2 && m.title == "Hello" && m.text == "Fine."));
+
+			play.Until(() => MenuView.Instance.isTweenEnd);
+			play.Click("ComposeMessage/BackButton");
+			play.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Inbox/Table/000000") != null);
+			play.Click("Inbox/Table/000000/ButtonMessageContainer/Background");
+			play.Until(() => play.world.messages[0].deleted);
+			Assert.Null(MapPlay.Find("Inbox/Table/000000"));
+		}
+	}
+
+	[Fact]
+	public void TheMapRefreshesItselfFollowsAServerSwitchAndLeavesForTheGameList()
+	{
+		using (var play = new MapPlay())
+		{
+			play.JoinGame();
+			play.StartGame();
+			MapViewController map = play.map;
+			play.world.Province(4).owner = 1;
+			play.world.Army(4).owner = 1;
+			play.Until(() => map.gameState.mapState.ProvinceStateWithId(4)._ownerId == 1, 15);
+			play.Frames(0.1f);
+			Assert.Equal(Area(map, 3).renderer.material.color, Area(map, 4).renderer.material.color);
+
+			SocketConnection updates = map.communicationManager.updateConnection;
+			play.world.switchServerTo = "127.0.0.1";
+			play.Tap(50, -150);
+			play.Click("ProvinceButton");
+			play.Click("InfantryWindow/Front");
+			play.Until(() => map.communicationManager.updateConnection != updates && map.communicationManager.updateConnection.IsConnected());
+			play.Click("GameUI/BackButton");
+			play.Until(() => MenuView.Instance.isTweenEnd);
+			Assert.Null(MapPlay.Find("Map"));
+			Assert.False(map.communicationManager.updateConnection.IsConnected());
+			Assert.Same(GameListViewController.Instance, ApplicationController.Instance.currentViewController);
+			Assert.True(GameListViewController.Instance.viewObject.activeSelf);
+		}
+	}
+}
