@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -77,5 +78,21 @@ public class ViewTests
 			InfoDialogViewController.Instance = null;
 			UserManager.Instance = null;
 		}
+	}
+	[Fact]
+	public void EveryViewFindsTheComponentsItNamesAndTakesItsSettings()
+	{
+		TextWriter log = Debug.Output;
+		StringWriter errors = new StringWriter();
+		Debug.Output = errors;
+		try {
+			foreach (string file in Directory.GetFiles(Resources.Root, "*.prefab", SearchOption.AllDirectories)) {
+				string path = Path.GetRelativePath(Resources.Root, file);
+				Assert.NotNull(Resources.Load(path.Substring(0, path.Length - ".prefab".Length)));
+			}
+		} finally {
+			Debug.Output = log;
+		}
+		Assert.Equal(string.Empty, errors.ToString());
 	}
 }
