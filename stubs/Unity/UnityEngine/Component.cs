@@ -32,10 +32,7 @@ namespace UnityEngine
 
 		public Renderer renderer { get { return go.renderer; } }
 		public Collider collider { get { return go.collider; } }
-		public Camera camera { get { return go.camera; } }
 		public GUIText guiText { get { return go.guiText; } }
-		public AudioSource audio { get { return go.audio; } }
-		public Animation animation { get { return go.animation; } }
 	}
 
 	public class Behaviour : Component

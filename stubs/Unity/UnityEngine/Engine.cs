@@ -199,8 +199,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static bool Send(MonoBehaviour mb, string name, object value) { return Call(mb, name, value); }
-
 		static void Invoke(MonoBehaviour mb, MethodInfo m, object value)
 		{
 			try

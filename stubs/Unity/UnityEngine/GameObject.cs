@@ -127,7 +127,7 @@ namespace UnityEngine
 			bool received = false;
 			if (activeInHierarchy)
 				foreach (Component c in components.ToArray())
-					if (c is MonoBehaviour mb && !c.destroyed) received |= Engine.Send(mb, methodName, value);
+					if (c is MonoBehaviour mb && !c.destroyed) received |= Engine.Call(mb, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
@@ -166,9 +166,6 @@ namespace UnityEngine
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
 	}
 }

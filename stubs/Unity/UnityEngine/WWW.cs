@@ -43,9 +43,7 @@ namespace UnityEngine
 			finally { done = true; }
 		}
 
-		public string url { get { return requestUrl; } }
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1 : 0; } }
 		/// <summary>null when the request succeeded.</summary>
 		public string error { get { return done ? failure : null; } }
 		public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
