@@ -185,7 +185,6 @@ public class MapTests
 		{
 			play.JoinGame();
 			WorldNation league = play.world.Nation(2);
-			league.ai = false;
 			league.userId = 999;
 			league.lastLogin = new System.DateTimeOffset(2026, 12, 1, 12, 0, 0, System.TimeSpan.Zero).ToUnixTimeMilliseconds();
 			play.world.Send(2, 1, "Hello", "How are you?", World.Now());

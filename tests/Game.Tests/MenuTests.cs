@@ -212,7 +212,6 @@ public class MenuTests : IDisposable
 	{
 		lock (server.gate) {
 			World game = server.NewGame(true, password);
-			game.nations[1].ai = false;
 			return game;
 		}
 	}
