@@ -616,7 +616,7 @@ public class MapManager : MonoBehaviour
                     text.text = toShow;
 
                 }
-                else
+                else if (army._size > 0)
                 {
                     GameObject armyObjn = null;
                     // Markers are only created for owners that have a colour material. Player id 0
