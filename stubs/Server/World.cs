@@ -147,10 +147,10 @@ public class World
 	{
 		long end = p.productionEnd;
 		if (p.production == PRODUCTION_FACTORY) {
-			p.factory++;
+			p.factory += 10;
 		}
 		else if (p.production == PRODUCTION_FORTRESS) {
-			p.fortress++;
+			p.fortress += 10;
 		}
 		else {
 			WorldArmy g = Garrison(p);
@@ -162,7 +162,7 @@ public class World
 				g.tanks++;
 			}
 			else {
-				g.infantry += 1 + p.factory;
+				g.infantry += 1 + p.factory / 10;
 			}
 		}
 		if (p.repetitions > 0) {
@@ -214,7 +214,7 @@ public class World
 		}
 		p.lastBattle = (int)(a.arrival / 1000);
 		double attack = Strength(a);
-		double defence = Strength(g) * (1 + 0.25 * p.fortress);
+		double defence = Strength(g) * (1 + 0.025 * p.fortress);
 		if (attack > defence) {
 			if (g != null) {
 				armies.Remove(g);
@@ -293,8 +293,9 @@ public class World
 			if (production == PRODUCTION_TANK && p.factory < options["factoryLevelTanks"]) {
 				throw new InvalidOperationException("the factory level is too low for tanks");
 			}
-			if (p.production == production && repetitions > p.repetitions) {
-				price += (int)Math.Ceiling(Offer(OFFER_QUEUE).price) * (repetitions - p.repetitions);
+			// The first queued order is free: the client asks to pay only for those after it.
+			if (p.production == production && repetitions > Math.Max(p.repetitions, 1)) {
+				price += (int)Math.Ceiling(Offer(OFFER_QUEUE).price) * (repetitions - Math.Max(p.repetitions, 1));
 			}
 		}
 		if (price > golddollars) {

@@ -102,7 +102,7 @@ public class MapTests
 			play.Click("PremiumButton");
 			play.Idle();
 			Assert.Equal(golddollars - 300, user.golddollars);
-			Assert.Equal(1, play.world.Province(3).fortress);
+			Assert.Equal(10, play.world.Province(3).fortress);
 
 			UserManager.Instance.goldmarks = 0;
 			play.Click("PremiumButton");
