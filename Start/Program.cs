@@ -122,6 +122,13 @@ public static class Program
 			Color c = widget.color;
 			sb.Append(string.Format(CultureInfo.InvariantCulture, "  colour {0:0.##},{1:0.##},{2:0.##},{3:0.##}", c.r, c.g, c.b, c.a));
 		}
+		Renderer renderer = go.GetComponent<Renderer>();
+		if (renderer != null)
+		{
+			Color c = renderer.sharedMaterial == null ? Color.white : renderer.sharedMaterial.color;
+			Vector3 p = go.transform.position;
+			sb.Append(string.Format(CultureInfo.InvariantCulture, "  colour {0:0.##},{1:0.##},{2:0.##},{3:0.##} at {4:0.#},{5:0.#}", c.r, c.g, c.b, c.a, p.x, p.y));
+		}
 		TextMesh mesh = go.GetComponent<TextMesh>();
 		if (mesh != null) sb.Append("  \"").Append(mesh.text).Append('"');
 		sb.Append('\n');
