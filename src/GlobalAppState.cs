@@ -7,16 +7,11 @@ public class GlobalAppState : MonoBehaviour {
 
 	public static GlobalAppState Instance;
 
-	public System.DateTime sessionStart;
-	public bool isNewAccount;
-
 	void Awake() {
 		Instance = this;
 	}
 
 	public void StartTrackingWithNewSession(bool isNewAccount) {
-		this.isNewAccount = isNewAccount;
-		sessionStart = System.DateTime.UtcNow;
 		WebServerConnector.Instance.TrackEventWithTitle("session", isNewAccount ? "newaccount" : "login", UserManager.Instance.userCredentials);
 	}
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 using SimpleJSON;
 
 /// <summary>
-/// The golddollar shop, on its panel (Prefabs/Menu/Shop/PanzerWarsShopV2): one row a product of
+/// The golddollar shop, on its panel (ApplicationController.shopMenu): one row a product of
 /// ApplicationController.prices in the panel's UITable (Prefabs/Menu/Shop/ShopCell: "Name" and
 /// "Price" labels, "BuyButton" with ClickButtonString). A purchase goes through the billing SDK;
 /// a paid one is booked by the backend and tracked. Other buttons' ClickButton messages:
@@ -12,8 +12,6 @@ using SimpleJSON;
 public class ShopViewController : ViewController {
 
 	public static ShopViewController Instance;
-
-	public bool isSponsorpayStarted;
 
 	private GameObject cellPrefab;
 	private UITable table;
@@ -45,10 +43,9 @@ public class ShopViewController : ViewController {
 	}
 
 	/// <summary>
-	/// The offer wall starts with the login; the shop only notes it.
+	/// The offer wall starts with the login; the shop has nothing more to do.
 	/// </summary>
 	public void InitSponsorpay() {
-		isSponsorpayStarted = true;
 	}
 
 	public override void OnPreAppear() {

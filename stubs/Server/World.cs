@@ -28,7 +28,6 @@ public class WorldProvince
 	public int repetitions;
 	public int factory;
 	public int fortress;
-	public int lastBattle;	// s
 }
 
 public class WorldSeaPoint
@@ -71,7 +70,7 @@ public class WorldOffer
 
 public class World
 {
-	public const int PRODUCTION_INFANTRY = 0, PRODUCTION_TANK = 1, PRODUCTION_FACTORY = 143, PRODUCTION_FORTRESS = 144;
+	public const int PRODUCTION_TANK = 1, PRODUCTION_FACTORY = 143, PRODUCTION_FORTRESS = 144;
 	public const int OFFER_SPEEDUP_BUILDING = 191, OFFER_SPEEDUP_UNITS = 192, OFFER_QUEUE = 239, OFFER_FORCED_MARCH = 279;
 
 	public Dictionary<string, int> options;
@@ -212,7 +211,6 @@ public class World
 			}
 			return;
 		}
-		p.lastBattle = (int)(a.arrival / 1000);
 		double attack = Strength(a);
 		double defence = Strength(g) * (1 + 0.025 * p.fortress);
 		if (attack > defence) {

@@ -123,7 +123,7 @@ public class MenuTests : IDisposable
 		Assert.True(UserManager.Instance.userCredentials.isNewAccount);
 		GameObject menu = MainMenuViewController.Instance.viewObject;
 		Assert.Equal(User.name, Text(menu, "Username"));
-		Assert.StartsWith("PanzerWarsUser", User.name);
+		Assert.True(UserManager.Instance.userCredentials.CheckIsNameGeneric(User.name));
 		RunUntil(() => Text(menu, "BackgroundPanel/GolddollarContainer/GoldButtonContainer/GoldLabelContainer/GoldLabel") == "1000 GOLD-$");
 		Assert.Equal(1000, UserManager.Instance.goldmarks);
 		Assert.NotNull(Dialog.GetComponent<SkipTutorialCommanderView>());

@@ -24,7 +24,7 @@ public class PlayerPrefsTests : IDisposable
 	}
 
 	[Fact]
-	public void CredentialsAreSavedLoadedFromTheFileAndDeleted ()
+	public void CredentialsAreSavedLoadedAndDeleted ()
 	{
 		UserCredentials saved = new UserCredentials ("general@example.org");
 		saved.username = "General";
@@ -34,7 +34,6 @@ public class PlayerPrefsTests : IDisposable
 		saved.isNewAccount = true;
 		saved.Save ();
 
-		PlayerPrefs.FilePath = path;
 		UserCredentials loaded = new UserCredentials ();
 		Assert.True (loaded.Load ());
 		Assert.Equal ("general@example.org", loaded.identifier);

@@ -19,7 +19,7 @@ public class ProvinceTests
 	}
 
 	[Fact]
-	public void PointInsideConvexBorder ()
+	public void PointInsideConvexAndConcaveBorders ()
 	{
 		Province square = WithBorder (0, 0, 10, 0, 10, 10, 0, 10);
 
@@ -27,11 +27,7 @@ public class ProvinceTests
 		Assert.True (square.IsInsidePoint (new Vector2 (1, 9)));
 		Assert.False (square.IsInsidePoint (new Vector2 (12, 5)));
 		Assert.False (square.IsInsidePoint (new Vector2 (5, -1)));
-	}
 
-	[Fact]
-	public void PointInsideConcaveBorder ()
-	{
 		// A U open to the top: the notch between the arms is outside.
 		Province u = WithBorder (0, 0, 30, 0, 30, 30, 20, 30, 20, 10, 10, 10, 10, 30, 0, 30);
 

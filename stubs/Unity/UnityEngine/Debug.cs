@@ -10,12 +10,7 @@ namespace UnityEngine
 		public static TextWriter Output = Console.Error;
 
 		public static void Log(object message) { Output.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogError(object message) { Output.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception e) { Output.WriteLine(e.ToString()); }
-		public static void LogException(Exception e, Object context) { LogException(e); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 	}
 }

@@ -1,5 +1,4 @@
-// Stand-ins for Unity's renderers, MeshFilter, Mesh, Material and Texture2D (no drawing: they hold what
-// the scripts set; a renderer's bounds come from its mesh and transform).
+// Stand-ins for Unity's renderers, MeshFilter, Mesh, Material and Texture2D (no drawing; bounds come from the mesh and transform).
 using System.Collections.Generic;
 
 namespace UnityEngine

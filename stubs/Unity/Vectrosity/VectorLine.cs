@@ -22,7 +22,6 @@ namespace Vectrosity
 		public LineType lineType;
 		public Joins joins;
 		public string endCap;
-		public float textureScale, textureOffset;
 		public GameObject vectorObject;
 
 		public VectorLine(string name, Vector3[] points, Material material, float width)
@@ -81,13 +80,10 @@ namespace Vectrosity
 
 		public void SetTextureScale(float scale)
 		{
-			SetTextureScale(scale, 0f);
 		}
 
 		public void SetTextureScale(float scale, float offset)
 		{
-			textureScale = scale;
-			textureOffset = offset;
 		}
 
 		public static void Destroy(ref VectorLine line)
