@@ -102,15 +102,16 @@ public static class GameStates
 		case GameStateType.STATE_TYPE_GAME_INFO: {
 			const long DAY = 24L * 3600 * 1000;
 			int day = (int)((now - world.startTime) / DAY);
-			int maxPoints = world.provinces.Sum(p => 10 + p.factory + p.fortress);
+			// Victory points as the client reads them: 1000 asks for a majority of the provinces.
+			const int VICTORY_POINTS = 1000;
 			w.WriteInt(day + 1);
 			w.WriteLong(world.startTime + (day + 1) * DAY);
 			w.WriteBool(false);
 			w.WriteBool(false);
-			w.WriteBool(world.nations.Any(n => world.Points(n.id) == maxPoints));
+			w.WriteBool(world.nations.Any(n => world.provinces.Count(p => p.owner == n.id) > VICTORY_POINTS * world.provinces.Count / 2000));
 			w.WriteString(world.password);
 			w.WriteInt(world.nations.Count(n => !n.ai && n.userId == 0));
-			w.WriteInt(maxPoints);
+			w.WriteInt(VICTORY_POINTS);
 			w.WriteByte(0);
 			w.WriteByte(0);
 			w.WriteInt(0);
