@@ -56,7 +56,7 @@ public class PluginTests
 			Assert.Equal("en", localization.CurrentLanguageCodeIdentifier);
 			Assert.Equal("Game #7", localization.Get("Game #%d", 7));
 		} finally {
-			UnityEngine.Object.DestroyImmediate(go);
+			Engine.Reset();
 		}
 	}
 
@@ -79,7 +79,7 @@ public class PluginTests
 			Dictionary<int, GameMetaInfo> games = new Dictionary<int, GameMetaInfo> { { 13, new GameMetaInfo() } };
 			Assert.Equal(new[] { "12", "11" }, manager.GetFilteredAndSortedInvitations(games).Cast<Invitation>().Select(i => i.gameId));
 		} finally {
-			UnityEngine.Object.DestroyImmediate(go);
+			Engine.Reset();
 		}
 	}
 }

@@ -40,7 +40,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj, float t) { Engine.ScheduleDestroy(obj, t); }
 
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
 		public static Object Instantiate(Object original) { return Instantiate(original, null); }
 
