@@ -77,13 +77,37 @@ public static class Program
 	/// <summary>NGUI's touch: OnPress(true), OnPress(false) and OnClick to the object's scripts.</summary>
 	static void Click(string path)
 	{
-		GameObject go = GameObject.Find(path);
+		GameObject go = GameObject.Find(path) ?? FindActive(path);
 		if (go == null) { Console.WriteLine("no active object " + path); return; }
 		Collider collider = go.GetComponent<Collider>();
 		if (collider != null && !collider.enabled) { Console.WriteLine(path + " is disabled"); return; }
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
+
+	/// <summary>The first active object at path, trying each of several children of one name (a table's rows).</summary>
+	static GameObject FindActive(string path)
+	{
+		string[] names = path.Trim('/').Split('/');
+		foreach (GameObject root in Engine.Roots())
+		{
+			GameObject go = FindActive(root.transform, names, 0);
+			if (go != null) return go;
+		}
+		return null;
+	}
+
+	static GameObject FindActive(Transform t, string[] names, int i)
+	{
+		if (!t.gameObject.activeInHierarchy || t.name != names[i]) return null;
+		if (i == names.Length - 1) return t.gameObject;
+		foreach (Transform child in t)
+		{
+			GameObject go = FindActive(child, names, i + 1);
+			if (go != null) return go;
+		}
+		return null;
 	}
 
 	/// <summary>Fills the UIInput at path with the text.</summary>
