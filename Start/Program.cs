@@ -141,6 +141,7 @@ public static class Program
 		sb.Append(' ', depth * 2).Append(go.name);
 		foreach (UIWidget widget in go.GetComponents<UIWidget>())
 		{
+			if (!widget.enabled) continue;
 			if (widget is UILabel label) sb.Append("  \"").Append(label.text).Append('"');
 			if (widget is UISprite sprite) sb.Append("  sprite ").Append(sprite.spriteName);
 			Color c = widget.color;
