@@ -40,8 +40,6 @@ public class StandInServer
 	public readonly int backendPort;
 	public readonly int gamePort;
 	public readonly string worldPath;
-	public Backend backend;
-	public GameServer gameServer;
 
 	StandInServer(int backendPort, int gamePort, string worldPath)
 	{
@@ -57,8 +55,8 @@ public class StandInServer
 	public static StandInServer Start(int backendPort, int gamePort)
 	{
 		StandInServer server = new StandInServer(backendPort, gamePort, Path.Combine(AppContext.BaseDirectory, "StandInWorld.json"));
-		server.gameServer = new GameServer(server);
-		server.backend = new Backend(server);
+		new GameServer(server);
+		new Backend(server);
 		return server;
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for the SponsorPay offer-wall SDK: no network; Start only keeps the app and the user it was started for.
+// Stand-in for the SponsorPay offer-wall SDK: no network, no offer wall; Start does nothing.
 using UnityEngine;
 
 public class SponsorPayPluginMonoBehaviour : MonoBehaviour
@@ -8,14 +8,7 @@ public class SponsorPayPluginMonoBehaviour : MonoBehaviour
 
 public class SponsorPayPlugin
 {
-	public string appId;
-	public string userId;
-	public string securityToken;
-
 	public void Start(string appId, string userId, string securityToken)
 	{
-		this.appId = appId;
-		this.userId = userId;
-		this.securityToken = securityToken;
 	}
 }
