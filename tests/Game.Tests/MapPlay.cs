@@ -27,7 +27,7 @@ public sealed class MapPlay : IDisposable
 		Click("ButtonSkipContainer/Background");
 	}
 
-	static int FreePort()
+	public static int FreePort()
 	{
 		var listener = new TcpListener(IPAddress.Loopback, 0);
 		listener.Start();

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -33,17 +31,8 @@ public class MenuTests : IDisposable
 
 	void NewBackend()
 	{
-		server = StandInServer.Start(FreePort(), FreePort());
+		server = StandInServer.Start(MapPlay.FreePort(), MapPlay.FreePort());
 		url = "http://127.0.0.1:" + server.backendPort + "/";
-	}
-
-	static int FreePort()
-	{
-		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
 	}
 
 	/// <summary>A start of the app, logged in and idle on the main menu.</summary>
