@@ -161,8 +161,7 @@ public class GameState: PersistantState {
 			            int itemId = modState._options["premiumCurrencyItem"];
 			            if (itemId > 0) {
 			              int amount = inventory.GetAmountOfItem(itemId);
-			              // GetAmountOfItem returns -1 for a missing or zero count, so an item
-			              // count of 0 never updates the balance here.
+			              // GetAmountOfItem returns -1 for a missing item, which leaves the balance unchanged.
 			              if (amount >= 0) {
 							int oldGoldmarks = UserManager.Instance.goldmarks;
 							UserManager.Instance.goldmarks = amount;

@@ -13,10 +13,8 @@ public class Inventory : PersistantState {
 	
 	public int GetAmountOfItem(int itemId) {
 		int amount;
-		_dictionary.TryGetValue(itemId, out amount);
-		// Both a missing item and a zero or negative count yield -1, so callers cannot tell them
-		// apart.
-		return amount > 0 ? amount : -1;
+		// A missing item yields -1.
+		return _dictionary.TryGetValue(itemId, out amount) ? amount : -1;
 	}
 
 	public override string ToString() {

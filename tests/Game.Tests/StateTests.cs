@@ -355,7 +355,9 @@ public class GameStateImportTests
 
 			game.ImportUpdate (Replies.Decode (Replies.States (Replies.Mod ("premiumCurrencyItem", 7), Replies.Inventory (7, 250))));
 			Assert.Equal (250, UserManager.Instance.goldmarks);
-			Assert.Equal (new[] { "250" }, golddollars);
+			game.ImportUpdate (Replies.Decode (Replies.States (Replies.Inventory (7, 0))));
+			Assert.Equal (0, UserManager.Instance.goldmarks);
+			Assert.Equal (new[] { "250", "0" }, golddollars);
 		} finally {
 			UserManager.Instance = null;
 			Messenger<string>.RemoveListener ("OnGoldDollarsChanged", onGolddollars);
