@@ -18,8 +18,6 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip c, float volumeScale) { Console.WriteLine("AudioSource plays " + (c == null ? "nothing" : c.name)); }
 	}
 
-	public class Animation : Behaviour { }
-
 	/// <summary>Holds the parameters the scripts set (no animation runs).</summary>
 	public class Animator : Behaviour
 	{
