@@ -17,10 +17,7 @@ namespace Vectrosity
 		public string name;
 		public Vector3[] points;
 		public Color color;
-		public Material material;
 		public float lineWidth;
-		public LineType lineType;
-		public Joins joins;
 		public string endCap;
 		public GameObject vectorObject;
 
@@ -39,10 +36,7 @@ namespace Vectrosity
 			this.name = name;
 			this.points = points;
 			this.color = color;
-			this.material = material;
 			this.lineWidth = width;
-			this.lineType = lineType;
-			this.joins = joins;
 		}
 
 		/// <summary>Registers a named end cap that lines name in endCap.</summary>
