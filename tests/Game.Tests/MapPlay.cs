@@ -95,11 +95,17 @@ public sealed class MapPlay : IDisposable
 		return null;
 	}
 
-	/// <summary>NGUI's touch on the object, as Start's click does.</summary>
 	public void Click(string path)
 	{
 		GameObject go = Find(path);
 		Assert.True(go != null, path);
+		Click(go);
+	}
+
+	/// <summary>NGUI's touch on the object, as Start's click does.</summary>
+	public static void Click(GameObject go)
+	{
+		Assert.True(go.activeInHierarchy, go.name + " is not shown");
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);

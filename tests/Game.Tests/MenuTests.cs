@@ -62,14 +62,9 @@ public class MenuTests : IDisposable
 		}
 	}
 
-	/// <summary>NGUI's touch, as Start's click command gives it.</summary>
 	static void Click(GameObject go)
 	{
-		Assert.True(go.activeInHierarchy, go.name + " is not shown");
-		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		Engine.Step(0.05f);
+		MapPlay.Click(go);
 	}
 
 	static void Click(ViewController menu, string path)
