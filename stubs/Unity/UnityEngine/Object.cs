@@ -38,7 +38,6 @@ namespace UnityEngine
 		/// <summary>Destroys a GameObject (with its children) or a component at the end of the frame.</summary>
 		public static void Destroy(Object obj) { Engine.ScheduleDestroy(obj, 0); }
 
-		public static void Destroy(Object obj, float t) { Engine.ScheduleDestroy(obj, t); }
 
 
 		public static Object Instantiate(Object original) { return Instantiate(original, null); }
@@ -53,7 +52,6 @@ namespace UnityEngine
 			return copy;
 		}
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
 		public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, true); }
 

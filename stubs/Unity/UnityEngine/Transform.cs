@@ -21,7 +21,6 @@ namespace UnityEngine
 
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
-		public void SetParent(Transform p) { SetParent(p, true); }
 
 		/// <summary>Moves this object under p (null: a scene root); activation follows the new parent.</summary>
 		public void SetParent(Transform p, bool worldPositionStays)
