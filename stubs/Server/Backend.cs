@@ -102,9 +102,9 @@ public class Backend
 
 	JsonObject Session(StandInUser user)
 	{
-		user.sessionToken = NewSecret(32);
-		user.authTstamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
-		return new JsonObject { ["userID"] = user.id.ToString(), ["username"] = user.name, ["sessionToken"] = user.sessionToken, ["authTstamp"] = user.authTstamp };
+		string sessionToken = NewSecret(32);
+		string authTstamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
+		return new JsonObject { ["userID"] = user.id.ToString(), ["username"] = user.name, ["sessionToken"] = sessionToken, ["authTstamp"] = authTstamp };
 	}
 
 	JsonObject Answer(string action, Dictionary<string, string> args)

@@ -11,8 +11,6 @@ public class StandInUser
 	public string csid;
 	public string password;
 	public string name;
-	public string sessionToken;
-	public string authTstamp;
 	public int golddollars;
 	public List<int> games = new List<int>();
 	public List<StandInInvitation> invitations = new List<StandInInvitation>();
@@ -76,9 +74,6 @@ public class StandInServer
 		world.isPrivate = isPrivate;
 		world.password = password;
 		world.startTime = World.Now();
-		foreach (WorldNation nation in world.nations) {
-			nation.lastLogin = nation.ai ? world.startTime : 0;
-		}
 		games[world.gameId] = world;
 		return world;
 	}

@@ -64,7 +64,6 @@ public class WorldMessage
 public class WorldOffer
 {
 	public int id;
-	public int type;
 	public double price;
 }
 

@@ -16,10 +16,6 @@ typedef struct {
 void initNativeCode(const char *advertiserId, const char *conversionKey) {}
 int measureSession(void) { return 0; }
 void setSiteId(const char *siteId) {}
-void setAllowDuplicates(int allowDups) {}
-void setDebugMode(int enable) {}
-void setDelegate(int enable) {}
-void measureAction(const char *action, int isId, double revenue, const char *currencyCode) {}
 void measureActionWithEventItems(const char *action, const MATItem *eventItems, int eventItemCount, const char *referenceId,
 	double revenue, const char *currencyCode, int transactionState, const char *receiptData, const char *receiptSignature) {}
 void setPackageName(const char *packageName) {}

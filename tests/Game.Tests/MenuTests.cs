@@ -25,7 +25,6 @@ public class MenuTests : IDisposable
 	public void Dispose()
 	{
 		Engine.Reset();
-		Unibiller.answerPaid = false;
 		File.Delete(prefs);
 	}
 
