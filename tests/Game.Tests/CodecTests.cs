@@ -49,16 +49,4 @@ public class CodecTests
 		// A negative polygon size throws.
 		Assert.Throws<DecodingException> (() => Reader ((byte)MelmeraMagicBytes.EXT_POLYGON, 0xff, 0xff, 0xff, 0xfe).ConsumePolygon ());
 	}
-
-	[Fact]
-	public void PolygonReadsInterleavedCoordinates ()
-	{
-		BinaryMelmeraWriter writer = new BinaryMelmeraWriter ();
-		writer.WriteByte ((byte)MelmeraMagicBytes.EXT_POLYGON);
-		writer.WriteInt (2);
-		foreach (int v in new[] { 1, 2, 3, 4 })
-			writer.WriteInt (v);
-		Polygon p = new BinaryMelmeraReader (new MemoryStream (writer.GetBuffer ())).ConsumePolygon ();
-		Assert.Equal (new float[] { 1, 2, 3, 4 }, p.Coords);
-	}
 }

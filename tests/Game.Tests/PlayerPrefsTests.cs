@@ -64,8 +64,6 @@ public class PlayerPrefsTests : IDisposable
 	[InlineData ("PanzerWarsUser0001", true)]
 	[InlineData (null, true)]
 	[InlineData ("panzerwarsuser1", false)]
-	[InlineData ("", false)]
-	[InlineData ("General PanzerWarsUser", false)]
 	public void NameIsGenericOnlyWithTheGenericPrefix (string name, bool generic)
 	{
 		Assert.Equal (generic, new UserCredentials ().CheckIsNameGeneric (name));

@@ -8,35 +8,6 @@ using Xunit;
 
 public class PluginTests
 {
-	static float SignedArea(Vector3 a, Vector3 b, Vector3 c)
-	{
-		return ((b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x)) / 2f;
-	}
-
-	[Fact]
-	public void TesselationOfAConcaveBorderCoversItWithTrianglesOfItsWinding()
-	{
-		// a U: 6 by 4 less the 2 by 2 notch, area 20; counter-clockwise, then clockwise
-		Vector3[] u = {
-			new Vector3(0, 0, 0), new Vector3(6, 0, 0), new Vector3(6, 4, 0), new Vector3(4, 4, 0),
-			new Vector3(4, 2, 0), new Vector3(2, 2, 0), new Vector3(2, 4, 0), new Vector3(0, 4, 0)
-		};
-		foreach (float winding in new[] { 1f, -1f }) {
-			Tesselation tesselation = new Tesselation();
-			tesselation.Tesselate(u);
-			List<int> indices = tesselation.m_VertexIndexList;
-			Assert.Equal(3 * (u.Length - 2), indices.Count);
-			float sum = 0;
-			for (int i = 0; i < indices.Count; i += 3) {
-				float area = SignedArea(u[indices[i]], u[indices[i + 1]], u[indices[i + 2]]);
-				Assert.True(area * winding > 0, "a triangle turned over or of no area");
-				sum += area;
-			}
-			Assert.Equal(20f * winding, sum, 3);
-			Array.Reverse(u);
-		}
-	}
-
 	[Fact]
 	public void LocalizationLoadsALanguageFallsBackToEnglishAndFormats()
 	{

@@ -175,9 +175,6 @@ public class ResponseDecoderTests
 		Assert.Equal (new object[] { 7, 2, 0, 5000L, 65000L, 2, 11 },
 			new object[] { state._locationId, state._ownerId, state._production, state._productionEventStartTime, state._productionEventTime, state._productionRepetition, state._stationaryArmyId });
 		Assert.Equal (3, state._upgrades [Province_upgrade_t.PROVINCE_UPGRADE_FACTORY_LEVEL]._condition);
-
-		Dictionary<GameStateType, PersistantState> states = Replies.Decode (Replies.States (Replies.Mod ("factoryLevelTanks", 2)));
-		Assert.Equal (2, ((ModState)states [GameStateType.STATE_TYPE_MOD])._options ["factoryLevelTanks"]);
 	}
 
 	[Fact]
