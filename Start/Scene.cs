@@ -3,9 +3,10 @@ using UnityEngine;
 
 public static class Scene
 {
-	/// <summary>Creates the scene's objects (their Awake runs), then points the backend at url.</summary>
+	/// <summary>Points the price table at url, creates the scene's objects (their Awake runs), then points the backend at url.</summary>
 	public static void Load(string url)
 	{
+		ApplicationController.pricesUrl = url + System.IO.Path.GetFileName(ApplicationController.pricesUrl);
 		Object view = Resources.Load("Scene");
 		if (view == null) return;
 		var scene = (GameObject)Object.Instantiate(view);

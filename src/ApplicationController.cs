@@ -15,6 +15,11 @@ public class ApplicationController : UnityEngine.MonoBehaviour
 	/// </summary>
 	public static ApplicationController Instance;
 	
+	/// <summary>
+	/// Where LoadJson asks for the price table. The request starts in Awake, so a host sets it before.
+	/// </summary>
+	public static string pricesUrl = "http://shop-prices.example/com.dorvora.panzerwars.googleplay.json";
+	
 	public ViewController currentViewController;
 	
 	/// <summary>
@@ -363,7 +368,7 @@ public class ApplicationController : UnityEngine.MonoBehaviour
 	/// </summary>
 	System.Collections.IEnumerator LoadJson()
 	{
-		UnityEngine.WWW data = new UnityEngine.WWW("http://shop-prices.example/com.dorvora.panzerwars.googleplay.json");
+		UnityEngine.WWW data = new UnityEngine.WWW(pricesUrl);
 		yield return data;
 		if(string.IsNullOrEmpty(data.error)) {
 			var response = JSON.Parse(data.text);

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
 
@@ -55,13 +56,19 @@ public class Backend
 	{
 		JsonObject reply;
 		try {
-			// The action's arguments come base64-encoded in "data" as "k=v&k=v" with spaces as %20.
-			string raw = context.Request.RawUrl;
-			Dictionary<string, string> query = Pairs(raw.Substring(raw.IndexOf('?') + 1));
-			string data = query.ContainsKey("data") ? Encoding.UTF8.GetString(Convert.FromBase64String(Uri.UnescapeDataString(query["data"]))) : string.Empty;
-			Dictionary<string, string> args = Pairs(data.Replace("%20", " "));
-			lock (server.gate) {
-				reply = Answer(query.ContainsKey("action") ? query["action"] : string.Empty, args);
+			if (context.Request.Url.AbsolutePath.EndsWith(".json")) {
+				// A .json file asked for is the shop's price table: {productId: price}.
+				reply = (JsonObject)JsonSerializer.SerializeToNode(Template().prices);
+			}
+			else {
+				// The action's arguments come base64-encoded in "data" as "k=v&k=v" with spaces as %20.
+				string raw = context.Request.RawUrl;
+				Dictionary<string, string> query = Pairs(raw.Substring(raw.IndexOf('?') + 1));
+				string data = query.ContainsKey("data") ? Encoding.UTF8.GetString(Convert.FromBase64String(Uri.UnescapeDataString(query["data"]))) : string.Empty;
+				Dictionary<string, string> args = Pairs(data.Replace("%20", " "));
+				lock (server.gate) {
+					reply = Answer(query.ContainsKey("action") ? query["action"] : string.Empty, args);
+				}
 			}
 		}
 		catch (Exception e) {

@@ -75,6 +75,7 @@ public class World
 
 	public Dictionary<string, int> options;
 	public int startGolddollars, freeGames, joinPrice, maxGames;
+	public Dictionary<string, double> prices;	// product id -> price in USD, the shop's table
 	public Dictionary<string, int> productionSeconds;
 	public double armySpeed;
 	public List<WorldOffer> offers;

@@ -325,6 +325,17 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void TheShopShowsThePricesTheBackendServes()
+	{
+		StartApp();
+		ClickDialog("ButtonSkipContainer/Background");
+		ShopViewController shop = ShopViewController.Instance;
+		Open(() => Click(MainMenuViewController.Instance, "BackgroundPanel/GolddollarContainer/GoldButtonContainer/GoldButton"), shop);
+		// StandInWorld.json's 1.99, not the built-in 1.79
+		Assert.Equal(1.99f + " USD", Text(shop.viewObject, "Table/001/Price"));
+	}
+
+	[Fact]
 	public void BuyingGolddollarsAnswersUnpaidAndAddsNothing()
 	{
 		StartApp();
