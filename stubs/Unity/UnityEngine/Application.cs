@@ -1,5 +1,6 @@
 // Stand-ins for UnityEngine.Application, Screen, SystemInfo and their enums.
 using System;
+using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -19,7 +20,8 @@ namespace UnityEngine
 	{
 		/// <summary>Set by the host through Engine.Reachability.</summary>
 		public static NetworkReachability internetReachability { get { return Engine.Reachability; } }
-		public static SystemLanguage systemLanguage = SystemLanguage.English;
+		/// <summary>The machine's UI culture (LANG), e.g. "German (Germany)" as German; English where the enum has no entry.</summary>
+		public static SystemLanguage systemLanguage = Enum.TryParse(CultureInfo.CurrentUICulture.EnglishName.Split(' ')[0], out SystemLanguage language) ? language : SystemLanguage.English;
 		public static bool isPlaying { get { return true; } }
 
 		/// <summary>There is no browser: prints the URL.</summary>
