@@ -156,6 +156,13 @@ public static class Program
 		}
 		TextMesh mesh = go.GetComponent<TextMesh>();
 		if (mesh != null) sb.Append("  \"").Append(mesh.text).Append('"');
+		GUIText guiText = go.GetComponent<GUIText>();
+		if (guiText != null && guiText.enabled)
+		{
+			Color c = guiText.material == null ? Color.white : guiText.material.color;
+			sb.Append("  \"").Append(guiText.text).Append('"');
+			sb.Append(string.Format(CultureInfo.InvariantCulture, "  colour {0:0.##},{1:0.##},{2:0.##},{3:0.##}", c.r, c.g, c.b, c.a));
+		}
 		sb.Append('\n');
 		foreach (Transform child in go.transform) Show(child.gameObject, depth + 1, sb);
 	}
