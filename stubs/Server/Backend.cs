@@ -133,9 +133,13 @@ public class Backend
 				byDevice.name = Arg(args, "disambiguateUsername") == "1" || Arg(args, "username") == null ? name + byDevice.id : name;
 				server.users[byDevice.id] = byDevice;
 			}
+			if (Arg(args, "facebook_token") != null) {
+				byDevice.facebookToken = Arg(args, "facebook_token");
+				Console.WriteLine("login: user {0} {1} with facebook_token {2}", byDevice.id, byDevice.name, byDevice.facebookToken);
+			}
 			JsonObject result = Session(byDevice);
 			result["newAccount"] = newAccount;
-			result["isFacebookUser"] = false;
+			result["isFacebookUser"] = byDevice.facebookToken != null;
 			result["hideAds"] = false;
 			return Ok(result);
 		}

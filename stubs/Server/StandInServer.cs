@@ -11,6 +11,7 @@ public class StandInUser
 	public string csid;
 	public string password;
 	public string name;
+	public string facebookToken;	// linked by a login that carries one
 	public string sessionToken;
 	public string authTstamp;
 	public int golddollars;
