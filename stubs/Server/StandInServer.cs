@@ -11,6 +11,7 @@ public class StandInUser
 	public string csid;
 	public string password;
 	public string name;
+	public string facebookToken;	// linked by a login that carries one
 	public int golddollars;
 	public List<int> games = new List<int>();
 	public List<StandInInvitation> invitations = new List<StandInInvitation>();
