@@ -1,8 +1,8 @@
 /// <summary>
 /// Content: long server hash, long timestamp, int count, then per army int army id, int owner id,
 /// int location id, point position (where it stands, or where its move started), int forced march
-/// (0 or 1), int id of the army it attacks, int fight status, long arrival time (ms, 0 when
-/// standing), int unit count, per unit (int unit type, int size), int command count, per move
+/// (2 for a forced march, else 0), int id of the army it attacks, int fight status, long arrival time
+/// (ms, 0 when standing), int unit count, per unit (int unit type, int size), int command count, per move
 /// command (point target, long start time in ms). The army's size is the sum of its units.
 /// </summary>
 public class ArmyStateDecoder : ISpecificStateDecoder {

@@ -201,11 +201,14 @@ public class GameServer
 				world.Send(nationId, receiverId, title, reader.ConsumeString(), now);
 				return Ok(0);
 			}
-			case "ReadMessageAction":
-				world.OwnMessage(nationId, reader.ConsumeLong()).read = true;
+			case "ReadMessageAction": {
+				// The sender opening its copy in the outbox leaves the receiver's new message unread.
+				WorldMessage message = world.OwnMessage(nationId, reader.ConsumeLong());
+				message.read |= message.receiver == nationId;
 				return Ok(0);
+			}
 			case "DeleteMessageAction":
-				world.OwnMessage(nationId, reader.ConsumeLong()).deleted = true;
+				world.OwnMessage(nationId, reader.ConsumeLong()).deletedBy.Add(nationId);
 				return Ok(0);
 			}
 		}

@@ -131,7 +131,7 @@ public static class GameStates
 				w.WriteString(n.name);
 				w.WriteString(player == null ? null : player.name);
 				w.WriteInt(n.color);
-				w.WriteInt(0);
+				w.WriteInt(n.secondaryColor);
 				w.WriteBool(n.ai);
 				w.WriteLong(n.lastLogin);
 				w.WriteInt(n.userId);
@@ -148,14 +148,15 @@ public static class GameStates
 			foreach (WorldArmy a in world.armies) {
 				int[] at = world.Province(a.location).position;
 				WorldProvince target = a.target == 0 ? null : world.Province(a.target);
-				WorldArmy defender = target == null || target.owner == a.owner ? null : world.Garrison(target);
+				WorldArmy defender = target == null ? null : world.Defender(a);
 				w.WriteInt(a.id);
 				w.WriteInt(a.owner);
 				w.WriteInt(a.location);
 				w.WritePoint(new PointI(at[0], at[1]));
-				w.WriteInt(a.forced ? 1 : 0);
+				w.WriteInt(a.forced ? 2 : 0);
 				w.WriteInt(defender == null ? 0 : defender.id);
-				w.WriteInt(0);
+				// Still marching after its arrival: it fights until Advance settles the battle.
+				w.WriteInt(defender != null && a.arrival <= now ? Unit_fightstatus_t.UNIT_FIGHTSTATUS_ATTACK : Unit_fightstatus_t.UNIT_FIGHTSTATUS_NONE);
 				w.WriteLong(target == null ? 0 : a.arrival);
 				int[][] units = new[] { new[] { 0, a.infantry }, new[] { 1, a.tanks } }.Where(u => u[1] > 0).ToArray();
 				w.WriteInt(units.Length);
@@ -171,7 +172,8 @@ public static class GameStates
 			}
 			return true;
 		case GameStateType.STATE_TYPE_DIPLOMACY: {
-			List<WorldMessage> own = world.messages.Where(m => m.sender == nationId || m.receiver == nationId).ToList();
+			// What a nation deleted is left out of its state; the other side keeps its copy.
+			List<WorldMessage> own = world.messages.Where(m => (m.sender == nationId || m.receiver == nationId) && !m.deletedBy.Contains(nationId)).ToList();
 			w.WriteInt(own.Count);
 			foreach (WorldMessage m in own) {
 				w.WriteLong(m.id);
@@ -181,7 +183,7 @@ public static class GameStates
 				w.WriteString(m.text);
 				w.WriteLong(m.time);
 				w.WriteBool(m.read);
-				w.WriteBool(m.deleted);
+				w.WriteBool(false);	// deleted: left out above
 			}
 			return true;
 		}

@@ -64,9 +64,32 @@ public class StandInServer
 	{
 		int backendPort = args.Length > 0 ? int.Parse(args[0]) : DEFAULT_BACKEND_PORT;
 		int gamePort = args.Length > 1 ? int.Parse(args[1]) : DEFAULT_GAME_PORT;
-		Start(backendPort, gamePort);
+		StandInServer server = Start(backendPort, gamePort);
 		Console.WriteLine("backend http://{0}:{1}/  game server {0}:{2}", HOST, backendPort, gamePort);
+		new Thread(server.ReadCommands) { IsBackground = true }.Start();
 		Thread.Sleep(Timeout.Infinite);
+	}
+
+	/// <summary>
+	/// Reads the terminal's lines: "switch &lt;game id&gt;" moves a game, so its next request is told to
+	/// switch to this host. The end of input changes nothing; the servers go on.
+	/// </summary>
+	void ReadCommands()
+	{
+		string line;
+		while ((line = Console.ReadLine()) != null) {
+			string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			int gameId;
+			lock (gate) {
+				if (words.Length == 2 && words[0] == "switch" && int.TryParse(words[1], out gameId) && games.ContainsKey(gameId)) {
+					games[gameId].switchServerTo = HOST;
+					Console.WriteLine("game {0}: its next request switches to {1}", gameId, HOST);
+				}
+				else {
+					Console.WriteLine("switch <game id> (games: {0})", string.Join(" ", games.Keys));
+				}
+			}
+		}
 	}
 
 	public World NewGame(bool isPrivate, string password)

@@ -10,6 +10,7 @@ public class WorldNation
 	public int id;
 	public string name;
 	public int color;
+	public int secondaryColor;	// 0xRRGGBB, behind names and rows
 	public bool ai;
 	public int userId;		// 0: free for a joining user
 	public long lastLogin;	// ms
@@ -57,8 +58,8 @@ public class WorldMessage
 	public string title;
 	public string text;
 	public long time;	// ms
-	public bool read;
-	public bool deleted;
+	public bool read;	// by the receiver
+	public HashSet<int> deletedBy = new HashSet<int>();	// the nations that deleted their copy
 }
 
 public class WorldOffer
@@ -77,6 +78,7 @@ public class World
 	public int startGolddollars, freeGames, joinPrice, maxGames;
 	public Dictionary<string, int> productionSeconds;
 	public double armySpeed;
+	public int fightSeconds;	// how long a march onto a defended foreign province fights before the battle is settled
 	public List<WorldOffer> offers;
 	public List<WorldNation> nations;
 	public List<WorldProvince> provinces;
@@ -129,11 +131,11 @@ public class World
 	{
 		while (true) {
 			WorldProvince p = provinces.Where(x => x.production != -1 && x.productionEnd <= now).OrderBy(x => x.productionEnd).FirstOrDefault();
-			WorldArmy a = armies.Where(x => x.target != 0 && x.arrival <= now).OrderBy(x => x.arrival).FirstOrDefault();
+			WorldArmy a = armies.Where(x => x.target != 0 && Settles(x) <= now).OrderBy(Settles).FirstOrDefault();
 			if (p == null && a == null) {
 				return;
 			}
-			if (p != null && (a == null || p.productionEnd <= a.arrival)) {
+			if (p != null && (a == null || p.productionEnd <= Settles(a))) {
 				FinishProduction(p);
 			}
 			else {
@@ -193,6 +195,20 @@ public class World
 		if (a.infantry + a.tanks == 0) {
 			a.infantry = 1;
 		}
+	}
+
+	/// <summary>The garrison with troops that a marching army fights for its foreign target, if any.</summary>
+	public WorldArmy Defender(WorldArmy a)
+	{
+		WorldProvince target = Province(a.target);
+		WorldArmy g = target.owner == a.owner ? null : Garrison(target);
+		return Strength(g) > 0 ? g : null;
+	}
+
+	/// <summary>When a marching army's move is settled: at its arrival, or after a fight there against a defender.</summary>
+	long Settles(WorldArmy a)
+	{
+		return a.arrival + (Defender(a) == null ? 0 : 1000L * fightSeconds);
 	}
 
 	/// <summary>An army reaching its target joins the garrison of an own province or fights for a foreign one.</summary>

@@ -175,6 +175,11 @@ public class MapTests
 
 			play.Until(() => play.map.gameState.mapState.ProvinceStateWithId(3)._garrison._size == 4, 15);
 			play.Until(() => !play.map.map.armyObjs.ContainsKey(moving._unitId));
+
+			// The attack on the garrison of Eastmarch fights past its arrival: a fire over the province.
+			GameObject fire = null;
+			play.Until(() => (fire = MapPlay.Find("Map_battlefire(Clone)")) != null, 25);
+			Assert.Equal(new Vector2(150, -250), (Vector2)fire.transform.position);
 		}
 	}
 
@@ -227,7 +232,7 @@ public class MapTests
 			play.Click("ComposeMessage/BackButton");
 			play.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Inbox/Table/000000") != null);
 			play.Click("Inbox/Table/000000/ButtonMessageContainer/Background");
-			play.Until(() => play.world.messages[0].deleted);
+			play.Until(() => play.world.messages[0].deletedBy.Contains(1));
 			Assert.Null(MapPlay.Find("Inbox/Table/000000"));
 		}
 	}
