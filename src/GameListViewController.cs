@@ -117,7 +117,7 @@ public class GameListViewController : ViewController {
 		list.RepositionCommonGrid();
 
 		if (createdGameID != null && list.GetMetaInfoForGame(createdGameID) != null) {
-			InfoDialogViewController.Instance.ShowCreatePrivateGameDialog(string.Empty, string.Empty, string.Empty, list.GetMetaInfoForGame(createdGameID).password);
+			InfoDialogViewController.Instance.ShowCreatePrivateGameDialog(string.Empty, string.Empty, "SendInvitationViaMail" + list.privateGames[createdGameID].GetComponent<GameListCell>().cellID, list.GetMetaInfoForGame(createdGameID).password);
 			createdGameID = null;
 		} else if (result.Count == 0 && TutorialController.Instance.tutorial != null && !TutorialController.Instance.HaveShownTopic("firstgame")) {
 			TutorialController.Instance.PresentTopic("firstgame");

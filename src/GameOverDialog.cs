@@ -5,4 +5,11 @@ using UnityEngine;
 /// </summary>
 public class GameOverDialog : MonoBehaviour
 {
+	/// <summary>
+	/// The view's OK.
+	/// </summary>
+	private void OnOK()
+	{
+		InfoDialogViewController.Instance.HideGameOverDialog();
+	}
 }

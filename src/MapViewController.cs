@@ -32,6 +32,7 @@ public class MapViewController : MonoBehaviour
 	private GameObject dialog;
 	private GameObject tweenedProvince;
 	private InfoStartGameDialogView startDialog;
+	private bool isGameOverShown;
 
 	void OnEnable()
 	{
@@ -54,6 +55,7 @@ public class MapViewController : MonoBehaviour
 		gameState = new GameState(meta);
 		uiState = new UIState();
 		isLoaded = false;
+		isGameOverShown = false;
 
 		mapObject = new GameObject("Map");
 		ProvincesManager provincesManager = mapObject.AddComponent<ProvincesManager>();
@@ -150,10 +152,23 @@ public class MapViewController : MonoBehaviour
 		communicationManager.AddAutoUpdateForStateType(GameStateType.STATE_TYPE_PLAYER, 60000);
 		communicationManager.AddAutoUpdateForStateType(GameStateType.STATE_TYPE_NEWSPAPER, 60000);
 		communicationManager.AddAutoUpdateForStateType(GameStateType.STATE_TYPE_INVENTORY, 60000);
+		communicationManager.AddAutoUpdateForStateType(GameStateType.STATE_TYPE_GAME_INFO, 60000);
 		communicationManager.SetAutoUpdateState(true);
 
 		startDialog.SetStatusText(Localization.Instance.Get("Game loaded."));
 		startDialog.SetButtonOKActive(string.Empty);
+	}
+
+	/// <summary>
+	/// The game info says when the game has ended; the game-over dialog shows that once.
+	/// </summary>
+	private void OnStateChanged(GameState state, GameStateType type)
+	{
+		if (type == GameStateType.STATE_TYPE_GAME_INFO && state.gameInfoState._endOfGame && !isGameOverShown)
+		{
+			isGameOverShown = true;
+			InfoDialogViewController.Instance.ShowGameOverDialog();
+		}
 	}
 
 	/// <summary>
@@ -201,6 +216,7 @@ public class MapViewController : MonoBehaviour
 		StopCoroutine("TweenSelection");
 		communicationManager.SetAutoUpdateState(false);
 		NGUITools.Destroy(InfoDialogViewController.Instance.gameStartDialog);
+		InfoDialogViewController.Instance.HideGameOverDialog();
 		NGUITools.Destroy(dialog);
 		Destroy(mapObject);
 		mapObject = null;
@@ -211,6 +227,7 @@ public class MapViewController : MonoBehaviour
 	private void AddGameListeners()
 	{
 		Messenger<GameState>.AddListener("OnGameStateLoaded", OnGameStateLoaded);
+		Messenger<GameState, GameStateType>.AddListener("OnStateChanged", OnStateChanged);
 		Messenger.AddListener("OnStartGameDialogOK", OnStartGameDialogOK);
 		Messenger.AddListener("OnBackButton", OnBackButton);
 		Messenger.AddListener("OnGameMenuBackButton", OnGameMenuBackButton);
@@ -231,6 +248,7 @@ public class MapViewController : MonoBehaviour
 	private void RemoveGameListeners()
 	{
 		Messenger<GameState>.RemoveListener("OnGameStateLoaded", OnGameStateLoaded);
+		Messenger<GameState, GameStateType>.RemoveListener("OnStateChanged", OnStateChanged);
 		Messenger.RemoveListener("OnStartGameDialogOK", OnStartGameDialogOK);
 		Messenger.RemoveListener("OnBackButton", OnBackButton);
 		Messenger.RemoveListener("OnGameMenuBackButton", OnGameMenuBackButton);
@@ -316,6 +334,8 @@ public class MapViewController : MonoBehaviour
 				if (tweenedProvince != null)
 				{
 					tweenedProvince.GetComponent<ProvinceObject>().StopTweenColor();
+					// Stopping restores the colour from before the pulse, which a conquest may have changed since.
+					map.SendMessage("UpdateProvincesColor");
 				}
 				tweenedProvince = selected;
 				if (tweenedProvince != null)

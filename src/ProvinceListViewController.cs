@@ -30,6 +30,7 @@ public class ProvinceListViewController : ViewController
 		Messenger.AddListener("ChangeProductionOfListProvince", ChangeProduction);
 		Messenger.AddListener("ChangeProductionOfListProvinceIfPayable", ChangeProductionIfPayable);
 		Messenger.AddListener("OpenStoreOnProvinceList", OpenStore);
+		Messenger.AddListener("OnProvinceListInfoButton", OnInfoButton);
 	}
 
 	void OnDisable()
@@ -38,6 +39,7 @@ public class ProvinceListViewController : ViewController
 		Messenger.RemoveListener("ChangeProductionOfListProvince", ChangeProduction);
 		Messenger.RemoveListener("ChangeProductionOfListProvinceIfPayable", ChangeProductionIfPayable);
 		Messenger.RemoveListener("OpenStoreOnProvinceList", OpenStore);
+		Messenger.RemoveListener("OnProvinceListInfoButton", OnInfoButton);
 	}
 
 	public override void OnPreAppear()
@@ -209,6 +211,11 @@ public class ProvinceListViewController : ViewController
 	private void OpenStore()
 	{
 		ApplicationController.Instance.PushView(ShopViewController.Instance);
+	}
+
+	private void OnInfoButton()
+	{
+		InfoDialogViewController.Instance.ShowProvinceListInfoDialog(string.Empty);
 	}
 
 	/// <summary>

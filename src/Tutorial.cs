@@ -181,6 +181,7 @@ public class Tutorial
 		if (UnityEngine.PlayerPrefs.HasKey("hasBeenStarted")) newTutorialState.Add("hasBeenStarted", UnityEngine.PlayerPrefs.GetString("hasBeenStarted"));
 		if (UnityEngine.PlayerPrefs.HasKey("newtutorialnotice")) newTutorialState.Add("newtutorialnotice", UnityEngine.PlayerPrefs.GetString("newtutorialnotice"));
 		if (UnityEngine.PlayerPrefs.HasKey("welcome")) newTutorialState.Add("welcome", UnityEngine.PlayerPrefs.GetString("welcome"));
+		if (UnityEngine.PlayerPrefs.HasKey("firstgame")) newTutorialState.Add("firstgame", UnityEngine.PlayerPrefs.GetString("firstgame"));
 		if (UnityEngine.PlayerPrefs.HasKey("move_units1")) newTutorialState.Add("move_units1", UnityEngine.PlayerPrefs.GetString("move_units1"));
 		if (UnityEngine.PlayerPrefs.HasKey("move_units2")) newTutorialState.Add("move_units2", UnityEngine.PlayerPrefs.GetString("move_units2"));
 		if (UnityEngine.PlayerPrefs.HasKey("move_unit_started")) newTutorialState.Add("move_unit_started", UnityEngine.PlayerPrefs.GetString("move_unit_started"));
@@ -188,6 +189,7 @@ public class Tutorial
 		if (UnityEngine.PlayerPrefs.HasKey("closing")) newTutorialState.Add("closing", UnityEngine.PlayerPrefs.GetString("closing"));
 		if (UnityEngine.PlayerPrefs.HasKey("ranking")) newTutorialState.Add("ranking", UnityEngine.PlayerPrefs.GetString("ranking"));
 		if (UnityEngine.PlayerPrefs.HasKey("interface_selected_own")) newTutorialState.Add("interface_selected_own", UnityEngine.PlayerPrefs.GetString("interface_selected_own"));
+		if (UnityEngine.PlayerPrefs.HasKey("interface_selected_own2")) newTutorialState.Add("interface_selected_own2", UnityEngine.PlayerPrefs.GetString("interface_selected_own2"));
 		if (UnityEngine.PlayerPrefs.HasKey("interface_selected_opponent")) newTutorialState.Add("interface_selected_opponent", UnityEngine.PlayerPrefs.GetString("interface_selected_opponent"));
 
 		// The new dictionary replaces the old one, so no earlier in-memory key survives a load.

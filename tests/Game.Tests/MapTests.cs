@@ -22,6 +22,8 @@ public class MapTests
 			play.JoinGame();
 			play.world.Province(2).factory = 12;
 			play.Click("GameListPlay");
+			play.Until(() => MapPlay.Find("ShowStartGameDialog(Clone)") != null);
+			Assert.Null(MapPlay.Find("ShowStartGameDialog(Clone)/ButtonOK/Background"));
 			play.Until(() => MapPlay.Find("InfoTitel") != null && play.Text("InfoTitel") != "");
 			Assert.Equal(Localization.Instance.Get("Game #%d", play.world.gameId), play.Text("InfoTitel"));
 			play.Until(() => play.map.isLoaded);
@@ -125,6 +127,10 @@ public class MapTests
 			Assert.Null(MapPlay.Find("Table/000002"));
 			play.Frames(0.2f);
 			Assert.Equal("Southvale", play.Text("Table/000001/Name"));
+			play.Click("ProvinceList/InfoButton");
+			Assert.Equal("PROVINCES", play.Text("ProvinceListInfo(Clone)/Window/WindowContainer/InfoTitel1"));
+			play.Click("ProvinceListInfo(Clone)/ButtonOK/Background");
+			Assert.Null(MapPlay.Find("ProvinceListInfo(Clone)"));
 
 			play.Click("Table/000001/InfantryContainer/InfantryWindow/Front");
 			play.Until(() => play.world.Province(3).production == 0);
@@ -233,6 +239,45 @@ public class MapTests
 	}
 
 	[Fact]
+	public void TheHelpButtonShowsTheMapTutorialSlidesInTurn()
+	{
+		using (var play = new MapPlay())
+		{
+			play.JoinGame();
+			play.StartGame();
+			play.Click("GameUI/HelpButton");
+			for (int slide = 1; slide <= 5; slide++)
+			{
+				play.Click("MapTutorial" + slide + "(Clone)/NextButton");
+			}
+			play.Click("MapTutorial1(Clone)/OKButton");
+			Assert.Null(MapPlay.Find("MapTutorial1(Clone)"));
+		}
+	}
+
+	[Fact]
+	public void TheGameOverDialogShowsWhenTheGameInfoSaysTheGameHasEnded()
+	{
+		using (var play = new MapPlay())
+		{
+			play.JoinGame();
+			play.StartGame();
+			lock (play.server.gate)
+			{
+				foreach (int id in new[] { 4, 6 })
+				{
+					play.world.Province(id).owner = 1;
+					play.world.Army(id).owner = 1;
+				}
+			}
+			play.Until(() => MapPlay.Find("GameOverDialog(Clone)") != null, 15);
+			Assert.Equal("The game is over.", play.Text("GameOverDialog(Clone)/InfoText"));
+			play.Click("GameOverDialog(Clone)/ButtonOK");
+			Assert.Null(MapPlay.Find("GameOverDialog(Clone)"));
+		}
+	}
+
+	[Fact]
 	public void TheMapRefreshesItselfFollowsAServerSwitchAndLeavesForTheGameList()
 	{
 		using (var play = new MapPlay())
@@ -240,15 +285,16 @@ public class MapTests
 			play.JoinGame();
 			play.StartGame();
 			MapViewController map = play.map;
+			play.Tap(150, -140);
 			play.world.Province(4).owner = 1;
 			play.world.Army(4).owner = 1;
 			play.Until(() => map.gameState.mapState.ProvinceStateWithId(4)._ownerId == 1, 15);
-			play.Frames(0.1f);
-			Assert.Equal(Area(map, 3).renderer.material.color, Area(map, 4).renderer.material.color);
 
 			SocketConnection updates = map.communicationManager.updateConnection;
 			play.world.switchServerTo = "127.0.0.1";
 			play.Tap(50, -150);
+			// Conquered while selected: in the owner's colour once another province is selected.
+			Assert.Equal(Area(map, 1).renderer.material.color, Area(map, 4).renderer.material.color);
 			play.Click("ProvinceButton");
 			play.Click("InfantryWindow/Front");
 			play.Until(() => map.communicationManager.updateConnection != updates && map.communicationManager.updateConnection.IsConnected());

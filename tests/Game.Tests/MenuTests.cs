@@ -147,6 +147,16 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void SkippedGameListTutorialStaysSkippedAfterARestart()
+	{
+		OpenGameList();
+		StartApp();
+		Open(() => Click(MainMenuViewController.Instance, "StartButton"), GameListViewController.Instance);
+		Run(1);
+		Assert.True(Dialog == null);
+	}
+
+	[Fact]
 	public void MainMenuOpensEachMenuAndEachGoesBack()
 	{
 		StartApp();
@@ -213,6 +223,8 @@ public class MenuTests : IDisposable
 		World created = server.games[User.games[1]];
 		Assert.Equal(created.password, Text(Dialog, "Window/WindowContainer/PasswordValue"));
 		Assert.Equal(created.password, Text(list.privateGames[created.gameId.ToString()], "GamePassword"));
+		ClickDialog("ButtonAccept/ButtonContainer/BackgroundMail");
+		Assert.Equal(created.password, Text(Dialog, "Password"));
 
 		World other = OthersPrivateGame("open-sesame");
 		ClickFooter("Private", "JoinPrivateGameButton");
