@@ -37,7 +37,7 @@ public sealed class MapPlay : IDisposable
 	}
 
 	/// <summary>Runs frames of 50 ms until the condition holds (10 s of real time at most).</summary>
-	public void Until(Func<bool> condition, double seconds = 10)
+	public static void Until(Func<bool> condition, double seconds = 10)
 	{
 		var clock = Stopwatch.StartNew();
 		while (!condition())
@@ -49,12 +49,12 @@ public sealed class MapPlay : IDisposable
 	}
 
 	/// <summary>Until the map's communication indicator is off: no request waits for its answer.</summary>
-	public void Idle()
+	public static void Idle()
 	{
 		Until(() => Find("GameUI/Communication") == null);
 	}
 
-	public void Frames(float seconds)
+	public static void Frames(float seconds)
 	{
 		for (float t = 0; t < seconds; t += 0.05f)
 		{
@@ -102,10 +102,12 @@ public sealed class MapPlay : IDisposable
 		Click(go);
 	}
 
-	/// <summary>NGUI's touch on the object, as Start's click does.</summary>
+	/// <summary>NGUI's touch on the object, as Start's click does: only on a shown object whose collider is on.</summary>
 	public static void Click(GameObject go)
 	{
 		Assert.True(go.activeInHierarchy, go.name + " is not shown");
+		Collider collider = go.GetComponent<Collider>();
+		Assert.True(collider == null || collider.enabled, go.name + " is disabled");
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);

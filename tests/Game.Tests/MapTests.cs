@@ -20,13 +20,16 @@ public class MapTests
 		using (var play = new MapPlay())
 		{
 			play.JoinGame();
-			play.world.Province(2).factory = 12;
+			lock (play.server.gate)
+			{
+				play.world.Province(2).factory = 12;
+			}
 			play.Click("GameListPlay");
-			play.Until(() => MapPlay.Find("ShowStartGameDialog(Clone)") != null);
+			MapPlay.Until(() => MapPlay.Find("ShowStartGameDialog(Clone)") != null);
 			Assert.Null(MapPlay.Find("ShowStartGameDialog(Clone)/ButtonOK/Background"));
-			play.Until(() => MapPlay.Find("InfoTitel") != null && play.Text("InfoTitel") != "");
+			MapPlay.Until(() => MapPlay.Find("InfoTitel") != null && play.Text("InfoTitel") != "");
 			Assert.Equal(Localization.Instance.Get("Game #%d", play.world.gameId), play.Text("InfoTitel"));
-			play.Until(() => play.map.isLoaded);
+			MapPlay.Until(() => play.map.isLoaded);
 			play.Click("ShowStartGameDialog(Clone)/ButtonOK/Background");
 
 			MapViewController map = play.map;
@@ -52,13 +55,16 @@ public class MapTests
 		using (var play = new MapPlay())
 		{
 			play.JoinGame();
-			play.world.Province(3).factory = 4;
+			lock (play.server.gate)
+			{
+				play.world.Province(3).factory = 4;
+			}
 			play.StartGame();
 			play.Tap(50, -150);
 			Assert.Equal(3, play.map.uiState.selectedProvince._uid);
 
 			play.Click("ProvinceButton");
-			play.Frames(0.2f);
+			MapPlay.Frames(0.2f);
 			Assert.Equal("Southvale", play.Text("ProvinceName"));
 			Assert.Equal("4", play.Text("FactoryWindow/LevelCount"));
 			Assert.False(MapPlay.Find("StatusProgressBar") != null);
@@ -81,28 +87,28 @@ public class MapTests
 			play.Tap(50, -150);
 			play.Click("ProvinceButton");
 			play.Click("FactoryWindow/Front");
-			play.Idle();
+			MapPlay.Idle();
 			Assert.Equal(143, play.world.Province(3).production);
 
 			play.Click("FortressWindow/Front");
 			Assert.Equal(Localization.Instance.Get("You will lose the effort already spent on the ongoing production."), play.Text("InfoText"));
 			play.Click("ButtonOK");
-			play.Idle();
+			MapPlay.Idle();
 			play.Click("FortressWindow/Front");
-			play.Idle();
+			MapPlay.Idle();
 			Assert.Equal(144, play.world.Province(3).production);
 			Assert.Equal(1, play.world.Province(3).repetitions);
 			int golddollars = user.golddollars;
 			play.Click("FortressWindow/Front");
 			Assert.Equal(Localization.Instance.Get("Queueing this additional order will cost %d Golddollar.", 200), play.Text("InfoText"));
 			play.Click("ButtonOK");
-			play.Idle();
+			MapPlay.Idle();
 			Assert.Equal(2, play.world.Province(3).repetitions);
 			Assert.Equal(golddollars - 200, user.golddollars);
 
-			play.Until(() => play.Text("StatusProgressBar/PremiumButton/Price") == "100");
+			MapPlay.Until(() => play.Text("StatusProgressBar/PremiumButton/Price") == "100");
 			play.Click("PremiumButton");
-			play.Idle();
+			MapPlay.Idle();
 			Assert.Equal(golddollars - 300, user.golddollars);
 			Assert.Equal(10, play.world.Province(3).fortress);
 
@@ -123,24 +129,24 @@ public class MapTests
 			play.StartGame();
 			StandInUser user = play.server.users[UserManager.Instance.userCredentials.SiteUserIdAsInt()];
 			play.Click("ProvinceListButton");
-			play.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Table/000001/Name") != null);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Table/000001/Name") != null);
 			Assert.Null(MapPlay.Find("Table/000002"));
-			play.Frames(0.2f);
+			MapPlay.Frames(0.2f);
 			Assert.Equal("Southvale", play.Text("Table/000001/Name"));
 			play.Click("ProvinceList/InfoButton");
 			Assert.Equal("PROVINCES", play.Text("ProvinceListInfo(Clone)/Window/WindowContainer/InfoTitel1"));
 			play.Click("ProvinceListInfo(Clone)/ButtonOK/Background");
 			Assert.Null(MapPlay.Find("ProvinceListInfo(Clone)"));
 
-			play.Click("Table/000001/InfantryContainer/InfantryWindow/Front");
-			play.Until(() => play.world.Province(3).production == 0);
-			play.Until(() => MapPlay.Find("Table/000001/ButtonContainer/Button") != null);
+			play.Click("Table/000001/FactoryContainer/FactoryWindow/Front");
+			MapPlay.Until(() => play.world.Province(3).production == 143);
+			MapPlay.Until(() => MapPlay.Find("Table/000001/ButtonContainer/Button") != null);
 			int golddollars = user.golddollars;
 			play.Click("Table/000001/ButtonContainer/Button");
-			play.Until(() => user.golddollars < golddollars);
+			MapPlay.Until(() => user.golddollars < golddollars);
 
 			play.Click("Table/000001/ProvinceCell");
-			play.Until(() => ApplicationController.Instance.currentViewController == GameListViewController.Instance);
+			MapPlay.Until(() => ApplicationController.Instance.currentViewController == GameListViewController.Instance);
 			Assert.NotNull(MapPlay.Find("ProvinceViewDialog(Clone)"));
 			Assert.Equal(3, play.map.uiState.selectedProvince._uid);
 		}
@@ -152,7 +158,10 @@ public class MapTests
 		using (var play = new MapPlay())
 		{
 			play.JoinGame();
-			play.world.armySpeed = 40;
+			lock (play.server.gate)
+			{
+				play.world.armySpeed = 40;
+			}
 			play.StartGame();
 			StandInUser user = play.server.users[UserManager.Instance.userCredentials.SiteUserIdAsInt()];
 
@@ -162,29 +171,29 @@ public class MapTests
 			play.Click("SliderInfantry/LeftButton");
 			play.Click("SliderInfantry/LeftButton");
 			play.Click("ButtonAttack");
-			play.Until(() => play.world.armies.Any(a => a.owner == 1 && a.target == 2 && a.infantry == 3 && a.tanks == 1));
+			MapPlay.Until(() => play.world.armies.Any(a => a.owner == 1 && a.target == 2 && a.infantry == 3 && a.tanks == 1));
 
 			play.Tap(50, -250);
-			play.Until(() => play.map.OwnArmy(play.map.uiState.selectedProvince)._size == 2);
+			MapPlay.Until(() => play.map.OwnArmy(play.map.uiState.selectedProvince)._size == 2);
 			int golddollars = user.golddollars;
 			play.Tap(50, -150);
 			play.Click("MoveButton");
 			play.Click("SliderInfantry/LeftButton");
 			play.Click("ButtonPremium");
 			play.Click("ButtonOK");
-			play.Until(() => user.golddollars == golddollars - 10);
-			play.Until(() => play.map.gameState.armyState._armies.Values.Any(a => a.isMoving() && a._ownerId == 1 && a._size == 1));
+			MapPlay.Until(() => user.golddollars == golddollars - 10);
+			MapPlay.Until(() => play.map.gameState.armyState._armies.Values.Any(a => a.isMoving() && a._ownerId == 1 && a._size == 1));
 			Army moving = play.map.gameState.armyState._armies.Values.First(a => a.isMoving() && a._size == 1);
 			TextMesh countdown = null;
-			play.Until(() => play.map.map.armyObjs.ContainsKey(moving._unitId) && (countdown = play.map.map.armyObjs[moving._unitId].transform.FindChild("Time").GetComponent<TextMesh>()).text != "");
+			MapPlay.Until(() => play.map.map.armyObjs.ContainsKey(moving._unitId) && (countdown = play.map.map.armyObjs[moving._unitId].transform.FindChild("Time").GetComponent<TextMesh>()).text != "");
 			Assert.StartsWith("00:00:0", countdown.text);
 
-			play.Until(() => play.map.gameState.mapState.ProvinceStateWithId(3)._garrison._size == 4, 15);
-			play.Until(() => !play.map.map.armyObjs.ContainsKey(moving._unitId));
+			MapPlay.Until(() => play.map.gameState.mapState.ProvinceStateWithId(3)._garrison._size == 4, 15);
+			MapPlay.Until(() => !play.map.map.armyObjs.ContainsKey(moving._unitId));
 
 			// The attack on the garrison of Eastmarch fights past its arrival: a fire over the province.
 			GameObject fire = null;
-			play.Until(() => (fire = MapPlay.Find("Map_battlefire(Clone)")) != null, 25);
+			MapPlay.Until(() => (fire = MapPlay.Find("Map_battlefire(Clone)")) != null, 25);
 			Assert.Equal(new Vector2(150, -250), (Vector2)fire.transform.position);
 		}
 	}
@@ -195,14 +204,17 @@ public class MapTests
 		using (var play = new MapPlay())
 		{
 			play.JoinGame();
-			WorldNation league = play.world.Nation(2);
-			league.userId = 999;
-			league.lastLogin = new System.DateTimeOffset(2026, 12, 1, 12, 0, 0, System.TimeSpan.Zero).ToUnixTimeMilliseconds();
-			play.world.Send(2, 1, "Hello", "How are you?", World.Now());
+			lock (play.server.gate)
+			{
+				WorldNation league = play.world.Nation(2);
+				league.userId = 999;
+				league.lastLogin = new System.DateTimeOffset(2026, 12, 1, 12, 0, 0, System.TimeSpan.Zero).ToUnixTimeMilliseconds();
+				play.world.Send(2, 1, "Hello", "How are you?", World.Now());
+			}
 			play.StartGame();
 
 			play.Click("DiplomacyButton");
-			play.Until(() => MenuView.Instance.isTweenEnd);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd);
 			var cells = ApplicationController.Instance.diplomacyMenu.GetComponent<DiplomacyViewController>().cells;
 			Assert.Equal("Eastern League", cells[0].titleLabel.text);
 			Assert.Equal(Localization.Instance.Get("Owns %1$d provinces.\\n%2$@", 2, Localization.Instance.Get("Last login: %@. ", "2026-12-01")), cells[0].descriptionLabel.text);
@@ -211,34 +223,34 @@ public class MapTests
 			Assert.False(cells[2].sendMessageButton.gameObject.activeSelf);
 
 			play.Click("DiplomacyCell(Clone)/ButtonMessageContainer/Background");
-			play.Until(() => MenuView.Instance.isTweenEnd);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd);
 			MapPlay.Find("ComposeMessage/BackgroundPanel/TitleInput").GetComponent<UIInput>().value = "Peace?";
 			play.Click("ComposeMessage/BackgroundPanel/SendButton");
-			play.Until(() => play.world.messages.Any(m => m.sender == 1 && m.receiver == 2 && m.title == "Peace?"));
-			play.Until(() => MenuView.Instance.isTweenEnd && play.map.gameState.diplomacyState._messages.Count == 2);
+			MapPlay.Until(() => play.world.messages.Any(m => m.sender == 1 && m.receiver == 2 && m.title == "Peace?"));
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd && play.map.gameState.diplomacyState._messages.Count == 2);
 
 			play.Click("OutboxButton");
-			play.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Outbox/Table/000000") != null);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Outbox/Table/000000") != null);
 			Assert.Equal("Peace?", play.Text("Outbox/Table/000000/Discription"));
 			play.Click("Outbox/BackButton");
-			play.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("InboxButton") != null);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("InboxButton") != null);
 
 			play.Click("InboxButton");
-			play.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Inbox/Table/000000") != null);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Inbox/Table/000000") != null);
 			play.Click("Inbox/Table/000000/DiplomacyCell");
-			play.Until(() => MenuView.Instance.isTweenEnd && play.world.messages[0].read);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd && play.world.messages[0].read);
 			Assert.Equal("How are you?", MapPlay.Find("ComposeMessage/BackgroundPanel/TextInput").GetComponent<UIInput>().value);
 			play.Click("ComposeMessage/BackgroundPanel/ReplyButton");
-			play.Until(() => MenuView.Instance.isTweenEnd);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd);
 			MapPlay.Find("ReplyComposeMessage/BackgroundPanel/TextInput").GetComponent<UIInput>().value = "Fine.";
 			play.Click("ReplyComposeMessage/BackgroundPanel/SendButton");
-			play.Until(() => play.world.messages.Any(m => m.receiver == 2 && m.title == "Hello" && m.text == "Fine."));
+			MapPlay.Until(() => play.world.messages.Any(m => m.receiver == 2 && m.title == "Hello" && m.text == "Fine."));
 
-			play.Until(() => MenuView.Instance.isTweenEnd);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd);
 			play.Click("ComposeMessage/BackButton");
-			play.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Inbox/Table/000000") != null);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Inbox/Table/000000") != null);
 			play.Click("Inbox/Table/000000/ButtonMessageContainer/Background");
-			play.Until(() => play.world.messages[0].deletedBy.Contains(1));
+			MapPlay.Until(() => play.world.messages[0].deletedBy.Contains(1));
 			Assert.Null(MapPlay.Find("Inbox/Table/000000"));
 		}
 	}
@@ -275,7 +287,7 @@ public class MapTests
 					play.world.Army(id).owner = 1;
 				}
 			}
-			play.Until(() => MapPlay.Find("GameOverDialog(Clone)") != null, 15);
+			MapPlay.Until(() => MapPlay.Find("GameOverDialog(Clone)") != null, 15);
 			Assert.Equal("The game is over.", play.Text("GameOverDialog(Clone)/InfoText"));
 			play.Click("GameOverDialog(Clone)/ButtonOK");
 			Assert.Null(MapPlay.Find("GameOverDialog(Clone)"));
@@ -291,20 +303,26 @@ public class MapTests
 			play.StartGame();
 			MapViewController map = play.map;
 			play.Tap(150, -140);
-			play.world.Province(4).owner = 1;
-			play.world.Army(4).owner = 1;
-			play.Until(() => map.gameState.mapState.ProvinceStateWithId(4)._ownerId == 1, 15);
+			lock (play.server.gate)
+			{
+				play.world.Province(4).owner = 1;
+				play.world.Army(4).owner = 1;
+			}
+			MapPlay.Until(() => map.gameState.mapState.ProvinceStateWithId(4)._ownerId == 1, 15);
 
 			SocketConnection updates = map.communicationManager.updateConnection;
-			play.world.switchServerTo = "127.0.0.1";
+			lock (play.server.gate)
+			{
+				play.world.switchServerTo = "127.0.0.1";
+			}
 			play.Tap(50, -150);
 			// Conquered while selected: in the owner's colour once another province is selected.
 			Assert.Equal(Area(map, 1).renderer.material.color, Area(map, 4).renderer.material.color);
 			play.Click("ProvinceButton");
 			play.Click("InfantryWindow/Front");
-			play.Until(() => map.communicationManager.updateConnection != updates && map.communicationManager.updateConnection.IsConnected());
+			MapPlay.Until(() => map.communicationManager.updateConnection != updates && map.communicationManager.updateConnection.IsConnected());
 			play.Click("GameUI/BackButton");
-			play.Until(() => MenuView.Instance.isTweenEnd);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd);
 			Assert.Null(MapPlay.Find("Map"));
 			Assert.False(map.communicationManager.updateConnection.IsConnected());
 			Assert.Same(GameListViewController.Instance, ApplicationController.Instance.currentViewController);

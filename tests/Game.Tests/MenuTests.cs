@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -39,26 +38,8 @@ public class MenuTests : IDisposable
 	{
 		Engine.Reset();
 		Scene.Load(url);
-		RunUntil(() => UserManager.Instance.userCredentials.sessionToken != null && ApplicationController.Instance.prices.Count > 0 && MenuView.Instance != null);
-		Run(1);
-	}
-
-	/// <summary>Runs frames (the backend answers on other threads) until the condition holds.</summary>
-	static void RunUntil(Func<bool> condition)
-	{
-		for (int i = 0; i < 2000 && !condition(); i++) {
-			Engine.Step(0.05f);
-			Thread.Sleep(5);
-		}
-		Assert.True(condition());
-	}
-
-	static void Run(float seconds)
-	{
-		for (float t = 0; t < seconds; t += 0.05f) {
-			Engine.Step(0.05f);
-			Thread.Sleep(5);
-		}
+		MapPlay.Until(() => UserManager.Instance.userCredentials.sessionToken != null && ApplicationController.Instance.prices.Count > 0 && MenuView.Instance != null);
+		MapPlay.Frames(1);
 	}
 
 	static void Click(GameObject go)
@@ -81,20 +62,20 @@ public class MenuTests : IDisposable
 	static void ClickDialog(string path)
 	{
 		Click(Dialog.transform.Find(path).gameObject);
-		Run(0.2f);
+		MapPlay.Frames(0.2f);
 	}
 
 	/// <summary>Pushes a menu through its button and waits for the slide to end.</summary>
 	static void Open(System.Action click, ViewController menu)
 	{
 		click();
-		RunUntil(() => ApplicationController.Instance.currentViewController == menu && MenuView.Instance.isTweenEnd && menu.viewObject.transform.localPosition.x == 0);
+		MapPlay.Until(() => ApplicationController.Instance.currentViewController == menu && MenuView.Instance.isTweenEnd && menu.viewObject.transform.localPosition.x == 0);
 	}
 
 	static void Back(ViewController menu)
 	{
 		Click(menu, "BackButton");
-		RunUntil(() => ApplicationController.Instance.currentViewController == MainMenuViewController.Instance && MenuView.Instance.isTweenEnd && !menu.viewObject.activeSelf);
+		MapPlay.Until(() => ApplicationController.Instance.currentViewController == MainMenuViewController.Instance && MenuView.Instance.isTweenEnd && !menu.viewObject.activeSelf);
 	}
 
 	StandInUser User { get { return server.users[UserManager.Instance.userCredentials.SiteUserIdAsInt()]; } }
@@ -107,7 +88,7 @@ public class MenuTests : IDisposable
 		GameObject menu = MainMenuViewController.Instance.viewObject;
 		Assert.Equal(User.name, Text(menu, "Username"));
 		Assert.True(UserManager.Instance.userCredentials.CheckIsNameGeneric(User.name));
-		RunUntil(() => Text(menu, "BackgroundPanel/GolddollarContainer/GoldButtonContainer/GoldLabelContainer/GoldLabel") == "1000 GOLD-$");
+		MapPlay.Until(() => Text(menu, "BackgroundPanel/GolddollarContainer/GoldButtonContainer/GoldLabelContainer/GoldLabel") == "1000 GOLD-$");
 		Assert.Equal(1000, UserManager.Instance.goldmarks);
 		Assert.NotNull(Dialog.GetComponent<SkipTutorialCommanderView>());
 
@@ -151,7 +132,7 @@ public class MenuTests : IDisposable
 		OpenGameList();
 		StartApp();
 		Open(() => Click(MainMenuViewController.Instance, "StartButton"), GameListViewController.Instance);
-		Run(1);
+		MapPlay.Frames(1);
 		Assert.True(Dialog == null);
 	}
 
@@ -214,11 +195,11 @@ public class MenuTests : IDisposable
 	{
 		GameListManager list = OpenGameList();
 		ClickFooter("Public", "JoinGameButton");
-		RunUntil(() => list.publicGames.Count == 1);
+		MapPlay.Until(() => list.publicGames.Count == 1);
 		Assert.Equal(User.games[0].ToString(), list.publicGames.Keys.Single());
 
 		ClickFooter("Private", "CreatePrivateGameButton");
-		RunUntil(() => list.privateGames.Count == 1 && Dialog != null);
+		MapPlay.Until(() => list.privateGames.Count == 1 && Dialog != null);
 		World created = server.games[User.games[1]];
 		Assert.Equal(created.password, Text(Dialog, "Window/WindowContainer/PasswordValue"));
 		Assert.Equal(created.password, Text(list.privateGames[created.gameId.ToString()], "GamePassword"));
@@ -228,7 +209,7 @@ public class MenuTests : IDisposable
 		World other = OthersPrivateGame("open-sesame");
 		ClickFooter("Private", "JoinPrivateGameButton");
 		TypeInDialog(InfoDialogViewController.Instance.passwordInputDialog, "open-sesame");
-		RunUntil(() => list.privateGames.ContainsKey(other.gameId.ToString()));
+		MapPlay.Until(() => list.privateGames.ContainsKey(other.gameId.ToString()));
 		Assert.Contains(other.gameId, User.games);
 		Assert.Equal(500, UserManager.Instance.goldmarks);
 	}
@@ -238,7 +219,7 @@ public class MenuTests : IDisposable
 	{
 		GameListManager list = OpenGameList();
 		ClickFooter("Private", "CreatePrivateGameButton");
-		RunUntil(() => list.privateGames.Count == 1 && Dialog != null);
+		MapPlay.Until(() => list.privateGames.Count == 1 && Dialog != null);
 		string own = server.games[User.games[0]].password;
 		World full = OthersPrivateGame("full");
 		lock (server.gate) {
@@ -254,30 +235,30 @@ public class MenuTests : IDisposable
 		foreach (string[] c in cases) {
 			ClickFooter("Private", "JoinPrivateGameButton");
 			TypeInDialog(InfoDialogViewController.Instance.passwordInputDialog, c[0]);
-			RunUntil(() => Dialog != null && Dialog.transform.Find("InfoText").GetComponent<UILabel>().text == c[1]);
+			MapPlay.Until(() => Dialog != null && Dialog.transform.Find("InfoText").GetComponent<UILabel>().text == c[1]);
 			ClickDialog("ButtonCANCEL");
 		}
 
 		ClickFooter("Public", "JoinGameButton");
-		RunUntil(() => list.publicGames.Count == 1);
+		MapPlay.Until(() => list.publicGames.Count == 1);
 		lock (server.gate) {
 			User.golddollars = 0;
 		}
 		ClickFooter("Public", "JoinGameButton");
-		RunUntil(() => Dialog != null && Text(Dialog, "InfoText") == "You don't have enough Golddollars to join an additional game.");
+		MapPlay.Until(() => Dialog != null && Text(Dialog, "InfoText") == "You don't have enough Golddollars to join an additional game.");
 		ClickDialog("ButtonCANCEL");
 		lock (server.gate) {
 			User.golddollars = 10000;
 			User.games.AddRange(new[] { 101, 102, 103 });
 		}
 		ClickFooter("Public", "JoinGameButton");
-		RunUntil(() => Dialog != null && Text(Dialog, "InfoText") == "You have reached the maximum number of concurrent games.");
+		MapPlay.Until(() => Dialog != null && Text(Dialog, "InfoText") == "You have reached the maximum number of concurrent games.");
 		ClickDialog("ButtonCANCEL");
 
 		// Any other refusal, here of an account the backend no longer knows.
 		UserManager.Instance.userCredentials.siteUserId = "999";
 		ClickFooter("Public", "JoinGameButton");
-		RunUntil(() => Dialog != null && Text(Dialog, "InfoText") == "Join game failed.");
+		MapPlay.Until(() => Dialog != null && Text(Dialog, "InfoText") == "Join game failed.");
 	}
 
 	[Fact]
@@ -293,18 +274,18 @@ public class MenuTests : IDisposable
 		}
 		Back(GameListViewController.Instance);
 		Open(() => Click(MainMenuViewController.Instance, "StartButton"), GameListViewController.Instance);
-		RunUntil(() => list.inviteGames.Count == 3);
+		MapPlay.Until(() => list.inviteGames.Count == 3);
 		Assert.Equal("Invitation from Ally", Text(list.inviteGames[invited.gameId.ToString()], "GameName"));
 
 		ClickRow(list.inviteGames[invited.gameId.ToString()], "GameListPlayContainer/GameListPlay");
-		RunUntil(() => list.privateGames.ContainsKey(invited.gameId.ToString()));
+		MapPlay.Until(() => list.privateGames.ContainsKey(invited.gameId.ToString()));
 		ClickRow(list.inviteGames[declined.gameId.ToString()], "GameListDeleteContainer/GameListDeleteGame");
-		RunUntil(() => User.invitations.Count == 0);
-		Run(0.5f);
+		MapPlay.Until(() => User.invitations.Count == 0);
+		MapPlay.Frames(0.5f);
 		Assert.Empty(list.inviteGames);
 
 		ClickRow(list.privateGames[invited.gameId.ToString()], "GameListDeleteContainer/GameListDeleteGame");
-		RunUntil(() => list.privateGames.Count == 0);
+		MapPlay.Until(() => list.privateGames.Count == 0);
 		Assert.Empty(User.games);
 		Assert.True(invited.nations.All(n => n.userId == 0));
 	}
@@ -318,7 +299,7 @@ public class MenuTests : IDisposable
 		Open(() => Click(MainMenuViewController.Instance, "SettingsButton"), settings);
 		Click(settings, "UsernameButton");
 		TypeInDialog(InfoDialogViewController.Instance.usernameInputDialog, "Marshal");
-		RunUntil(() => Text(settings.viewObject, "Username") == "Marshal");
+		MapPlay.Until(() => Text(settings.viewObject, "Username") == "Marshal");
 		Assert.Equal("Marshal", User.name);
 		Assert.True(InfoDialogViewController.Instance.usernameInputDialog == null);
 
@@ -357,7 +338,7 @@ public class MenuTests : IDisposable
 		Assert.EndsWith("Golddollars", Text(row.gameObject, "Name"));
 		Click(row.Find("BuyButton").gameObject);
 		Assert.Equal("The purchase could not be completed.", Text(Dialog, "InfoText"));
-		Run(1);
+		MapPlay.Frames(1);
 		Assert.Equal(1000, UserManager.Instance.goldmarks);
 		Assert.Equal(1000, User.golddollars);
 	}
@@ -367,7 +348,7 @@ public class MenuTests : IDisposable
 	{
 		StartApp();
 		Engine.Reachability = NetworkReachability.NotReachable;
-		Run(0.2f);
+		MapPlay.Frames(0.2f);
 		Assert.Equal("No connection to Game Server. Please check your internet connection or try again later.", Text(Dialog, "InfoText"));
 		// Trying again without a connection: the failed login shows the dialog again.
 		GameObject first = Dialog;
