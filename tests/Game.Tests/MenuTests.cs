@@ -215,6 +215,20 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void APrivateGamesRowMailsItsPassword()
+	{
+		GameListManager list = OpenGameList();
+		ClickFooter("Private", "CreatePrivateGameButton");
+		MapPlay.Until(() => list.privateGames.Count == 1 && Dialog != null);
+		ClickDialog("ButtonAccept/ButtonContainer/Background");
+		string password = server.games[User.games[0]].password;
+
+		ClickRow(list.privateGames.Values.Single(), "GameListMailContainer/GameListMail");
+		Assert.Equal(password, Text(Dialog, "Password"));
+		Assert.Matches("OpenURL: mailto:.*" + password, Printed(() => ClickDialog("ButtonMail/Background")));
+	}
+
+	[Fact]
 	public void EachJoinErrorShowsItsDialog()
 	{
 		GameListManager list = OpenGameList();
@@ -328,6 +342,17 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void BackInTheForegroundTheSessionTokenIsRenewedAndKept()
+	{
+		StartApp();
+		string token = UserManager.Instance.userCredentials.sessionToken;
+		Engine.Pause(true);
+		Engine.Pause(false);
+		MapPlay.Until(() => UserManager.Instance.userCredentials.sessionToken != token);
+		Assert.Equal(UserManager.Instance.userCredentials.sessionToken, PlayerPrefs.GetString("sessionToken"));
+	}
+
+	[Fact]
 	public void BuyingGolddollarsAnswersUnpaidAndAddsNothing()
 	{
 		StartApp();
@@ -355,14 +380,20 @@ public class MenuTests : IDisposable
 		ClickDialog("ButtonRetryContainer/Background");
 		Assert.True(first == null && Dialog != null);
 		Assert.Equal("No connection to Game Server. Please check your internet connection or try again later.", Text(Dialog, "InfoText"));
+		Assert.Contains("OpenURL: http://support.example", Printed(() => ClickDialog("SupportContainer/Background")));
+	}
+
+	/// <summary>What the app prints while it does the action (Application.OpenURL prints the URL).</summary>
+	static string Printed(System.Action action)
+	{
 		StringWriter output = new StringWriter();
 		TextWriter console = Console.Out;
 		Console.SetOut(output);
 		try {
-			Click(Dialog.transform.Find("SupportContainer/Background").gameObject);
+			action();
 		} finally {
 			Console.SetOut(console);
 		}
-		Assert.Contains("OpenURL: http://support.example", output.ToString());
+		return output.ToString();
 	}
 }
