@@ -144,26 +144,29 @@ public static class Program
 			if (!widget.enabled) continue;
 			if (widget is UILabel label) sb.Append("  \"").Append(label.text).Append('"');
 			if (widget is UISprite sprite) sb.Append("  sprite ").Append(sprite.spriteName);
-			Color c = widget.color;
-			sb.Append(string.Format(CultureInfo.InvariantCulture, "  colour {0:0.##},{1:0.##},{2:0.##},{3:0.##}", c.r, c.g, c.b, c.a));
+			sb.Append(Colour(widget.color));
 		}
 		Renderer renderer = go.GetComponent<Renderer>();
 		if (renderer != null)
 		{
 			Color c = renderer.sharedMaterial == null ? Color.white : renderer.sharedMaterial.color;
 			Vector3 p = go.transform.position;
-			sb.Append(string.Format(CultureInfo.InvariantCulture, "  colour {0:0.##},{1:0.##},{2:0.##},{3:0.##} at {4:0.#},{5:0.#}", c.r, c.g, c.b, c.a, p.x, p.y));
+			sb.Append(Colour(c)).Append(string.Format(CultureInfo.InvariantCulture, " at {0:0.#},{1:0.#}", p.x, p.y));
 		}
 		TextMesh mesh = go.GetComponent<TextMesh>();
 		if (mesh != null) sb.Append("  \"").Append(mesh.text).Append('"');
 		GUIText guiText = go.GetComponent<GUIText>();
 		if (guiText != null && guiText.enabled)
 		{
-			Color c = guiText.material == null ? Color.white : guiText.material.color;
 			sb.Append("  \"").Append(guiText.text).Append('"');
-			sb.Append(string.Format(CultureInfo.InvariantCulture, "  colour {0:0.##},{1:0.##},{2:0.##},{3:0.##}", c.r, c.g, c.b, c.a));
+			sb.Append(Colour(guiText.material == null ? Color.white : guiText.material.color));
 		}
 		sb.Append('\n');
 		foreach (Transform child in go.transform) Show(child.gameObject, depth + 1, sb);
+	}
+
+	static string Colour(Color c)
+	{
+		return string.Format(CultureInfo.InvariantCulture, "  colour {0:0.##},{1:0.##},{2:0.##},{3:0.##}", c.r, c.g, c.b, c.a);
 	}
 }
