@@ -108,8 +108,8 @@ public class BinaryMelmeraReader {
 		if (RemainingLength() < 2) {
 			throw new DecodingException("Unexpected end of packet while consuming word");
 		}
-		// The 16-bit value is sign-extended, so lengths from 32768 to 65535 come out negative.
-		return IPAddress.NetworkToHostOrder(reader.ReadInt16());
+		// Unsigned, so lengths from 32768 to 65535 stay positive.
+		return (ushort) IPAddress.NetworkToHostOrder(reader.ReadInt16());
 	}
 	
 	public double ConsumeDouble() {
@@ -154,8 +154,6 @@ public class BinaryMelmeraReader {
 		if (RemainingLength() < length) {
 			throw new DecodingException("Unexpected end of packet while trying to consume a string.");
 		}
-		// A negative length from ConsumeWord passes the remaining-length check and reaches
-		// ReadBytes.
 		return ConsumineUTFString(length);
 	}
 	

@@ -71,11 +71,15 @@ public class BinaryMelmeraWriter
 		}
 
 		byte[] uft8Bytes = System.Text.Encoding.UTF8.GetBytes (str);
-		long byteSize = System.Text.Encoding.UTF8.GetByteCount (str);
+		// The 16-bit prefix holds at most 65535 bytes: a longer text is cut there, before a whole character.
+		int byteSize = Math.Min (uft8Bytes.Length, ushort.MaxValue);
+		while (byteSize < uft8Bytes.Length && (uft8Bytes [byteSize] & 0xC0) == 0x80) {
+			byteSize--;
+		}
 		this.WriteByte ((byte)MelmeraODFTypes.STRING);
 		// The prefix counts UTF-8 bytes, not characters, so "é" gives 2.
 		this.WriteWord ((short)byteSize);
-		this.WriteBytes (uft8Bytes);
+		this.writer.Write (uft8Bytes, 0, byteSize);
 	}
 
 	public void WriteBytes (byte[] bytes)

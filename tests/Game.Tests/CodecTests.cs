@@ -29,6 +29,20 @@ public class CodecTests
 	}
 
 	[Fact]
+	public void LongStringsKeepTheirLengthAndTheValuesAfterThem ()
+	{
+		BinaryMelmeraWriter writer = new BinaryMelmeraWriter ();
+		writer.WriteString (new string ('a', 40000));
+		writer.WriteString (new string ('é', 40000));
+		writer.WriteInt (7);
+		BinaryMelmeraReader reader = new BinaryMelmeraReader (new MemoryStream (writer.GetBuffer ()));
+		Assert.Equal (new string ('a', 40000), reader.ConsumeString ());
+		// 80000 bytes are cut to the 65535 that the length holds, before a whole character.
+		Assert.Equal (new string ('é', 32767), reader.ConsumeString ());
+		Assert.Equal (7, reader.ConsumeInt ());
+	}
+
+	[Fact]
 	public void ReaderErrorPaths ()
 	{
 		// Checked reads throw DecodingException on too few bytes; ConsumeByte is not checked.
