@@ -65,16 +65,15 @@ public class SocketConnection
 			return false;
 		}
 		isConnecting = true;
+		Socket todo_dummyToFixSharpCompilerError = null;
 		try
 		{
 			if(socket != null){
 				socket.Close();
 			}
 			socket = null;
-			this.hostname = null;
-			this.port = 0;
-			
-			Socket todo_dummyToFixSharpCompilerError = null;
+			this.hostname = hostname;
+			this.port = port;
 			
 			// attempt connection
             IPHostEntry ipHostInfo = Dns.GetHostEntry(hostname);
@@ -105,6 +104,9 @@ public class SocketConnection
 			}
 			
 		}catch(Exception e){
+			if(todo_dummyToFixSharpCompilerError != null && socket == null){
+				todo_dummyToFixSharpCompilerError.Close();
+			}
 			if(connectionDelegate!=null){
 				connectionDelegate.ConnectionError(this);
 			}
@@ -134,6 +136,7 @@ public class SocketConnection
             IPAddress[] ipv4 = ipHostInfo.AddressList;
 			IPEndPoint ipEnd = new IPEndPoint(ipv4[0], port);
 			Socket tmpClientSocket = new Socket(ipEnd.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+			connectDone.Reset();
 			tmpClientSocket.BeginConnect(ipEnd, new AsyncCallback(ConnectAsyncCallback), tmpClientSocket);
 			connectDone.WaitOne();
 		}catch(Exception e){
@@ -165,6 +168,7 @@ public class SocketConnection
 				connectionDelegate.ConnectedToServer(this);
 			}
         } catch (Exception e) {
+			((Socket) ar.AsyncState).Close();
 			connectDone.Set();
             if(connectionDelegate!=null){
 				connectionDelegate.ConnectionError(this);
@@ -292,6 +296,7 @@ public class SocketConnection
 	public void StartReceivingBytes()
 	{
 		incommingLengthData = new byte[4];// int is 32 bit since 2^32 = 4*8 bits
+		numMissingBytes = incommingLengthData.Length;
 		socket.BeginReceive(incommingLengthData,0, incommingLengthData.Length, 
 					0, new AsyncCallback(OnEndReadLength),this);
 	}
@@ -300,7 +305,13 @@ public class SocketConnection
 	{
 		SocketConnection conn = (SocketConnection) ar.AsyncState;
 		int bytesReceived; try { bytesReceived = conn.socket.EndReceive(ar); } catch (Exception) { return; } // a closed connection ends its receive
-		if(bytesReceived != 4){
+		conn.numMissingBytes = conn.numMissingBytes - bytesReceived;
+		if(bytesReceived == 0){
+			conn.closedByHost = true;
+		}else if(conn.numMissingBytes > 0){
+			// the length came in pieces: receive the rest of it
+			conn.socket.BeginReceive(conn.incommingLengthData, conn.incommingLengthData.Length - conn.numMissingBytes, conn.numMissingBytes,
+					0, new AsyncCallback(OnEndReadLength), conn);
 		}else{
 			
 			BinaryMelmeraReader reader = new BinaryMelmeraReader(
@@ -323,7 +334,9 @@ public class SocketConnection
 		SocketConnection conn = (SocketConnection) ar.AsyncState;
 		int bytesReceived; try { bytesReceived = conn.socket.EndReceive(ar); } catch (Exception) { return; } // a closed connection ends its receive
 		conn.numMissingBytes = conn.numMissingBytes - bytesReceived; 
-		if(conn.numMissingBytes <= 0){
+		if(bytesReceived == 0 && conn.numMissingBytes > 0){
+			conn.closedByHost = true;
+		}else if(conn.numMissingBytes <= 0){
 			if(conn.incommingData.Length > 2)
 			{
 				conn.SetProtocol(conn.incommingData[0], conn.incommingData[1]);

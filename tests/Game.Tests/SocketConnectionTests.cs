@@ -67,6 +67,19 @@ public class SocketConnectionTests
 			Assert.Equal ("protocol 5.1", recorder.Next ());
 			Assert.Equal ("data", recorder.Next ());
 			Assert.Equal (new byte[] { 0xAA, 0xBB, 0xCC }, recorder.data);
+
+			// the next reply's length comes in pieces; then the host closes the channel
+			connection.SendAsyncUserAction (action, null, 7, 9, null);
+			ReadExactly (stream, 4 + expected.Length + 2);
+			stream.Write (new byte[] { 0, 0 });
+			Thread.Sleep (50);
+			stream.Write (new byte[] { 0, 3, 5, 1, 0xDD });
+			Assert.Equal ("data", recorder.Next ());
+			Assert.Equal (new byte[] { 0xDD }, recorder.data);
+			connection.SendAsyncUserAction (action, null, 7, 9, null);
+			ReadExactly (stream, 4 + expected.Length + 2);
+			server.Close ();
+			Assert.True (SpinWait.SpinUntil (() => !connection.IsConnected (), 5000), "still connected after the host closed");
 			connection.CloseConnection ();
 		}
 		finally {
