@@ -44,7 +44,7 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 	
 	/// <summary>
 	/// A System.Timers.Timer fires on a thread-pool thread, so AutoUpdate runs off the main thread
-	/// and touches the queues there.
+	/// and touches the queues there, under their locks.
 	/// </summary>
 	protected Timer autoUpdateTimer;
 	protected ArrayList autoUpdateList;
@@ -55,8 +55,8 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 	// The async socket connection handler that are used need to happen on a Main thread otherwise 
 	// asserts might happen.  The following methods are just move the processing from a diferent thread
 	// to the main thread.  The associated processors for these are in the Update() method below.  
-	// The methods and the rest of the file are not thread-safe, as they rely on native Unity calls
-	// that are not thread-safe
+	// The queues they fill are locked; the rest of the file is not thread-safe, as it relies on
+	// native Unity calls that are not thread-safe
 	
 	private class SocketTransportResponse
 	{
@@ -90,33 +90,52 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 	
 	public void ConnectedToServer(SocketConnection connection)
 	{
-		// Only enqueues. Update() handles one entry per frame for each queue.
-		connectedToServerResponseQueue.Add(new SocketTransportResponse(connection, null));
+		// Only enqueues, under the queue's lock, as the sockets call from their own threads. Update()
+		// handles one entry per frame for each queue.
+		lock (connectedToServerResponseQueue)
+		{
+			connectedToServerResponseQueue.Add(new SocketTransportResponse(connection, null));
+		}
 	}
 	
 	public void ReceivedData(byte[] data, SocketConnection connection)
 	{
-		receivedDataResponseQueue.Add(new SocketTransportResponse(connection, data));
+		lock (receivedDataResponseQueue)
+		{
+			receivedDataResponseQueue.Add(new SocketTransportResponse(connection, data));
+		}
 	}
 	
 	public void ReconnectToServer(SocketConnection connection)
 	{
-		reconnectToServerResponseQueue.Add(new SocketTransportResponse(connection, null));
+		lock (reconnectToServerResponseQueue)
+		{
+			reconnectToServerResponseQueue.Add(new SocketTransportResponse(connection, null));
+		}
 	}
 	
 	public void SetProtocolVersion(int major, int minor)
 	{
-		setProtocolVersionResponseQueue.Add(new SocketTransportResponse(null, null, major, minor));
+		lock (setProtocolVersionResponseQueue)
+		{
+			setProtocolVersionResponseQueue.Add(new SocketTransportResponse(null, null, major, minor));
+		}
 	}
 	
 	public void ConnectionClosed(SocketConnection connection)
 	{
-		connectionClosedResponseQueue.Add(new SocketTransportResponse(connection, null));
+		lock (connectionClosedResponseQueue)
+		{
+			connectionClosedResponseQueue.Add(new SocketTransportResponse(connection, null));
+		}
 	}
 	
 	public void ConnectionError(SocketConnection connection)
 	{
-		connectionErrorResponseQueue.Add(new SocketTransportResponse(connection, null));
+		lock (connectionErrorResponseQueue)
+		{
+			connectionErrorResponseQueue.Add(new SocketTransportResponse(connection, null));
+		}
 	}
 	
 	#endregion
@@ -568,28 +587,32 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 			// otherwise look for the next action to send
 			else
 			{
-				if (currentState == "waitingForResponse")
+				// AutoUpdate adds from a pool thread, so the queue is locked while its head is taken.
+				lock (updateRequestQueue)
 				{
-					if (bShowInfoWindowConnectionlost)
+					if (currentState == "waitingForResponse")
 					{
-						InfoDialogViewController.Instance.HideInfoWindow();
-						bShowInfoWindowConnectionlost = false;
-					}
+						if (bShowInfoWindowConnectionlost)
+						{
+							InfoDialogViewController.Instance.HideInfoWindow();
+							bShowInfoWindowConnectionlost = false;
+						}
 						
-					currentState = String.Empty;
-					// Only the action list's head is removed here. updateQueueResponseMessage
-					// keeps its old entries, so index 0 can pair a later update with an earlier
-					// message.
-					updateRequestQueue.RemoveAt(0);
-				}
+						currentState = String.Empty;
+						// Only the action list's head is removed here. updateQueueResponseMessage
+						// keeps its old entries, so index 0 can pair a later update with an earlier
+						// message.
+						updateRequestQueue.RemoveAt(0);
+					}
 				
-				if (updateRequestQueue.Count > 0)
-				{
-					currentUpdateAction = (Action)updateRequestQueue[0];
-					
-					if (updateQueueResponseMessage.Count > 0)
+					if (updateRequestQueue.Count > 0)
 					{
-						currentUpdateMessage = (string)updateQueueResponseMessage[0];
+						currentUpdateAction = (Action)updateRequestQueue[0];
+					
+						if (updateQueueResponseMessage.Count > 0)
+						{
+							currentUpdateMessage = (string)updateQueueResponseMessage[0];
+						}
 					}
 				}
 			}
@@ -608,47 +631,51 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 	/// </param>
 	public void AddUpdateRequest(Action action, string responseMessage)
 	{
-		bool bShouldQueueCommand = true;
-		
-		if (action is UpdateGameStateAction)
+		// The auto-update timer adds from a pool thread, so the queue is locked.
+		lock (updateRequestQueue)
 		{
-			UpdateGameStateAction updatedAction = (UpdateGameStateAction)action;
-			
-			GameStateType updatedActionStateType = (GameStateType)(int)updatedAction.stateTypes[0];
-			long updatedActionStateHash = (long)updatedAction.stateHashes[0];
-			
-			foreach (Action checkAction in updateRequestQueue)
+			bool bShouldQueueCommand = true;
+		
+			if (action is UpdateGameStateAction)
 			{
-				if (checkAction is UpdateGameStateAction)
+				UpdateGameStateAction updatedAction = (UpdateGameStateAction)action;
+			
+				GameStateType updatedActionStateType = (GameStateType)(int)updatedAction.stateTypes[0];
+				long updatedActionStateHash = (long)updatedAction.stateHashes[0];
+			
+				foreach (Action checkAction in updateRequestQueue)
 				{
-					
-					UpdateGameStateAction updatedChekcAction = (UpdateGameStateAction)checkAction;
-					
-					GameStateType updatedChekcActionStateType = (GameStateType)(int)updatedChekcAction.stateTypes[0];
-					long updatedChekcActionStateHash = (long)updatedChekcAction.stateHashes[0];
-					
-					bool isClassEqual = checkAction.GetType() == action.GetType() ;
-					bool stateTypeEqual = updatedChekcActionStateType == updatedActionStateType;
-					bool stateHashEqual = updatedChekcActionStateHash == updatedActionStateHash;
-					// Despite its name, this is true for every type except province state.
-					bool IsProvinceState = !(updatedActionStateType == GameStateType.STATE_TYPE_PROVINCE_STATE);
-					
-					if (isClassEqual && stateTypeEqual)
+					if (checkAction is UpdateGameStateAction)
 					{
-						if (IsProvinceState || stateHashEqual)
+					
+						UpdateGameStateAction updatedChekcAction = (UpdateGameStateAction)checkAction;
+					
+						GameStateType updatedChekcActionStateType = (GameStateType)(int)updatedChekcAction.stateTypes[0];
+						long updatedChekcActionStateHash = (long)updatedChekcAction.stateHashes[0];
+					
+						bool isClassEqual = checkAction.GetType() == action.GetType() ;
+						bool stateTypeEqual = updatedChekcActionStateType == updatedActionStateType;
+						bool stateHashEqual = updatedChekcActionStateHash == updatedActionStateHash;
+						// Despite its name, this is true for every type except province state.
+						bool IsProvinceState = !(updatedActionStateType == GameStateType.STATE_TYPE_PROVINCE_STATE);
+					
+						if (isClassEqual && stateTypeEqual)
 						{
-							bShouldQueueCommand = false;
-							break;
+							if (IsProvinceState || stateHashEqual)
+							{
+								bShouldQueueCommand = false;
+								break;
+							}
 						}
 					}
 				}
-			}
 			
-		}
-		if (bShouldQueueCommand)
-		{
-			updateRequestQueue.Add(action);
-			updateQueueResponseMessage.Add(responseMessage);
+			}
+			if (bShouldQueueCommand)
+			{
+				updateRequestQueue.Add(action);
+				updateQueueResponseMessage.Add(responseMessage);
+			}
 		}
 		
 	}
@@ -660,24 +687,27 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 	
 	private void AutoUpdate(object sender, ElapsedEventArgs e) 
 	{
-		foreach (AutoUpdateEntry entry in autoUpdateList)
+		lock (autoUpdateList)
 		{
-			PersistantState state = gameState.GetSubstateOfType( entry.stateType );
-			
-			if (state != null)
+			foreach (AutoUpdateEntry entry in autoUpdateList)
 			{
-				TimeSpan deltaTS = DateTime.UtcNow - state.lastUpdateUTC;
-				
-				// Skips the request if this state was updated within its interval. A state that is
-				// not loaded yet is always requested.
-				if (deltaTS.TotalMilliseconds < entry.timeBetweenUpdates)
-				{
-					continue;
-				}
-			}
+				PersistantState state = gameState.GetSubstateOfType( entry.stateType );
 			
-			UpdateGameStateAction updateAction = new UpdateGameStateAction(entry.stateType, gameState.HashForStateId(entry.stateType));
-			AddUpdateRequest(updateAction, "OnActionUpdate");
+				if (state != null)
+				{
+					TimeSpan deltaTS = DateTime.UtcNow - state.lastUpdateUTC;
+				
+					// Skips the request if this state was updated within its interval. A state that is
+					// not loaded yet is always requested.
+					if (deltaTS.TotalMilliseconds < entry.timeBetweenUpdates)
+					{
+						continue;
+					}
+				}
+			
+				UpdateGameStateAction updateAction = new UpdateGameStateAction(entry.stateType, gameState.HashForStateId(entry.stateType));
+				AddUpdateRequest(updateAction, "OnActionUpdate");
+			}
 		}
 	}
 	
@@ -711,24 +741,30 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 	
 	public void AddAutoUpdateForStateType(GameStateType stateType, double interval)
 	{
-		foreach (AutoUpdateEntry entry in autoUpdateList)
+		lock (autoUpdateList)
 		{
-			if (stateType == entry.stateType)
+			foreach (AutoUpdateEntry entry in autoUpdateList)
 			{
-				// One entry per state type. A second call only changes the interval.
-				entry.timeBetweenUpdates = interval;
-				return;
+				if (stateType == entry.stateType)
+				{
+					// One entry per state type. A second call only changes the interval.
+					entry.timeBetweenUpdates = interval;
+					return;
+				}
 			}
-		}
 		
-		autoUpdateList.Add( new AutoUpdateEntry(stateType, interval) );
+			autoUpdateList.Add( new AutoUpdateEntry(stateType, interval) );
+		}
 	}
 	
 	public void RemoveAllAutoUpdateStateTypes()
 	{
 		if (autoUpdateList != null)
 		{
-			autoUpdateList.Clear();
+			lock (autoUpdateList)
+			{
+				autoUpdateList.Clear();
+			}
 		}
 	}
 	
@@ -774,21 +810,27 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 		
 		// respond to connection events
 		
-		if (connectedToServerResponseQueue.Count > 0)
+		lock (connectedToServerResponseQueue)
 		{
-			SocketTransportResponse response = connectedToServerResponseQueue[0];
-			SocketConnection connection = response.connection;
-			ProcessConnectedToServer(connection);
+			if (connectedToServerResponseQueue.Count > 0)
+			{
+				SocketTransportResponse response = connectedToServerResponseQueue[0];
+				SocketConnection connection = response.connection;
+				ProcessConnectedToServer(connection);
 			
-			connectedToServerResponseQueue.RemoveAt(0);
+				connectedToServerResponseQueue.RemoveAt(0);
+			}
 		}
 		
-		if (connectionErrorResponseQueue.Count > 0)
+		lock (connectionErrorResponseQueue)
 		{
-			SocketTransportResponse response = connectionErrorResponseQueue[0];
-			SocketConnection connection = response.connection;
-			ProcessConnectionError(connection);
-			connectionErrorResponseQueue.RemoveAt(0);
+			if (connectionErrorResponseQueue.Count > 0)
+			{
+				SocketTransportResponse response = connectionErrorResponseQueue[0];
+				SocketConnection connection = response.connection;
+				ProcessConnectionError(connection);
+				connectionErrorResponseQueue.RemoveAt(0);
+			}
 		}
 		
 		#endregion
@@ -813,16 +855,19 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 			sentAsyncUserUpdateCompletedWithResponseQueue.RemoveAt(0);
 		}
 		
-		if (receivedDataResponseQueue.Count > 0)
+		lock (receivedDataResponseQueue)
 		{
+			if (receivedDataResponseQueue.Count > 0)
+			{
 			
-			SocketTransportResponse response = receivedDataResponseQueue[0];
-			SocketConnection connection = response.connection;
-			byte[] data = response.data;
+				SocketTransportResponse response = receivedDataResponseQueue[0];
+				SocketConnection connection = response.connection;
+				byte[] data = response.data;
 			
-			ProcessReceivedData(data, connection);
+				ProcessReceivedData(data, connection);
 			
-			receivedDataResponseQueue.RemoveAt(0);
+				receivedDataResponseQueue.RemoveAt(0);
+			}
 		}
 		
 		if (sentAsyncUserActionCompletedWithResponseQueue.Count > 0)
