@@ -37,8 +37,8 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 	protected ArrayList userActionQueue;
 	protected ArrayList updateRequestQueue;
 	/// <summary>
-	/// Kept alongside updateRequestQueue. Both are appended together in AddUpdateRequest, but only
-	/// updateRequestQueue has its head removed.
+	/// Kept alongside updateRequestQueue. Both are appended together in AddUpdateRequest and have
+	/// their heads removed together.
 	/// </summary>
 	protected ArrayList updateQueueResponseMessage;
 	
@@ -434,9 +434,10 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 	protected IEnumerator ProcessActionInQueue() 
 	{
 		string waitForResponseIdentifier = "waitingForResponse";
-		string currentState = String.Empty;
+		// Started again after a pause, the loop goes on waiting for an action its connection holds.
+		string currentState = (currentUserAction != null && actionConnection.ongoinRequest) ? waitForResponseIdentifier : String.Empty;
 		float timeoutToCancelUpdateAndReconnect = 20.0f;
-		float lastUpdate = 0.0f;
+		float lastUpdate = Time.time;
 		bool bWasDisconnectedWhileSendingActionThenSendActionAgain = false;
 		
 		while (true)
@@ -463,7 +464,12 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 									InfoDialogViewController.Instance.ShowActivityView(Localization.Instance.Get("%@ Connection to server failed.", currentUserAction.errorMessage), true, false, false, false, string.Empty, string.Empty, string.Empty, string.Empty);
 									
 									lastUpdate = Time.time;
-									bWasDisconnectedWhileSendingActionThenSendActionAgain = true;
+									// A connection that no longer holds the request (the update channel
+									// renewed the connections) is sent the action again.
+									if (!actionConnection.ongoinRequest)
+									{
+										currentState = String.Empty;
+									}
 								}
 							}
 						}
@@ -476,8 +482,8 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 						{
 							currentState = String.Empty;
 			
-									// A retry flag keeps the head so it is sent again. Otherwise
-									// the finished action is removed.
+									// The answered action is removed: nothing sets the retry flag
+									// any more, as a timeout sends the action again itself.
 									if (bWasDisconnectedWhileSendingActionThenSendActionAgain)
 									{
 										bWasDisconnectedWhileSendingActionThenSendActionAgain = false;
@@ -538,9 +544,9 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 	/// </summary>
 	protected IEnumerator ProcessUpdateInQueue() 
 	{
-		string currentState = String.Empty;
+		string currentState = (currentUpdateAction != null && updateConnection.ongoinRequest) ? "waitingForResponse" : String.Empty;
 		float timeoutToCancelUpdateAndReconnect = 20.0f;
-		float lastUpdate = 0.0f;
+		float lastUpdate = Time.time;
 		bool bShowInfoWindowConnectionlost = false;
 		
 		while (true)
@@ -571,9 +577,9 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 						
 						lastUpdate = Time.time;
 						
-						// This clears the action channel's in-flight entry, not the update one.
-						// currentUpdateAction stays set, so the empty state sends it again.
-						currentUserAction = null;
+						// The update channel's own entry is cleared and taken again from the queue's
+						// head, so the empty state sends it again; the action channel's stays in flight.
+						currentUpdateAction = null;
 						currentState = String.Empty;
 						
 						CloseAndReset();
@@ -599,10 +605,8 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 						}
 						
 						currentState = String.Empty;
-						// Only the action list's head is removed here. updateQueueResponseMessage
-						// keeps its old entries, so index 0 can pair a later update with an earlier
-						// message.
 						updateRequestQueue.RemoveAt(0);
+						updateQueueResponseMessage.RemoveAt(0);
 					}
 				
 					if (updateRequestQueue.Count > 0)
@@ -775,8 +779,8 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 	
 	public void OnApplicationPause(bool paused)
 	{
-		// Coroutines are restarted by name, so each loop's local state resets after a pause. The
-		// current* fields survive and are picked up again.
+		// Coroutines are restarted by name, so each loop's local state starts again after a pause:
+		// from the current* fields, waiting on for a request its connection still holds.
 		if (paused)
 		{
 			StopCoroutine("ProcessActionInQueue");

@@ -133,8 +133,7 @@ public class MapViewController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The update channel broadcasts the first message it was given after every later update too, so
-	/// only the first reply holding a map draws it.
+	/// Only the first reply holding a map draws it.
 	/// </summary>
 	private void OnGameStateLoaded(GameState state)
 	{

@@ -256,6 +256,40 @@ public class MapTests
 	}
 
 	[Fact]
+	public void AnActionIsSentOnceAcrossAPauseAndALateAnswer_ItsUpdateAnswersUnderItsOwnMessage()
+	{
+		using (var play = new MapPlay())
+		{
+			play.JoinGame();
+			play.StartGame();
+			CommunicationManager communication = play.map.communicationManager;
+			communication.SetAutoUpdateState(false);
+			int loaded = 0, updated = 0;
+			Callback<GameState> onLoaded = state => loaded++, onUpdate = state => updated++;
+			Messenger<GameState>.AddListener("OnGameStateLoaded", onLoaded);
+			Messenger<GameState>.AddListener("OnActionUpdate", onUpdate);
+			System.Action<string, System.Action> send = (title, whileHeld) => {
+				MapPlay.Idle();
+				// The server holds its answer meanwhile.
+				lock (play.server.gate)
+				{
+					communication.AddUserAction(MessageAction.MessageActionWithReceiver(2, title, "?"), "Could not send message.", new System.Collections.ArrayList { GameStateType.STATE_TYPE_DIPLOMACY }, new System.Collections.ArrayList { 0L });
+					MapPlay.Frames(0.2f);
+					whileHeld();
+				}
+				MapPlay.Until(() => play.world.messages.Any(m => m.title == title));
+				MapPlay.Idle();
+				Assert.Single(play.world.messages, m => m.title == title);
+			};
+			send("Paused", () => { Engine.Pause(true); Engine.Pause(false); });
+			send("Late", () => MapPlay.Frames(21));
+			Messenger<GameState>.RemoveListener("OnGameStateLoaded", onLoaded);
+			Messenger<GameState>.RemoveListener("OnActionUpdate", onUpdate);
+			Assert.True(updated > 0 && loaded == 0);
+		}
+	}
+
+	[Fact]
 	public void TheHelpButtonShowsTheMapTutorialSlidesInTurn()
 	{
 		using (var play = new MapPlay())
