@@ -954,7 +954,7 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 	
 	void OnDestroy() 
 	{
-		
+		SetAutoUpdateState(false);
 		CloseAndReset();
 	}
 	
