@@ -282,6 +282,11 @@ public class WebServerConnector : MonoBehaviour {
 				Messenger<UserCredentials, int>.Broadcast("OnRequestGameServerDidFailWithUserCredentials", connection.userCredentials, resultCode, MessengerMode.DONT_REQUIRE_LISTENER);
 			}
 
+		} else {
+			if (response["resultCode"] != null) {
+				resultCode = response["resultCode"].AsInt;
+			}
+			Messenger<UserCredentials, int>.Broadcast("OnRequestGameServerDidFailWithUserCredentials", connection.userCredentials, resultCode, MessengerMode.DONT_REQUIRE_LISTENER);
 		}
 
 	}
@@ -403,6 +408,11 @@ public class WebServerConnector : MonoBehaviour {
 			} else {
 				Messenger<UserCredentials, int>.Broadcast("OnRequestSessionTokenDidFailWithUserCredentials", connection.userCredentials, resultCode, MessengerMode.DONT_REQUIRE_LISTENER);
 			}
+		} else {
+			if (response["resultCode"] != null) {
+				resultCode = response["resultCode"].AsInt;
+			}
+			Messenger<UserCredentials, int>.Broadcast("OnRequestSessionTokenDidFailWithUserCredentials", connection.userCredentials, resultCode, MessengerMode.DONT_REQUIRE_LISTENER);
 		}
 	}
 	
@@ -474,6 +484,11 @@ public class WebServerConnector : MonoBehaviour {
 			} else {
 				Messenger<int>.Broadcast("OnLoginResponseWithError", resultCode, MessengerMode.DONT_REQUIRE_LISTENER);
 			}
+		} else {
+			if (response["resultCode"] != null) {
+				resultCode = response["resultCode"].AsInt;
+			}
+			Messenger<int>.Broadcast("OnLoginResponseWithError", resultCode, MessengerMode.DONT_REQUIRE_LISTENER);
 		}
 	}
 	

@@ -353,6 +353,28 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void RefusalsOfTheBackendAreBroadcastAsFailures()
+	{
+		StartApp();
+		int loginError = 0, gameServerError = 0;
+		Callback<int> onLoginError = code => loginError = code;
+		Callback<UserCredentials, int> onGameServerError = (credentials, code) => gameServerError = code;
+		Messenger<int>.AddListener("OnLoginResponseWithError", onLoginError);
+		Messenger<UserCredentials, int>.AddListener("OnRequestGameServerDidFailWithUserCredentials", onGameServerError);
+		WebServerConnector.Instance.RequestGameServerWithUserCredentials(UserManager.Instance.userCredentials, "404");
+		MapPlay.Until(() => gameServerError == -6);
+		// A backend that knows another password refuses the session token, then the login it leads to.
+		lock (server.gate) {
+			User.password = "other";
+		}
+		Engine.Pause(true);
+		Engine.Pause(false);
+		MapPlay.Until(() => loginError == -3);
+		Messenger<int>.RemoveListener("OnLoginResponseWithError", onLoginError);
+		Messenger<UserCredentials, int>.RemoveListener("OnRequestGameServerDidFailWithUserCredentials", onGameServerError);
+	}
+
+	[Fact]
 	public void BuyingGolddollarsAnswersUnpaidAndAddsNothing()
 	{
 		StartApp();
