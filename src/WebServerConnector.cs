@@ -257,6 +257,7 @@ public class WebServerConnector : MonoBehaviour {
 		} else {
 			Messenger<Connection>.Broadcast("OnUnityWWWError", connection);
 		}
+		connection.www.Dispose();
 	}
 	
 	
@@ -580,7 +581,7 @@ public class WebServerConnector : MonoBehaviour {
 		bytesToEncode = Encoding.UTF8.GetBytes (AddPercentageEncoding(urlStr));
 		string urlStrStr = Convert.ToBase64String (bytesToEncode);
 		
-		string url = apiBaseUrl + "&action=" + action + "&data=" + urlStrStr;
+		string url = "&action=" + action + "&data=" + urlStrStr;
 		
 		if (addHash) {
 			string string2hash = "mobile" + action + urlparmStr + sessionToken;
