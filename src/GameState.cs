@@ -277,7 +277,7 @@ public class GameState: PersistantState {
 	case GameStateType.STATE_TYPE_ARMY:
 		return armyState;
 	case GameStateType.STATE_TYPE_SPY:
-		break;
+		return spyState;
 	case GameStateType.STATE_TYPE_MAP_INFO:
 		// nothing to do here
 		break;

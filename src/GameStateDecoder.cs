@@ -81,6 +81,8 @@ public class GameStateDecoder
 						}
 						index++; // iterate index for the while loop.
 						continue;
+					}catch(DecodingException){
+						throw;
 					}catch{
 						// do nothing if an error happens 
 					}

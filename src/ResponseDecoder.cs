@@ -113,8 +113,10 @@ public class ResponseDecoder
 				throw new DecodingException();
 			}
 		}catch (DecodingException e) {
+			response.Valid = false;
 		}catch (Exception e)
 		{
+			response.Valid = false;
 		}
 		return response;
 	}
