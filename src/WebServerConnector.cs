@@ -257,6 +257,7 @@ public class WebServerConnector : MonoBehaviour {
 		} else {
 			Messenger<Connection>.Broadcast("OnUnityWWWError", connection);
 		}
+		connection.www.Dispose();
 	}
 	
 	
@@ -282,6 +283,11 @@ public class WebServerConnector : MonoBehaviour {
 				Messenger<UserCredentials, int>.Broadcast("OnRequestGameServerDidFailWithUserCredentials", connection.userCredentials, resultCode, MessengerMode.DONT_REQUIRE_LISTENER);
 			}
 
+		} else {
+			if (response["resultCode"] != null) {
+				resultCode = response["resultCode"].AsInt;
+			}
+			Messenger<UserCredentials, int>.Broadcast("OnRequestGameServerDidFailWithUserCredentials", connection.userCredentials, resultCode, MessengerMode.DONT_REQUIRE_LISTENER);
 		}
 
 	}
@@ -403,6 +409,11 @@ public class WebServerConnector : MonoBehaviour {
 			} else {
 				Messenger<UserCredentials, int>.Broadcast("OnRequestSessionTokenDidFailWithUserCredentials", connection.userCredentials, resultCode, MessengerMode.DONT_REQUIRE_LISTENER);
 			}
+		} else {
+			if (response["resultCode"] != null) {
+				resultCode = response["resultCode"].AsInt;
+			}
+			Messenger<UserCredentials, int>.Broadcast("OnRequestSessionTokenDidFailWithUserCredentials", connection.userCredentials, resultCode, MessengerMode.DONT_REQUIRE_LISTENER);
 		}
 	}
 	
@@ -474,6 +485,11 @@ public class WebServerConnector : MonoBehaviour {
 			} else {
 				Messenger<int>.Broadcast("OnLoginResponseWithError", resultCode, MessengerMode.DONT_REQUIRE_LISTENER);
 			}
+		} else {
+			if (response["resultCode"] != null) {
+				resultCode = response["resultCode"].AsInt;
+			}
+			Messenger<int>.Broadcast("OnLoginResponseWithError", resultCode, MessengerMode.DONT_REQUIRE_LISTENER);
 		}
 	}
 	
@@ -565,7 +581,7 @@ public class WebServerConnector : MonoBehaviour {
 		bytesToEncode = Encoding.UTF8.GetBytes (AddPercentageEncoding(urlStr));
 		string urlStrStr = Convert.ToBase64String (bytesToEncode);
 		
-		string url = apiBaseUrl + "&action=" + action + "&data=" + urlStrStr;
+		string url = "&action=" + action + "&data=" + urlStrStr;
 		
 		if (addHash) {
 			string string2hash = "mobile" + action + urlparmStr + sessionToken;
