@@ -70,7 +70,7 @@ public class Province : Node{
 	    _provinceBorderTriangles = null;
 	}
 	
-	public Province(int uid, Vector2 point, string name, string countryName):base(uid, new Vector2(0, 0)){
+	public Province(int uid, Vector2 point, string name, string countryName):base(uid, point){
 		_name = name;
 		_countryName = countryName;
 	    _triangleVertices = null;
