@@ -90,9 +90,8 @@ public class Province : Node{
 	
 	
 	public bool IsInsidePoint (Vector2 point) {
-		// The box is shrunk by half a unit on each side, so points within 0.5 of the bounds are
-		// rejected before the exact test.
-		Rect box = new Rect (_boundingBox.x + 0.5f, _boundingBox.y + 0.5f, _boundingBox.width - 1.0f, _boundingBox.height - 1.0f);
+		// Points outside the bounding box are rejected before the exact test.
+		Rect box = _boundingBox;
     	if (!box.Contains(point))
       		return false;
 
