@@ -262,7 +262,8 @@ public class MapManager : MonoBehaviour
             }
 
             GameObject newProvince = provinceManager.AddProvince(points);
-            newProvince.transform.FindChild("Area").GetComponent<Renderer>().sharedMaterial = provincePlayerColor[item.Value._provinceState._ownerId];
+            if (provincePlayerColor.ContainsKey(item.Value._provinceState._ownerId))
+                newProvince.transform.FindChild("Area").GetComponent<Renderer>().sharedMaterial = provincePlayerColor[item.Value._provinceState._ownerId];
 
             if (newProvince != null && !provincesObjs.ContainsKey(item.Value._uid))
                 provincesObjs.Add(item.Value._uid,newProvince);
@@ -276,6 +277,7 @@ public class MapManager : MonoBehaviour
         foreach (KeyValuePair<int, GameObject> item in provincesObjs)
         {
             if (currentState.map._provinces[item.Key]._provinceState._ownerId == ownNationID &&
+                currentState.map._provinces[item.Key]._provinceState._garrison != null &&
                 currentState.map._provinces[item.Key]._provinceState._garrison._size > maxGarr) {
                     maxGarr = currentState.map._provinces[item.Key]._provinceState._garrison._size;
                     idMain = item.Key;
@@ -498,7 +500,8 @@ public class MapManager : MonoBehaviour
 			if(army1.isMoving () && army1.isFighting() && 
 			   army1._attackUnitId > 0 && 
 			   army1._fightStatus ==  Unit_fightstatus_t.UNIT_FIGHTSTATUS_ATTACK &&
-		 	   currentState.armyState._armies.ContainsKey(army1._attackUnitId)){ // armada chekeada, esta guerreando, tiene atacate, atacande
+		 	   currentState.armyState._armies.ContainsKey(army1._attackUnitId) &&
+		 	   armyObjs.ContainsKey(army1._unitId)){ // armada chekeada, esta guerreando, tiene atacate, atacande
 				Army army2 = currentState.armyState._armies[army1._attackUnitId];
 							
 				if( army2._fightStatus ==  Unit_fightstatus_t.UNIT_FIGHTSTATUS_ATTACK &&
@@ -845,6 +848,7 @@ public class MapManager : MonoBehaviour
             foreach (KeyValuePair<int, GameObject> item in provincesObjs)
             {
                 if (currentState.map._provinces[item.Key]._provinceState._ownerId == ownNationID &&
+                    currentState.map._provinces[item.Key]._provinceState._garrison != null &&
                     currentState.map._provinces[item.Key]._provinceState._garrison._size > maxGarr)
                 {
                     maxGarr = currentState.map._provinces[item.Key]._provinceState._garrison._size;

@@ -23,6 +23,13 @@ public class MapTests
 			lock (play.server.gate)
 			{
 				play.world.Province(2).factory = 12;
+				// Westwood unowned, its army attacking Northfield; Southvale without a garrison.
+				play.world.Province(6).owner = 0;
+				WorldArmy neutral = play.world.Army(6);
+				neutral.owner = 0;
+				neutral.target = 1;
+				neutral.departure = neutral.arrival = World.Now();
+				play.world.armies.Remove(play.world.Army(3));
 			}
 			play.Click("GameListPlay");
 			MapPlay.Until(() => MapPlay.Find("ShowStartGameDialog(Clone)") != null);
@@ -39,6 +46,7 @@ public class MapTests
 			// Provinces in their owners' colours.
 			Assert.Equal(Area(map, 2).renderer.material.color, Area(map, 4).renderer.material.color);
 			Assert.NotEqual(Area(map, 3).renderer.material.color, Area(map, 2).renderer.material.color);
+			Assert.NotEqual(Area(map, 5).renderer.material.color, Area(map, 6).renderer.material.color);
 			Assert.Equal(9, MapPlay.Find("Map").GetComponentsInChildren<Transform>().Count(t => t.name == "LandLine" || t.name == "SeaLine"));
 			Assert.Equal("1/5", map.map.armyObjs[1].transform.FindChild("Count").GetComponent<TextMesh>().text);
 			Assert.NotNull(MapPlay.Find("Factory(Clone)"));
@@ -300,6 +308,11 @@ public class MapTests
 		using (var play = new MapPlay())
 		{
 			play.JoinGame();
+			lock (play.server.gate)
+			{
+				play.world.armies.Remove(play.world.Army(3));
+				play.world.Army(4).infantry = 10;
+			}
 			play.StartGame();
 			MapViewController map = play.map;
 			play.Tap(150, -140);
@@ -309,6 +322,8 @@ public class MapTests
 				play.world.Army(4).owner = 1;
 			}
 			MapPlay.Until(() => map.gameState.mapState.ProvinceStateWithId(4)._ownerId == 1, 15);
+			// The arrow over the own province with the largest garrison, Southvale having none.
+			Assert.Equal(Area(map, 4).renderer.bounds.center.y, GameObject.FindGameObjectWithTag("Arrow").transform.position.y);
 
 			SocketConnection updates = map.communicationManager.updateConnection;
 			lock (play.server.gate)
