@@ -1072,13 +1072,13 @@ public class MapManager : MonoBehaviour
                     currentObject.GetComponent<UnitScale>().offsetPos = new Vector3(currentObject.GetComponent<UnitScale>().offsetPos.x + direction.x * value, currentObject.GetComponent<UnitScale>().offsetPos.y + direction.y * value, currentObject.GetComponent<UnitScale>().offsetPos.z);
                 }
 
-                // Offsets larger than maxDistance or smaller than minDistance are divided by
-                // magnitude times the limit. Offsets of 0.001 or less are left as they are.
+                // Offsets larger than maxDistance or smaller than minDistance are scaled to that
+                // limit. Offsets of 0.001 or less are left as they are.
                 float vecMag = currentObject.GetComponent<UnitScale>().offsetPos.magnitude;
                 if (vecMag > maxDistance) {
-                    currentObject.GetComponent<UnitScale>().offsetPos = new Vector3(currentObject.GetComponent<UnitScale>().offsetPos.x / (vecMag * maxDistance), currentObject.GetComponent<UnitScale>().offsetPos.y / (vecMag * maxDistance), currentObject.GetComponent<UnitScale>().offsetPos.z);
+                    currentObject.GetComponent<UnitScale>().offsetPos = new Vector3(currentObject.GetComponent<UnitScale>().offsetPos.x / vecMag * maxDistance, currentObject.GetComponent<UnitScale>().offsetPos.y / vecMag * maxDistance, currentObject.GetComponent<UnitScale>().offsetPos.z);
                 } else if (vecMag > 0.001f && vecMag < minDistance) {
-                    currentObject.GetComponent<UnitScale>().offsetPos = new Vector3(currentObject.GetComponent<UnitScale>().offsetPos.x / (vecMag * minDistance), currentObject.GetComponent<UnitScale>().offsetPos.y / (vecMag * minDistance), currentObject.GetComponent<UnitScale>().offsetPos.z);
+                    currentObject.GetComponent<UnitScale>().offsetPos = new Vector3(currentObject.GetComponent<UnitScale>().offsetPos.x / vecMag * minDistance, currentObject.GetComponent<UnitScale>().offsetPos.y / vecMag * minDistance, currentObject.GetComponent<UnitScale>().offsetPos.z);
                 }
 
 

@@ -23,13 +23,15 @@ public class MapTests
 			lock (play.server.gate)
 			{
 				play.world.Province(2).factory = 12;
-				// Westwood unowned, its army attacking Northfield; Southvale without a garrison.
+				// Westwood unowned, its army attacking Northfield; Southvale without a garrison, an army
+				// marching there from Northfield for an hour.
 				play.world.Province(6).owner = 0;
 				WorldArmy neutral = play.world.Army(6);
 				neutral.owner = 0;
 				neutral.target = 1;
 				neutral.departure = neutral.arrival = World.Now();
 				play.world.armies.Remove(play.world.Army(3));
+				play.world.armies.Add(new WorldArmy { id = 7, owner = 1, location = 1, infantry = 1, target = 3, departure = World.Now(), arrival = World.Now() + 3600000 });
 			}
 			play.Click("GameListPlay");
 			MapPlay.Until(() => MapPlay.Find("ShowStartGameDialog(Clone)") != null);
@@ -50,6 +52,9 @@ public class MapTests
 			Assert.Equal(9, MapPlay.Find("Map").GetComponentsInChildren<Transform>().Count(t => t.name == "LandLine" || t.name == "SeaLine"));
 			Assert.Equal("1/5", map.map.armyObjs[1].transform.FindChild("Count").GetComponent<TextMesh>().text);
 			Assert.NotNull(MapPlay.Find("Factory(Clone)"));
+			// The marching army's marker is spread from its garrison's by more than the least distance.
+			float spread = ((Vector2)map.map.armyObjs[1].transform.position - (Vector2)map.map.armyObjs[7].transform.position).magnitude;
+			Assert.True(spread > map.map.min * Mathf.Sqrt(Camera.main.orthographicSize * map.map.scaleFactor), spread.ToString());
 			// The arrow bobs over Northfield, the own province with the largest garrison, selected.
 			Vector3 arrow = GameObject.FindGameObjectWithTag("Arrow").transform.position;
 			Assert.True(Mathf.Abs(Area(map, 1).renderer.bounds.center.x - arrow.x) <= 30 && Area(map, 1).renderer.bounds.center.y == arrow.y);
