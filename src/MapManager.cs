@@ -928,7 +928,7 @@ public class MapManager : MonoBehaviour
 
                 if (overlaps) {
                     if (firstNonOverlapIndex > 0) {
-                        provinceCluster = (ArrayList)clusters[firstNonOverlapIndex];
+                        provinceCluster.AddRange((ArrayList)clusters[firstNonOverlapIndex]);
                         clusters.RemoveAt(firstNonOverlapIndex);
                         firstNonOverlapIndex = i;
                     } else {
@@ -1032,7 +1032,7 @@ public class MapManager : MonoBehaviour
                 }
                 else if (clusterTwo.GetComponent<UnitScale>().isMoveable)
                 {
-                    clusterTwo.transform.position = new Vector3(clusterTwo.transform.position.x + 5 * scale, clusterTwo.transform.position.y, clusterTwo.transform.position.z);
+                    clusterTwo.transform.position = new Vector3(clusterTwo.transform.position.x - 5 * scale, clusterTwo.transform.position.y, clusterTwo.transform.position.z);
                 }
                 else return;
             }
