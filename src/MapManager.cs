@@ -698,7 +698,7 @@ public class MapManager : MonoBehaviour
                         armyObjs.Remove(army._unitId);
                     }
 
-                    if (army._size <= 0 && !army.isFighting())
+                    else if (army._size <= 0 && !army.isFighting())
                     {
                         Destroy(armyObjs[army._unitId]);
                         armyObjs.Remove(army._unitId);
@@ -722,7 +722,7 @@ public class MapManager : MonoBehaviour
     {
         yield return new WaitForSeconds(.1f);
         obj.GetComponent<PlayUnitAnimation>().StartAnimation();
-        StopCoroutine("SetAnimation");
+        yield break;
     }
 
     /// <summary>
