@@ -58,6 +58,7 @@ public class MapManager : MonoBehaviour
     
     void StartMapUpdate()
     {
+        StopMapUpdate();
         StartCoroutine("MapUpdate");
     }
     
@@ -68,7 +69,8 @@ public class MapManager : MonoBehaviour
     
     /// <summary>
     /// The loop is started and stopped by name, because StopCoroutine with a string only stops
-    /// coroutines started with the same string.
+    /// coroutines started with the same string. Starting stops a running loop first, since the
+    /// engine also calls this with false after Awake, before Start.
     /// </summary>
     public void OnApplicationPause(bool paused)
     {
