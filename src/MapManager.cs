@@ -214,9 +214,9 @@ public class MapManager : MonoBehaviour
         // UVs above 1 make the sea texture repeat 25 times across and 20 times down, which relies
         // on a repeat wrap mode in the Sea material.
         Vector2[] newUV = new Vector2[4];
-        newUV[0] = new Vector2(0, 20);
-        newUV[1] = new Vector2(25, 20);
-        newUV[2] = new Vector2(0, 0);
+        newUV[0] = new Vector2(0, 0);
+        newUV[1] = new Vector2(0, 20);
+        newUV[2] = new Vector2(25, 20);
         newUV[3] = new Vector2(25, 0);
 
 		// Two triangles over vertices 0-1-2 and 0-2-3 cover the quad. Their winding decides which
