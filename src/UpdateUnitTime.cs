@@ -75,7 +75,7 @@ public class UpdateUnitTime : MonoBehaviour {
   private void UpdateAnimation() {
     // Nothing changes while the army is not moving. Fighting stops the march animation and hides
     // the countdown; otherwise both are on. Values are only written when they differ.
-    if (army.isMoving ()) {
+    if (army != null && army.isMoving ()) {
       if (army.isFighting ()) {
         if (anim.GetBool ("isAnimated")) {
           anim.SetBool ("isAnimated", false);
