@@ -28,9 +28,18 @@ public class ArmyManager : MonoBehaviour
     public GameObject AddTank(Vector2 pos, int playerID, Color color)
     {
         Vector3 unitPosition = new Vector3(pos.x, pos.y * -1, -10);
-        GameObject unit = (GameObject)Instantiate(unitPrefab, unitPosition, Quaternion.identity);
+        GameObject unit = (GameObject)Instantiate(unitTankPrefab, unitPosition, Quaternion.identity);
 
         unit.transform.parent = map.transform;
+
+        Renderer mesh = unit.transform.Find("unit_barrel").GetComponent<Renderer>();
+        if (!unitColors.ContainsKey(playerID))
+        {
+            Material m = new Material(mesh.material);
+            m.color = color;
+            unitColors.Add(playerID, m);
+        }
+        mesh.sharedMaterial = unitColors[playerID];
 
         return unit;
     }
