@@ -41,7 +41,7 @@ public class MeshToNGUIArmyView : MonoBehaviour
 			currentObj.transform.localScale = Vector3.one;
 			currentObj.transform.localPosition = Vector3.zero;
 			
-			Mesh mesh = currentObj.GetComponent<MeshFilter>().mesh;
+			Mesh mesh = currentObj.GetComponent<MeshFilter>().sharedMesh;
 			Vector3 center = mesh.bounds.center;
 			Vector3 v = currentObj.transform.position - center;
 			
@@ -71,6 +71,8 @@ public class MeshToNGUIArmyView : MonoBehaviour
 		// so shapes do not pile up.
 		if (!isInit){
 			if (currentObj != null){
+				if (currentObj.renderer.sharedMaterial != mat)
+					Destroy(currentObj.renderer.sharedMaterial);
 				NGUITools.Destroy(currentObj);
 			}
 			isInit = true;

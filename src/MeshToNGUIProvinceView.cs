@@ -45,7 +45,7 @@ public class MeshToNGUIProvinceView : MonoBehaviour
             currentObj.layer = 8;
             currentObj.transform.localScale = Vector3.one;
             currentObj.transform.localPosition = Vector3.zero;
-            Mesh mesh = currentObj.GetComponent<MeshFilter>().mesh;
+            Mesh mesh = currentObj.GetComponent<MeshFilter>().sharedMesh;
             // Shifts the copy by its mesh bounds centre so the shape sits around ProvinceMap
             // rather than at its map coordinates.
             var center = mesh.bounds.center;
@@ -79,6 +79,10 @@ public class MeshToNGUIProvinceView : MonoBehaviour
         {
             if (currentObj != null)
             {
+                if (currentObj.renderer.sharedMaterial != mat)
+                {
+                    Destroy(currentObj.renderer.sharedMaterial);
+                }
                 NGUITools.Destroy(currentObj);
             }
             isInit = true;
