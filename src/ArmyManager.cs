@@ -32,15 +32,6 @@ public class ArmyManager : MonoBehaviour
 
         unit.transform.parent = map.transform;
 
-        Renderer mesh = unit.transform.Find("unit_barrel").GetComponent<Renderer>();
-        if (!unitColors.ContainsKey(playerID))
-        {
-            Material m = new Material(mesh.material);
-            m.color = color;
-            unitColors.Add(playerID, m);
-        }
-        mesh.sharedMaterial = unitColors[playerID];
-
         return unit;
     }
 
