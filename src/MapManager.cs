@@ -58,6 +58,7 @@ public class MapManager : MonoBehaviour
     
     void StartMapUpdate()
     {
+        StopMapUpdate();
         StartCoroutine("MapUpdate");
     }
     
@@ -68,7 +69,8 @@ public class MapManager : MonoBehaviour
     
     /// <summary>
     /// The loop is started and stopped by name, because StopCoroutine with a string only stops
-    /// coroutines started with the same string.
+    /// coroutines started with the same string. Starting stops a running loop first, since the
+    /// engine also calls this with false after Awake, before Start.
     /// </summary>
     public void OnApplicationPause(bool paused)
     {
@@ -212,9 +214,9 @@ public class MapManager : MonoBehaviour
         // UVs above 1 make the sea texture repeat 25 times across and 20 times down, which relies
         // on a repeat wrap mode in the Sea material.
         Vector2[] newUV = new Vector2[4];
-        newUV[0] = new Vector2(0, 20);
-        newUV[1] = new Vector2(25, 20);
-        newUV[2] = new Vector2(0, 0);
+        newUV[0] = new Vector2(0, 0);
+        newUV[1] = new Vector2(0, 20);
+        newUV[2] = new Vector2(25, 20);
         newUV[3] = new Vector2(25, 0);
 
 		// Two triangles over vertices 0-1-2 and 0-2-3 cover the quad. Their winding decides which
@@ -262,7 +264,8 @@ public class MapManager : MonoBehaviour
             }
 
             GameObject newProvince = provinceManager.AddProvince(points);
-            newProvince.transform.FindChild("Area").GetComponent<Renderer>().sharedMaterial = provincePlayerColor[item.Value._provinceState._ownerId];
+            if (provincePlayerColor.ContainsKey(item.Value._provinceState._ownerId))
+                newProvince.transform.FindChild("Area").GetComponent<Renderer>().sharedMaterial = provincePlayerColor[item.Value._provinceState._ownerId];
 
             if (newProvince != null && !provincesObjs.ContainsKey(item.Value._uid))
                 provincesObjs.Add(item.Value._uid,newProvince);
@@ -276,6 +279,7 @@ public class MapManager : MonoBehaviour
         foreach (KeyValuePair<int, GameObject> item in provincesObjs)
         {
             if (currentState.map._provinces[item.Key]._provinceState._ownerId == ownNationID &&
+                currentState.map._provinces[item.Key]._provinceState._garrison != null &&
                 currentState.map._provinces[item.Key]._provinceState._garrison._size > maxGarr) {
                     maxGarr = currentState.map._provinces[item.Key]._provinceState._garrison._size;
                     idMain = item.Key;
@@ -498,7 +502,8 @@ public class MapManager : MonoBehaviour
 			if(army1.isMoving () && army1.isFighting() && 
 			   army1._attackUnitId > 0 && 
 			   army1._fightStatus ==  Unit_fightstatus_t.UNIT_FIGHTSTATUS_ATTACK &&
-		 	   currentState.armyState._armies.ContainsKey(army1._attackUnitId)){ // armada chekeada, esta guerreando, tiene atacate, atacande
+		 	   currentState.armyState._armies.ContainsKey(army1._attackUnitId) &&
+		 	   armyObjs.ContainsKey(army1._unitId)){ // armada chekeada, esta guerreando, tiene atacate, atacande
 				Army army2 = currentState.armyState._armies[army1._attackUnitId];
 							
 				if( army2._fightStatus ==  Unit_fightstatus_t.UNIT_FIGHTSTATUS_ATTACK &&
@@ -695,7 +700,7 @@ public class MapManager : MonoBehaviour
                         armyObjs.Remove(army._unitId);
                     }
 
-                    if (army._size <= 0 && !army.isFighting())
+                    else if (army._size <= 0 && !army.isFighting())
                     {
                         Destroy(armyObjs[army._unitId]);
                         armyObjs.Remove(army._unitId);
@@ -719,7 +724,7 @@ public class MapManager : MonoBehaviour
     {
         yield return new WaitForSeconds(.1f);
         obj.GetComponent<PlayUnitAnimation>().StartAnimation();
-        StopCoroutine("SetAnimation");
+        yield break;
     }
 
     /// <summary>
@@ -845,6 +850,7 @@ public class MapManager : MonoBehaviour
             foreach (KeyValuePair<int, GameObject> item in provincesObjs)
             {
                 if (currentState.map._provinces[item.Key]._provinceState._ownerId == ownNationID &&
+                    currentState.map._provinces[item.Key]._provinceState._garrison != null &&
                     currentState.map._provinces[item.Key]._provinceState._garrison._size > maxGarr)
                 {
                     maxGarr = currentState.map._provinces[item.Key]._provinceState._garrison._size;
@@ -924,7 +930,7 @@ public class MapManager : MonoBehaviour
 
                 if (overlaps) {
                     if (firstNonOverlapIndex > 0) {
-                        provinceCluster = (ArrayList)clusters[firstNonOverlapIndex];
+                        provinceCluster.AddRange((ArrayList)clusters[firstNonOverlapIndex]);
                         clusters.RemoveAt(firstNonOverlapIndex);
                         firstNonOverlapIndex = i;
                     } else {
@@ -1028,7 +1034,7 @@ public class MapManager : MonoBehaviour
                 }
                 else if (clusterTwo.GetComponent<UnitScale>().isMoveable)
                 {
-                    clusterTwo.transform.position = new Vector3(clusterTwo.transform.position.x + 5 * scale, clusterTwo.transform.position.y, clusterTwo.transform.position.z);
+                    clusterTwo.transform.position = new Vector3(clusterTwo.transform.position.x - 5 * scale, clusterTwo.transform.position.y, clusterTwo.transform.position.z);
                 }
                 else return;
             }
@@ -1068,13 +1074,13 @@ public class MapManager : MonoBehaviour
                     currentObject.GetComponent<UnitScale>().offsetPos = new Vector3(currentObject.GetComponent<UnitScale>().offsetPos.x + direction.x * value, currentObject.GetComponent<UnitScale>().offsetPos.y + direction.y * value, currentObject.GetComponent<UnitScale>().offsetPos.z);
                 }
 
-                // Offsets larger than maxDistance or smaller than minDistance are divided by
-                // magnitude times the limit. Offsets of 0.001 or less are left as they are.
+                // Offsets larger than maxDistance or smaller than minDistance are scaled to that
+                // limit. Offsets of 0.001 or less are left as they are.
                 float vecMag = currentObject.GetComponent<UnitScale>().offsetPos.magnitude;
                 if (vecMag > maxDistance) {
-                    currentObject.GetComponent<UnitScale>().offsetPos = new Vector3(currentObject.GetComponent<UnitScale>().offsetPos.x / (vecMag * maxDistance), currentObject.GetComponent<UnitScale>().offsetPos.y / (vecMag * maxDistance), currentObject.GetComponent<UnitScale>().offsetPos.z);
+                    currentObject.GetComponent<UnitScale>().offsetPos = new Vector3(currentObject.GetComponent<UnitScale>().offsetPos.x / vecMag * maxDistance, currentObject.GetComponent<UnitScale>().offsetPos.y / vecMag * maxDistance, currentObject.GetComponent<UnitScale>().offsetPos.z);
                 } else if (vecMag > 0.001f && vecMag < minDistance) {
-                    currentObject.GetComponent<UnitScale>().offsetPos = new Vector3(currentObject.GetComponent<UnitScale>().offsetPos.x / (vecMag * minDistance), currentObject.GetComponent<UnitScale>().offsetPos.y / (vecMag * minDistance), currentObject.GetComponent<UnitScale>().offsetPos.z);
+                    currentObject.GetComponent<UnitScale>().offsetPos = new Vector3(currentObject.GetComponent<UnitScale>().offsetPos.x / vecMag * minDistance, currentObject.GetComponent<UnitScale>().offsetPos.y / vecMag * minDistance, currentObject.GetComponent<UnitScale>().offsetPos.z);
                 }
 
 
