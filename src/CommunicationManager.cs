@@ -788,6 +788,9 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 		}
 		else
 		{
+			// A resume also comes without a pause before it: running loops are stopped first, so one of each runs.
+			StopCoroutine("ProcessActionInQueue");
+			StopCoroutine("ProcessUpdateInQueue");
 			StartCoroutine("ProcessActionInQueue");	
 			StartCoroutine("ProcessUpdateInQueue");	
 		}
