@@ -265,8 +265,8 @@ public partial class Localization : MonoBehaviour
         
         key = ProcessKey(key);
         
-        // A key repeated in the file makes Dictionary.Add throw, which ends parsing at that line.
-        table.Add(key, value);
+        // A key repeated in the file takes its last value.
+        table[key] = value;
       }
     }
     this.bIsStillLoadingFile = false;
