@@ -392,6 +392,7 @@ public class ProvinceListCell : MonoBehaviour
 		NGUITools.SetActive(speedupButton.transform.parent.gameObject,activeSpeedup);
 
 		speedupButton.enabled = !(isTankOrInfantry && locked == true);
+		speedupButton.collider.enabled = speedupButton.enabled;
 		
 	
 		int itemId = 0;

@@ -126,6 +126,15 @@ public class MapTests
 		using (var play = new MapPlay())
 		{
 			play.JoinGame();
+			lock (play.server.gate)
+			{
+				// Northfield's tank order, its factory now below the tanks' level: a locked order.
+				WorldProvince north = play.world.Province(1);
+				north.factory = 10;
+				north.production = World.PRODUCTION_TANK;
+				north.productionStart = World.Now();
+				north.productionEnd = north.productionStart + 120000;
+			}
 			play.StartGame();
 			StandInUser user = play.server.users[UserManager.Instance.userCredentials.SiteUserIdAsInt()];
 			play.Click("ProvinceListButton");
@@ -133,6 +142,7 @@ public class MapTests
 			Assert.Null(MapPlay.Find("Table/000002"));
 			MapPlay.Frames(0.2f);
 			Assert.Equal("Southvale", play.Text("Table/000001/Name"));
+			Assert.False(MapPlay.Find("Table/000000/ButtonContainer/Button").GetComponent<Collider>().enabled);
 			play.Click("ProvinceList/InfoButton");
 			Assert.Equal("PROVINCES", play.Text("ProvinceListInfo(Clone)/Window/WindowContainer/InfoTitel1"));
 			play.Click("ProvinceListInfo(Clone)/ButtonOK/Background");
