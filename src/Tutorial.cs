@@ -280,6 +280,10 @@ public class Tutorial
 
 	public void Reset()
 	{
+		foreach( string key in tutorialState.Keys)
+		{
+			UnityEngine.PlayerPrefs.DeleteKey(key);
+		}
 		tutorialState.Clear();
 		SaveTutorialState();
 	}

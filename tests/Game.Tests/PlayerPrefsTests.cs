@@ -100,7 +100,7 @@ public class PlayerPrefsTests : IDisposable
 	}
 
 	[Fact]
-	public void ShownTopicsSurviveANewTutorialWithTheirFirstTimestamp ()
+	public void ShownTopicsSurviveANewTutorialWithTheirFirstTimestampUntilAReset ()
 	{
 		Tutorial tutorial = new Tutorial (7, "General", true);
 		Assert.False (tutorial.HaveShownTopic ("welcome"));
@@ -115,5 +115,8 @@ public class PlayerPrefsTests : IDisposable
 		Assert.Equal ("first", next.WhenFinishedTopic ("ranking"));
 		Assert.Equal ("first", PlayerPrefs.GetString ("ranking"));
 		Assert.False (next.HaveShownTopic ("closing"));
+
+		next.Reset ();
+		Assert.False (new Tutorial (7, "General", false).HaveShownTopic ("welcome"));
 	}
 }
