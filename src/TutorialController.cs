@@ -68,7 +68,7 @@ public class TutorialController : MonoBehaviour
 				InfoDialogViewController.Instance.ShowMoveArmyDialog("OkTutorialButtonPressed");
 				break;
 			case "move_units2":
-				InfoDialogViewController.Instance.ShowSelectNumUnitsDialog("OkButtovnPressed");
+				InfoDialogViewController.Instance.ShowSelectNumUnitsDialog("OkTutorialButtonPressed");
 				break;
 			case "move_unit_started":
 				InfoDialogViewController.Instance.ShowArmyRouteDialog("OkTutorialButtonPressed");

@@ -114,6 +114,10 @@ public class MenuTests : IDisposable
 		ClickDialog("ButtonOKContainer/Background");
 		Assert.True(Dialog == null);
 		Assert.False(TutorialController.Instance.TutorialHasBeenFinished());
+		// The map's topic on the number of units ends on its OK like the others.
+		TutorialController.Instance.PresentTopic("move_units2");
+		ClickDialog("ButtonOK/Background");
+		Assert.Null(TutorialController.Instance.presentContent);
 
 		// Another device: a new account, whose user skips the tutorial.
 		File.Delete(prefs);
