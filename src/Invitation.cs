@@ -38,7 +38,7 @@ public class Invitation
 
 public class InvitationManager : MonoBehaviour {
 	public static InvitationManager Instance;
-	private ArrayList invitations;
+	private ArrayList invitations = new ArrayList();
 	
 	public InvitationManager() {}
 	

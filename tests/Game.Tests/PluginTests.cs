@@ -37,6 +37,7 @@ public class PluginTests
 		GameObject go = new GameObject("InvitationManager");
 		try {
 			InvitationManager manager = go.AddComponent<InvitationManager>();
+			Assert.Null(manager.GetInvitationForGameId("12"));
 			string invitations = "[{\"gameID\":\"11\",\"invitingUserID\":7,\"invitingUser\":\"ann\",\"password\":\"pw\",\"tstamp\":100},"
 				+ "{\"gameID\":\"12\",\"invitingUserID\":8,\"invitingUser\":\"bob\",\"password\":\"\",\"tstamp\":300},"
 				+ "{\"gameID\":\"13\",\"invitingUserID\":9,\"invitingUser\":\"cid\",\"password\":\"\",\"tstamp\":200}]";
