@@ -275,9 +275,11 @@ public class InboxViewController : ViewController {
 		string dateStr = message.date().ToString("dd.MM.yy HH:mm");
 		
 		cell.dateLabel.text = dateStr;
-		cell.titleLabel.text = player._name;
 		cell.descriptionLabel.text = message._title;
-		cell.playerImageView.color = GetPlayerColor(player._primaryColor);
+		if (player != null) {
+			cell.titleLabel.text = player._name;
+			cell.playerImageView.color = GetPlayerColor(player._primaryColor);
+		}
 		cell.profile = player;
 
 		if (incoming) {

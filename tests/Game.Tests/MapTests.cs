@@ -220,6 +220,8 @@ public class MapTests
 				league.userId = 999;
 				league.lastLogin = new System.DateTimeOffset(2026, 12, 1, 12, 0, 0, System.TimeSpan.Zero).ToUnixTimeMilliseconds();
 				play.world.Send(2, 1, "Hello", "How are you?", World.Now());
+				// From a nation the player table doesn't hold.
+				play.world.Send(9, 1, "Old news", "", World.Now() - 60000);
 			}
 			play.StartGame();
 
@@ -237,7 +239,7 @@ public class MapTests
 			MapPlay.Find("ComposeMessage/BackgroundPanel/TitleInput").GetComponent<UIInput>().value = "Peace?";
 			play.Click("ComposeMessage/BackgroundPanel/SendButton");
 			MapPlay.Until(() => play.world.messages.Any(m => m.sender == 1 && m.receiver == 2 && m.title == "Peace?"));
-			MapPlay.Until(() => MenuView.Instance.isTweenEnd && play.map.gameState.diplomacyState._messages.Count == 2);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd && play.map.gameState.diplomacyState._messages.Count == 3);
 
 			play.Click("OutboxButton");
 			MapPlay.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Outbox/Table/000000") != null);
@@ -246,7 +248,8 @@ public class MapTests
 			MapPlay.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("InboxButton") != null);
 
 			play.Click("InboxButton");
-			MapPlay.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Inbox/Table/000000") != null);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Inbox/Table/000001") != null);
+			Assert.Equal("Old news", play.Text("Inbox/Table/000001/Discription"));
 			play.Click("Inbox/Table/000000/DiplomacyCell");
 			MapPlay.Until(() => MenuView.Instance.isTweenEnd && play.world.messages[0].read);
 			Assert.Equal("How are you?", MapPlay.Find("ComposeMessage/BackgroundPanel/TextInput").GetComponent<UIInput>().value);
