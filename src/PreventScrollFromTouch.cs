@@ -7,10 +7,11 @@ public class PreventScrollFromTouch : MonoBehaviour {
 
 	private void OnDragStart () {
 		isInput = false;
+		StopCoroutine("FreeInputField");
 	}
 	
 	private void OnDragEnd () {
-		StartCoroutine(FreeInputField());
+		StartCoroutine("FreeInputField");
 	}
 	
 	public IEnumerator FreeInputField () {

@@ -32,6 +32,32 @@ public class PluginTests
 	}
 
 	[Fact]
+	public void ADraggedInputStaysUnselectedUntilTwoSecondsAfterTheLastDrag()
+	{
+		GameObject go = new GameObject("Input");
+		try {
+			UIInput input = go.AddComponent<UIInput>();
+			go.AddComponent<PreventScrollFromTouch>();
+			go.SendMessage("OnDragStart");
+			go.SendMessage("OnDragEnd");
+			Engine.Step(1.5f);
+			go.SendMessage("OnDragStart");
+			Engine.Step(1f);
+			input.isSelected = true;
+			Engine.Step(0.1f);
+			Assert.False(input.isSelected);
+
+			go.SendMessage("OnDragEnd");
+			Engine.Step(2.1f);
+			input.isSelected = true;
+			Engine.Step(0.1f);
+			Assert.True(input.isSelected);
+		} finally {
+			Engine.Reset();
+		}
+	}
+
+	[Fact]
 	public void InvitationsComeFromInventoryItem276NewestFirstWithoutGamesInTheList()
 	{
 		GameObject go = new GameObject("InvitationManager");
