@@ -296,11 +296,11 @@ public class InboxViewController : ViewController {
 	
 	protected void OnCellClicked (int row) {
 		
-		// An out-of-range row or a null entry is ignored.
-		if (row < 0 || entries.Count <= row || entries[row] == null) {
+		// An out-of-range row or a null cell is ignored.
+		if (row < 0 || cells.Count <= row || cells[row] == null) {
 			return;
 		}
-		Message message = (Message)entries[row];
+		Message message = cells[row].message;
 
 		ReadMessageAction readMessageAction = ReadMessageAction.ActionWithMessage(message._messageId);
 			
