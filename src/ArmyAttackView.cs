@@ -140,7 +140,7 @@ public class ArmyAttackView : MonoBehaviour
 
     void OnTankValueChanged()
     {
-        int val = (int)(currentTankCount * tSlider.value);
+        int val = Mathf.RoundToInt(currentTankCount * tSlider.value);
         changedTankCount = val;
         tCountLabel.text = val.ToString();
 

@@ -139,7 +139,7 @@ public class ArmyMoveView : MonoBehaviour
 
     void OnTankValueChanged()
     {
-        int val = (int)(currentTankCount * tSlider.value);
+        int val = Mathf.RoundToInt(currentTankCount * tSlider.value);
         changedTankCount = val;
         tCountLabel.text = val.ToString();
 
