@@ -201,7 +201,7 @@ public class DiplomacyViewController : ViewController {
 		
 		gameLabel.text = Localization.Instance.Get("Game #%d",gameState.gameMetaInfo.gameID);
 
-		TweenColor mailButtonTimer = null;
+		TweenColor mailButtonTimer = mailButton.GetComponent<TweenColor>();
 
 		// Unread mail makes the mail button pulse between its default color and half alpha, each
 		// half-cycle taking 0.5 s.
