@@ -186,9 +186,11 @@ public class InboxViewController : ViewController {
 	
 	private void OnStateChanged(GameState state, GameStateType type)
 	{
-		if (type == GameStateType.STATE_TYPE_DIPLOMACY)
+		// Polling starts over at once, as on resume, while this view is the current one.
+		if (type == GameStateType.STATE_TYPE_DIPLOMACY && ApplicationController.Instance.currentViewController.instanceID == instanceID)
 		{
-			UpdateView();
+			StopUpdateView();
+			StartUpdateView();
 		}
 	}
 	

@@ -39,8 +39,9 @@ public class OutboxViewController : InboxViewController
 	}
 	
 	void OnStateChanged(GameState state, GameStateType type) {
-		if (type == GameStateType.STATE_TYPE_DIPLOMACY) {
-			UpdateView();
+		if (type == GameStateType.STATE_TYPE_DIPLOMACY && ApplicationController.Instance.currentViewController.instanceID == instanceID) {
+			StopUpdateView();
+			StartUpdateView();
 		}
 	}
 
