@@ -224,9 +224,10 @@ public class InboxViewController : ViewController {
 					cellObjs.Add(NGUITools.AddChild(table.gameObject, cellPrefab));
 					cells.Add(cellObjs[i].GetComponent<MailCustomCell>());
 
-					// Six-digit zero padding keeps name order equal to creation order. For
-					// example, row 7 becomes "000007", which sorts after the header's "00000".
-					cellObjs[i].name = string.Format("{0:000000}", i);
+					// Numbered by the messages given a cell, which a removed cell doesn't lower,
+					// with six-digit zero padding, so name order stays creation order. For example,
+					// the 8th becomes "000007", which sorts after the header's "00000".
+					cellObjs[i].name = string.Format("{0:000000}", messagesInbox.Count - 1);
 					cells[i].messageID = message._messageId;
 
 					cells[i].message = message;

@@ -161,9 +161,10 @@ public class OutboxViewController : InboxViewController
                     cellObjs.Add(NGUITools.AddChild(this.table.gameObject, this.cellPrefab));
                     int index = cellObjs.Count - 1;
                     cells.Add(cellObjs[index].GetComponent<MailCustomCell>());
-                    // Zero-padded to six digits so names follow creation order as strings; index 7
+                    // Numbered by the messages given a cell, which a removed cell doesn't lower,
+                    // zero-padded to six digits so names follow creation order as strings; the 8th
                     // becomes "000007".
-                    cellObjs[index].name = string.Format("{0:000000}", index);
+                    cellObjs[index].name = string.Format("{0:000000}", messagesOutbox.Count - 1);
                     cells[index].messageID = message._messageId;
                     cells[index].title = message._title;
                     cells[index].message = message;
