@@ -376,7 +376,7 @@ public class ApplicationController : UnityEngine.MonoBehaviour
 			foreach(var id in obj.Keys)
 			{
 				// Add throws on a key already present.
-				prices.Add(id, obj[id].AsFloat.ToString());
+				prices.Add(id, obj[id].AsFloat.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 		}
 		else

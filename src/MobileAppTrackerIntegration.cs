@@ -87,7 +87,7 @@ public class MobileAppTrackerIntegration : MonoBehaviour {
 	public void TrackPurchaseAmazon(string localID) {
 		if(ApplicationController.Instance.prices != null && ApplicationController.Instance.prices.ContainsKey(localID)) {
 			string priceString = ApplicationController.Instance.prices[localID];
-			double price = Convert.ToDouble(priceString);
+			double price = Convert.ToDouble(priceString, System.Globalization.CultureInfo.InvariantCulture);
 			
 			string currencyCode = "USD";
 			
@@ -154,7 +154,7 @@ public class MobileAppTrackerIntegration : MonoBehaviour {
 							
 							if(ApplicationController.Instance.prices != null && ApplicationController.Instance.prices.ContainsKey(productID)) {
 								priceStringDollar = ApplicationController.Instance.prices[productID];
-								price = Convert.ToDouble(priceStringDollar);
+								price = Convert.ToDouble(priceStringDollar, System.Globalization.CultureInfo.InvariantCulture);
 								currencyCodeDollar = "USD";
 								
 								MATItem item;

@@ -342,7 +342,7 @@ public class MenuTests : IDisposable
 		ShopViewController shop = ShopViewController.Instance;
 		Open(() => Click(MainMenuViewController.Instance, "BackgroundPanel/GolddollarContainer/GoldButtonContainer/GoldButton"), shop);
 		// StandInWorld.json's 1.99, not the built-in 1.79
-		Assert.Equal(1.99f + " USD", Text(shop.viewObject, "Table/001/Price"));
+		Assert.Equal("1.99 USD", Text(shop.viewObject, "Table/001/Price"));
 	}
 
 	[Fact]
