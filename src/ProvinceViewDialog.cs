@@ -559,6 +559,8 @@ public class ProvinceViewDialog : MonoBehaviour
 	{
 		factoryLevel.text = "0";
 		fortressLevel.text = "0";
+		factoryProgress.value = 0;
+		fortressProgress.value = 0;
 
 		DeactivateTankButton();
 
