@@ -396,10 +396,10 @@ public class ProvinceViewDialog : MonoBehaviour
 		TimeSpan t = TimeSpan.FromSeconds( time );
 		
 		string answer = null;
-		if(t.Hours > 0)
+		if((int)t.TotalHours > 0)
 		{
 			answer = string.Format("{0:D1}h {1:D1}m {2:D1}s", 
-			                       t.Hours, 
+			                       (int)t.TotalHours, 
 			                       t.Minutes,
 			                       t.Seconds);
 			string str = Localization.Instance.Get("Time left: %@", answer);
