@@ -305,8 +305,8 @@ public class ArmyMoveView : MonoBehaviour
 
     void OnOKForcedMarch()
     {
-        int infantries = (int)(currentInfantryCount * iSlider.value);
-        int tanks = (int)(currentTankCount * tSlider.value);
+        int infantries = Mathf.RoundToInt(currentInfantryCount * iSlider.value);
+        int tanks = Mathf.RoundToInt(currentTankCount * tSlider.value);
         int count = infantries + tanks;
 
         int premiumOfferID = 279;
