@@ -186,9 +186,11 @@ public class InboxViewController : ViewController {
 	
 	private void OnStateChanged(GameState state, GameStateType type)
 	{
-		if (type == GameStateType.STATE_TYPE_DIPLOMACY)
+		// Polling starts over at once, as on resume, while this view is the current one.
+		if (type == GameStateType.STATE_TYPE_DIPLOMACY && ApplicationController.Instance.currentViewController.instanceID == instanceID)
 		{
-			UpdateView();
+			StopUpdateView();
+			StartUpdateView();
 		}
 	}
 	
@@ -222,9 +224,10 @@ public class InboxViewController : ViewController {
 					cellObjs.Add(NGUITools.AddChild(table.gameObject, cellPrefab));
 					cells.Add(cellObjs[i].GetComponent<MailCustomCell>());
 
-					// Six-digit zero padding keeps name order equal to creation order. For
-					// example, row 7 becomes "000007", which sorts after the header's "00000".
-					cellObjs[i].name = string.Format("{0:000000}", i);
+					// Numbered by the messages given a cell, which a removed cell doesn't lower,
+					// with six-digit zero padding, so name order stays creation order. For example,
+					// the 8th becomes "000007", which sorts after the header's "00000".
+					cellObjs[i].name = string.Format("{0:000000}", messagesInbox.Count - 1);
 					cells[i].messageID = message._messageId;
 
 					cells[i].message = message;
@@ -275,9 +278,11 @@ public class InboxViewController : ViewController {
 		string dateStr = message.date().ToString("dd.MM.yy HH:mm");
 		
 		cell.dateLabel.text = dateStr;
-		cell.titleLabel.text = player._name;
 		cell.descriptionLabel.text = message._title;
-		cell.playerImageView.color = GetPlayerColor(player._primaryColor);
+		if (player != null) {
+			cell.titleLabel.text = player._name;
+			cell.playerImageView.color = GetPlayerColor(player._primaryColor);
+		}
 		cell.profile = player;
 
 		if (incoming) {
@@ -294,11 +299,11 @@ public class InboxViewController : ViewController {
 	
 	protected void OnCellClicked (int row) {
 		
-		// An out-of-range row or a null entry is ignored.
-		if (row < 0 || entries.Count <= row || entries[row] == null) {
+		// An out-of-range row or a null cell is ignored.
+		if (row < 0 || cells.Count <= row || cells[row] == null) {
 			return;
 		}
-		Message message = (Message)entries[row];
+		Message message = cells[row].message;
 
 		ReadMessageAction readMessageAction = ReadMessageAction.ActionWithMessage(message._messageId);
 			

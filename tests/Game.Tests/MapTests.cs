@@ -139,6 +139,15 @@ public class MapTests
 		using (var play = new MapPlay())
 		{
 			play.JoinGame();
+			lock (play.server.gate)
+			{
+				// Northfield's tank order, its factory now below the tanks' level: a locked order.
+				WorldProvince north = play.world.Province(1);
+				north.factory = 10;
+				north.production = World.PRODUCTION_TANK;
+				north.productionStart = World.Now();
+				north.productionEnd = north.productionStart + 120000;
+			}
 			play.StartGame();
 			StandInUser user = play.server.users[UserManager.Instance.userCredentials.SiteUserIdAsInt()];
 			play.Click("ProvinceListButton");
@@ -146,6 +155,7 @@ public class MapTests
 			Assert.Null(MapPlay.Find("Table/000002"));
 			MapPlay.Frames(0.2f);
 			Assert.Equal("Southvale", play.Text("Table/000001/Name"));
+			Assert.False(MapPlay.Find("Table/000000/ButtonContainer/Button").GetComponent<Collider>().enabled);
 			play.Click("ProvinceList/InfoButton");
 			Assert.Equal("PROVINCES", play.Text("ProvinceListInfo(Clone)/Window/WindowContainer/InfoTitel1"));
 			play.Click("ProvinceListInfo(Clone)/ButtonOK/Background");
@@ -223,6 +233,8 @@ public class MapTests
 				league.userId = 999;
 				league.lastLogin = new System.DateTimeOffset(2026, 12, 1, 12, 0, 0, System.TimeSpan.Zero).ToUnixTimeMilliseconds();
 				play.world.Send(2, 1, "Hello", "How are you?", World.Now());
+				// From a nation the player table doesn't hold.
+				play.world.Send(9, 1, "Old news", "", World.Now() - 60000);
 			}
 			play.StartGame();
 
@@ -240,7 +252,7 @@ public class MapTests
 			MapPlay.Find("ComposeMessage/BackgroundPanel/TitleInput").GetComponent<UIInput>().value = "Peace?";
 			play.Click("ComposeMessage/BackgroundPanel/SendButton");
 			MapPlay.Until(() => play.world.messages.Any(m => m.sender == 1 && m.receiver == 2 && m.title == "Peace?"));
-			MapPlay.Until(() => MenuView.Instance.isTweenEnd && play.map.gameState.diplomacyState._messages.Count == 2);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd && play.map.gameState.diplomacyState._messages.Count == 3);
 
 			play.Click("OutboxButton");
 			MapPlay.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Outbox/Table/000000") != null);
@@ -249,7 +261,8 @@ public class MapTests
 			MapPlay.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("InboxButton") != null);
 
 			play.Click("InboxButton");
-			MapPlay.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Inbox/Table/000000") != null);
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd && MapPlay.Find("Inbox/Table/000001") != null);
+			Assert.Equal("Old news", play.Text("Inbox/Table/000001/Discription"));
 			play.Click("Inbox/Table/000000/DiplomacyCell");
 			MapPlay.Until(() => MenuView.Instance.isTweenEnd && play.world.messages[0].read);
 			Assert.Equal("How are you?", MapPlay.Find("ComposeMessage/BackgroundPanel/TextInput").GetComponent<UIInput>().value);

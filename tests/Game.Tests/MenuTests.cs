@@ -114,6 +114,10 @@ public class MenuTests : IDisposable
 		ClickDialog("ButtonOKContainer/Background");
 		Assert.True(Dialog == null);
 		Assert.False(TutorialController.Instance.TutorialHasBeenFinished());
+		// The map's topic on the number of units ends on its OK like the others.
+		TutorialController.Instance.PresentTopic("move_units2");
+		ClickDialog("ButtonOK/Background");
+		Assert.Null(TutorialController.Instance.presentContent);
 
 		// Another device: a new account, whose user skips the tutorial.
 		File.Delete(prefs);
@@ -338,7 +342,7 @@ public class MenuTests : IDisposable
 		ShopViewController shop = ShopViewController.Instance;
 		Open(() => Click(MainMenuViewController.Instance, "BackgroundPanel/GolddollarContainer/GoldButtonContainer/GoldButton"), shop);
 		// StandInWorld.json's 1.99, not the built-in 1.79
-		Assert.Equal(1.99f + " USD", Text(shop.viewObject, "Table/001/Price"));
+		Assert.Equal("1.99 USD", Text(shop.viewObject, "Table/001/Price"));
 	}
 
 	[Fact]

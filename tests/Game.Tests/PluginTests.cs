@@ -32,11 +32,38 @@ public class PluginTests
 	}
 
 	[Fact]
+	public void ADraggedInputStaysUnselectedUntilTwoSecondsAfterTheLastDrag()
+	{
+		GameObject go = new GameObject("Input");
+		try {
+			UIInput input = go.AddComponent<UIInput>();
+			go.AddComponent<PreventScrollFromTouch>();
+			go.SendMessage("OnDragStart");
+			go.SendMessage("OnDragEnd");
+			Engine.Step(1.5f);
+			go.SendMessage("OnDragStart");
+			Engine.Step(1f);
+			input.isSelected = true;
+			Engine.Step(0.1f);
+			Assert.False(input.isSelected);
+
+			go.SendMessage("OnDragEnd");
+			Engine.Step(2.1f);
+			input.isSelected = true;
+			Engine.Step(0.1f);
+			Assert.True(input.isSelected);
+		} finally {
+			Engine.Reset();
+		}
+	}
+
+	[Fact]
 	public void InvitationsComeFromInventoryItem276NewestFirstWithoutGamesInTheList()
 	{
 		GameObject go = new GameObject("InvitationManager");
 		try {
 			InvitationManager manager = go.AddComponent<InvitationManager>();
+			Assert.Null(manager.GetInvitationForGameId("12"));
 			string invitations = "[{\"gameID\":\"11\",\"invitingUserID\":7,\"invitingUser\":\"ann\",\"password\":\"pw\",\"tstamp\":100},"
 				+ "{\"gameID\":\"12\",\"invitingUserID\":8,\"invitingUser\":\"bob\",\"password\":\"\",\"tstamp\":300},"
 				+ "{\"gameID\":\"13\",\"invitingUserID\":9,\"invitingUser\":\"cid\",\"password\":\"\",\"tstamp\":200}]";
