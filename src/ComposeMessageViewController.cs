@@ -52,7 +52,8 @@ public class ComposeMessageViewController : ViewController
 		this.sender = sender;
 		this.communicationManager = communicationManager;
 		this.gameState = gameState;
-		receiverLabel.text = receiver._name;
+		// A message from a nation missing from the player table has no receiver to name.
+		receiverLabel.text = receiver != null ? receiver._name : string.Empty;
 	}
 
 	public void InitWriteMessage(string title)

@@ -278,6 +278,9 @@ public class MapTests
 			play.Click("Inbox/Table/000000/ButtonMessageContainer/Background");
 			MapPlay.Until(() => play.world.messages[0].deletedBy.Contains(1));
 			Assert.Null(MapPlay.Find("Inbox/Table/000000"));
+			play.Click("Inbox/Table/000001/DiplomacyCell");
+			MapPlay.Until(() => MenuView.Instance.isTweenEnd && play.world.messages[1].read);
+			Assert.Equal("Old news", MapPlay.Find("ComposeMessage/BackgroundPanel/TitleInput").GetComponent<UIInput>().value);
 		}
 	}
 
