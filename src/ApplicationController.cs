@@ -148,7 +148,7 @@ public class ApplicationController : UnityEngine.MonoBehaviour
 		// the parent.
 		mainMenu.transform.localScale = UnityEngine.Vector3.one;
 		MainMenuViewController.Instance.viewObject = mainMenu;
-		UILabel usernameLabel = MainMenuViewController.Instance.viewObject.transform.FindChild("Username").GetComponent<UILabel>() as UILabel;
+		UILabel usernameLabel = MainMenuViewController.Instance.viewObject.transform.FindChild("Username").GetComponent<UILabel>();
 		MainMenuViewController.Instance.InitCoins();
 		// Reads the credentials, so UserManager must already hold them when Start runs.
 		usernameLabel.text = UserManager.Instance.userCredentials.username;
