@@ -176,7 +176,7 @@ public class InfoDialogViewController : MonoBehaviour {
 		
 		// gameOverPrefab is a public field set on the component, not loaded in Awake.
 		this.gameOverDialog = NGUITools.AddChild(this.uiParent, this.gameOverPrefab);
-		return this.gameOverDialog.GetComponent<GameOverDialog>() as GameOverDialog;
+		return this.gameOverDialog.GetComponent<GameOverDialog>();
 	}
 	
 	public void HideGameOverDialog() {
@@ -791,7 +791,7 @@ public class InfoDialogViewController : MonoBehaviour {
 		}
 			
 		// Unlike the button lookups, this path is not null-checked.
-		UILabel label = (UILabel) this.currentDialog.transform.FindChild("Window/WindowContainer/PasswordValue")
+		UILabel label = this.currentDialog.transform.FindChild("Window/WindowContainer/PasswordValue")
 														     .GetComponent<UILabel>();
 		label.text = password;
 	}
