@@ -257,7 +257,7 @@ public class DiplomacyViewController : ViewController {
 		var player = gameState.playerState._players[playerRanking._playerId];
 
 		if (player != null) {
-			diplomacyCell.profile = (PlayerProfile)player;
+			diplomacyCell.profile = player;
 			diplomacyCell.playerImageView.color = GetPlayerColor(player._primaryColor);
 
 			string name = player._userName;
@@ -312,7 +312,7 @@ public class DiplomacyViewController : ViewController {
 			// Messaging is offered only to human players other than yourself who have a site user
 			// id above 0.
 			if (!player._ai && playerRanking._playerId != gameState.gameMetaInfo.nationID && player._siteUserId > 0) {
-				diplomacyCell.profile = (PlayerProfile)player;
+				diplomacyCell.profile = player;
 				NGUITools.SetActive(diplomacyCell.sendMessageButton.gameObject, true);
 			} else {
 				NGUITools.SetActive(diplomacyCell.sendMessageButton.gameObject, false);
