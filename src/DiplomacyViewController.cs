@@ -349,7 +349,7 @@ public class DiplomacyViewController : ViewController {
 		// text is built from UserManager, not from the argument.
 		if(goldLabel != null){
 			string s = goldDollars;
-			s = s = Localization.Instance.Get("%1$d GOLD-$", UserManager.Instance.goldmarks);
+			s = Localization.Instance.Get("%1$d GOLD-$", UserManager.Instance.goldmarks);
 			goldLabel.text = s;
 		}
 	}

@@ -174,7 +174,7 @@ public class InboxViewController : ViewController {
 		
 		if(goldLabel != null){
 			string s = goldDollars;
-			s = s = Localization.Instance.Get("%1$d GOLD-$", UserManager.Instance.goldmarks);
+			s = Localization.Instance.Get("%1$d GOLD-$", UserManager.Instance.goldmarks);
 			goldLabel.text = s;
 		}
 	}

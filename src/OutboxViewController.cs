@@ -113,7 +113,7 @@ public class OutboxViewController : InboxViewController
         NGUITools.SetActive(infoButton.gameObject, false);
         goldLabel = goldDollarContainer.transform.FindChild("GoldButtonContainer/GoldLabelContainer/GoldLabel").GetComponent<UILabel>();
         string goldDollar = UserManager.Instance.goldmarks.ToString();
-        goldDollar = goldDollar = Localization.Instance.Get("%1$d GOLD-$", UserManager.Instance.goldmarks);
+        goldDollar = Localization.Instance.Get("%1$d GOLD-$", UserManager.Instance.goldmarks);
         goldLabel.text = goldDollar;
     }
 
@@ -122,7 +122,7 @@ public class OutboxViewController : InboxViewController
         if (goldLabel != null)
         {
             string goldDollar = goldDollars;
-            goldDollar = goldDollar = Localization.Instance.Get("%1$d GOLD-$", UserManager.Instance.goldmarks);
+            goldDollar = Localization.Instance.Get("%1$d GOLD-$", UserManager.Instance.goldmarks);
             goldLabel.text = goldDollar;
         }
     }
