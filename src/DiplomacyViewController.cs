@@ -100,8 +100,8 @@ public class DiplomacyViewController : ViewController {
 		communicationManager.SetAutoUpdateState(true);
 
 		// These lookups must run before SetHeader, which reads mailButton's default color.
-		outboxButton = header.transform.FindChild("OutboxContainer/OutboxButton").GetComponent<UIButton>();;
-		mailButton = header.transform.FindChild("InboxContainer/InboxButton").GetComponent<UIButton>();;
+		outboxButton = header.transform.FindChild("OutboxContainer/OutboxButton").GetComponent<UIButton>();
+		mailButton = header.transform.FindChild("InboxContainer/InboxButton").GetComponent<UIButton>();
 
 		SetHeader();
 
