@@ -67,9 +67,7 @@ public class MailCustomCell : MonoBehaviour
 	
 	void OnSendMessagePressed () 
 	{
-		Int64 l = messageID;
-		
-		DeleteMessageAction deleteAction = DeleteMessageAction.ActionWithMessage (l);	
+		DeleteMessageAction deleteAction = DeleteMessageAction.ActionWithMessage (messageID);	
 		
 		ArrayList deleteStates = new ArrayList();
 		deleteStates.Add(GameStateType.STATE_TYPE_DIPLOMACY);
@@ -82,7 +80,7 @@ public class MailCustomCell : MonoBehaviour
 		communicationManager.AddUserAction(deleteAction, Localization.Instance.Get("Could not delete message."), deleteStates, deleteVersions);
 		
 		// The row is removed at once, without waiting for the queued delete to go through.
-		Messenger<Int64>.Broadcast("OnRemoveCell", l);
+		Messenger<Int64>.Broadcast("OnRemoveCell", messageID);
 			
 	}	
 	
