@@ -189,8 +189,7 @@ public class MenuTests : IDisposable
 	World OthersPrivateGame(string password)
 	{
 		lock (server.gate) {
-			World game = server.NewGame(true, password);
-			return game;
+			return server.NewGame(true, password);
 		}
 	}
 
