@@ -100,8 +100,8 @@ public class DiplomacyViewController : ViewController {
 		communicationManager.SetAutoUpdateState(true);
 
 		// These lookups must run before SetHeader, which reads mailButton's default color.
-		outboxButton = header.transform.FindChild("OutboxContainer/OutboxButton").GetComponent<UIButton>();;
-		mailButton = header.transform.FindChild("InboxContainer/InboxButton").GetComponent<UIButton>();;
+		outboxButton = header.transform.FindChild("OutboxContainer/OutboxButton").GetComponent<UIButton>();
+		mailButton = header.transform.FindChild("InboxContainer/InboxButton").GetComponent<UIButton>();
 
 		SetHeader();
 
@@ -257,7 +257,7 @@ public class DiplomacyViewController : ViewController {
 		var player = gameState.playerState._players[playerRanking._playerId];
 
 		if (player != null) {
-			diplomacyCell.profile = (PlayerProfile)player;
+			diplomacyCell.profile = player;
 			diplomacyCell.playerImageView.color = GetPlayerColor(player._primaryColor);
 
 			string name = player._userName;
@@ -312,7 +312,7 @@ public class DiplomacyViewController : ViewController {
 			// Messaging is offered only to human players other than yourself who have a site user
 			// id above 0.
 			if (!player._ai && playerRanking._playerId != gameState.gameMetaInfo.nationID && player._siteUserId > 0) {
-				diplomacyCell.profile = (PlayerProfile)player;
+				diplomacyCell.profile = player;
 				NGUITools.SetActive(diplomacyCell.sendMessageButton.gameObject, true);
 			} else {
 				NGUITools.SetActive(diplomacyCell.sendMessageButton.gameObject, false);
@@ -349,7 +349,7 @@ public class DiplomacyViewController : ViewController {
 		// text is built from UserManager, not from the argument.
 		if(goldLabel != null){
 			string s = goldDollars;
-			s = s = Localization.Instance.Get("%1$d GOLD-$", UserManager.Instance.goldmarks);
+			s = Localization.Instance.Get("%1$d GOLD-$", UserManager.Instance.goldmarks);
 			goldLabel.text = s;
 		}
 	}
