@@ -221,7 +221,7 @@ public class ProvinceListCell : MonoBehaviour
 		{
 			// 143 is the item id this cell treats as the factory. It is also the factory value of
 			// _production in SetProduction.
-			if(keyValue.Value._itemId == 143)
+			if(keyValue.Value._itemId == Province_upgrade_t.PROVINCE_UPGRADE_FACTORY())
 			{
 			
 				if(keyValue.Value._condition > 0)
@@ -230,7 +230,7 @@ public class ProvinceListCell : MonoBehaviour
 					float factoryLevel = keyValue.Value._condition;
 				}
 			}
-			else if(keyValue.Value._itemId == 144)
+			else if(keyValue.Value._itemId == Province_upgrade_t.PROVINCE_UPGRADE_FORTRESS())
 			{
 				if(keyValue.Value._condition > 0)
 				{
@@ -267,7 +267,7 @@ public class ProvinceListCell : MonoBehaviour
 	private void SetProduction()
 	{
 		SetAllProductionsNotActive();
-		if(selectedProvince._provinceState._production == 144)
+		if(selectedProvince._provinceState._production == (int)Province_production_t.PROVINCE_PRODUCTION_FORTRESS)
 		{
 			NGUITools.SetActive(activeImageFortress.gameObject,true);
 			NGUITools.SetActive(repetitionsFortress.gameObject,true);
@@ -278,7 +278,7 @@ public class ProvinceListCell : MonoBehaviour
 			fortressStatus.spriteName = "Province_button_production_active";
 
 		}
-		else if(selectedProvince._provinceState._production == 143)
+		else if(selectedProvince._provinceState._production == (int)Province_production_t.PROVINCE_PRODUCTION_FACTORY)
 		{
 			NGUITools.SetActive(activeImageFactory.gameObject,true);
 			NGUITools.SetActive(repetitionsFactory.gameObject,true);
@@ -286,7 +286,7 @@ public class ProvinceListCell : MonoBehaviour
 			repetitionsFactory.text = (string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 )).ToString();
 			factoryStatus.spriteName = "Province_button_production_active";
 		}
-		else if(selectedProvince._provinceState._production == 0)
+		else if(selectedProvince._provinceState._production == (int)Province_production_t.PROVINCE_PRODUCTION_INFANTRY)
 		{
 			NGUITools.SetActive(activeImageInfantry.gameObject,true);
 			NGUITools.SetActive(repetitionsInfantry.gameObject,true);
@@ -294,7 +294,7 @@ public class ProvinceListCell : MonoBehaviour
 			repetitionsInfantry.text = (string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 )).ToString();
 			infantryStatus.spriteName = "Province_button_production_active";
 		}
-		else if(selectedProvince._provinceState._production == 1)
+		else if(selectedProvince._provinceState._production == (int)Province_production_t.PROVINCE_PRODUCTION_TANK)
 		{
 			NGUITools.SetActive(activeImageTank.gameObject,true);
 			NGUITools.SetActive(repetitionsTank.gameObject,true);
@@ -364,11 +364,11 @@ public class ProvinceListCell : MonoBehaviour
 		// A running infantry or tank order counts as locked when its factory requirement is no
 		// longer met.
 		bool locked = false;
-		if(state._production == 0)
+		if(state._production == (int)Province_production_t.PROVINCE_PRODUCTION_INFANTRY)
 		{
 			locked = tankLevelNotUnlocked <=0;
 		}
-		else if(state._production == 1)
+		else if(state._production == (int)Province_production_t.PROVINCE_PRODUCTION_TANK)
 		{
 			if(gameState.modState._options.ContainsKey("factoryLevelTanks") == false)
 			{
@@ -380,7 +380,7 @@ public class ProvinceListCell : MonoBehaviour
 			}
 		}
 
-		bool isTankOrInfantry = (state._production == 1 || state._production == 0);
+		bool isTankOrInfantry = (state._production == (int)Province_production_t.PROVINCE_PRODUCTION_TANK || state._production == (int)Province_production_t.PROVINCE_PRODUCTION_INFANTRY);
 
 		// Given the early return above, the first conjunct is false here, so after the negation
 		// the container is shown. A locked order is handled by disabling the button on the next
@@ -396,7 +396,7 @@ public class ProvinceListCell : MonoBehaviour
 		
 	
 		int itemId = 0;
-		if(state._production == 144 || state._production == 143 || state._production == 0 || state._production == 1)
+		if(state._production == (int)Province_production_t.PROVINCE_PRODUCTION_FORTRESS || state._production == (int)Province_production_t.PROVINCE_PRODUCTION_FACTORY || state._production == (int)Province_production_t.PROVINCE_PRODUCTION_INFANTRY || state._production == (int)Province_production_t.PROVINCE_PRODUCTION_TANK)
 			itemId = 191;
 
 		
