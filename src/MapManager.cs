@@ -744,7 +744,7 @@ public class MapManager : MonoBehaviour
         {
             foreach (KeyValuePair<int, ProvinceUpgrade> upgrade in item.Value._provinceState._upgrades)
             {
-                if (upgrade.Value._itemId == 143) // FACTORY
+                if (upgrade.Value._itemId == Province_upgrade_t.PROVINCE_UPGRADE_FACTORY()) // FACTORY
                 {
                     if (!factoryObjs.ContainsKey(item.Value._uid))
                     {
@@ -763,7 +763,7 @@ public class MapManager : MonoBehaviour
                     }
                     
                 }
-                else if (upgrade.Value._itemId == 144) // FORTRESS
+                else if (upgrade.Value._itemId == Province_upgrade_t.PROVINCE_UPGRADE_FORTRESS()) // FORTRESS
                 {
                     if (!fortressObjs.ContainsKey(item.Value._uid))
                     {
