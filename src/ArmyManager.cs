@@ -51,10 +51,10 @@ public class ArmyManager : MonoBehaviour
         Unit tankPart = null;
         foreach(KeyValuePair<int, Unit> u in army._units)
         {
-            if(u.Value._unitType == 0)
+            if(u.Value._unitType == Unit_t.UNIT_INFANTRY())
             {
                 infantryPart = u.Value;
-            } else if (u.Value._unitType == 1)
+            } else if (u.Value._unitType == Unit_t.UNIT_ARMOR())
             {
                 tankPart = u.Value;
             }
