@@ -186,8 +186,8 @@ public class ProvinceListCell : MonoBehaviour
 			// converted to whole seconds. now is the estimated server time in seconds.
 			long now = System.DateTime.UtcNow.ToUnixTimestamp() - (long)DateExtension.EstimatedLag()/1000;
 			// The event time is in milliseconds. Dividing by 1000 puts it in the same unit as now.
-			long bbnow = state._productionEventTime/1000;
-			long remaining = bbnow - now;
+			long endTime = state._productionEventTime/1000;
+			long remaining = endTime - now;
 			// An idle refresh happens only once the event time has passed. Before that, the row
 			// keeps whatever UpdateView last drew.
 			if(remaining < 0)
@@ -202,8 +202,8 @@ public class ProvinceListCell : MonoBehaviour
 	{
 		ProvinceState state = gameState.mapState._provinceStates[selectedProvince._uid];
 		long now = System.DateTime.UtcNow.ToUnixTimestamp() - (long)DateExtension.EstimatedLag()/1000;
-		long bbnow = state._productionEventTime/1000;
-		long remaining = bbnow - now;
+		long endTime = state._productionEventTime/1000;
+		long remaining = endTime - now;
 
 		SimpleUpdate(state, remaining);
 	}
