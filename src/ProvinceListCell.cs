@@ -308,9 +308,9 @@ public class ProvinceListCell : MonoBehaviour
 	{
 		// This is the factory upgrade's condition, or 0 when the province has none. Infantry needs
 		// it above 0. Tanks need it at or above the mod option "factoryLevelTanks".
-		int tankLevelNotUnlocked = 0;
+		int factoryLevel = 0;
 		if(state._upgrades.ContainsKey(Province_upgrade_t.PROVINCE_UPGRADE_FACTORY()))
-			tankLevelNotUnlocked = state._upgrades[Province_upgrade_t.PROVINCE_UPGRADE_FACTORY()]._condition;
+			factoryLevel = state._upgrades[Province_upgrade_t.PROVINCE_UPGRADE_FACTORY()]._condition;
 
 		
 
@@ -329,7 +329,7 @@ public class ProvinceListCell : MonoBehaviour
 		}
 		else
 		{
-			ActivateButton(infantryButton, tankLevelNotUnlocked>0);
+			ActivateButton(infantryButton, factoryLevel>0);
 			// Without the mod option, tanks stay disabled even in the player's own province.
 			if(gameState.modState._options.ContainsKey("factoryLevelTanks") == false)
 			{
@@ -337,7 +337,7 @@ public class ProvinceListCell : MonoBehaviour
 			}
 			else
 			{
-				ActivateButton(tankButton, tankLevelNotUnlocked>=gameState.modState._options["factoryLevelTanks"]);
+				ActivateButton(tankButton, factoryLevel>=gameState.modState._options["factoryLevelTanks"]);
 			}
 			
 		}
@@ -366,7 +366,7 @@ public class ProvinceListCell : MonoBehaviour
 		bool locked = false;
 		if(state._production == (int)Province_production_t.PROVINCE_PRODUCTION_INFANTRY)
 		{
-			locked = tankLevelNotUnlocked <=0;
+			locked = factoryLevel <=0;
 		}
 		else if(state._production == (int)Province_production_t.PROVINCE_PRODUCTION_TANK)
 		{
@@ -376,7 +376,7 @@ public class ProvinceListCell : MonoBehaviour
 			}
 			else
 			{
-				locked = tankLevelNotUnlocked < gameState.modState._options["factoryLevelTanks"];
+				locked = factoryLevel < gameState.modState._options["factoryLevelTanks"];
 			}
 		}
 
