@@ -18,8 +18,7 @@ public class UpdateUnitTime : MonoBehaviour {
     textMesh = transform.FindChild ("Time").GetComponent<TextMesh> ();
     mesh = transform.FindChild ("Time").GetComponent<MeshRenderer>();
     background = transform.FindChild ("TimeBackgroundUnit").GetComponent<SpriteRenderer> ();
-    Transform anim = transform.FindChild ("UnitAnimation");
-    this.anim = anim.GetComponent<Animator> ();
+    anim = transform.FindChild ("UnitAnimation").GetComponent<Animator> ();
     // Fixed depths put the countdown text 10 units lower in z than its background.
     background.transform.position = new Vector3(background.transform.position.x, 
                                                 background.transform.position.y, -190.0F);
