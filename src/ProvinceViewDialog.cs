@@ -348,7 +348,6 @@ public class ProvinceViewDialog : MonoBehaviour
 			}
 			
 			var remainingDouble = (double)range;
-			var fromStartDouble = (double)fromStart;
 			// A zero range happens when start and end coincide, for example both zero after a
 			// production change; dividing would give infinity or NaN.
 			if(remainingDouble == 0.0)
@@ -357,7 +356,7 @@ public class ProvinceViewDialog : MonoBehaviour
 			}
 			else
 			{
-				progressBarValue = (float)(fromStartDouble / remainingDouble);
+				progressBarValue = (float)(fromStart / remainingDouble);
 			}
 			// The bar is kept at a small positive minimum so it never shows fully empty, including
 			// when the clock is before startTime and fromStart is negative.
