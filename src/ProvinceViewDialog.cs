@@ -347,16 +347,16 @@ public class ProvinceViewDialog : MonoBehaviour
 				remaining = 0;
 			}
 			
-			var remainingDouble = (double)range;
+			var rangeDouble = (double)range;
 			// A zero range happens when start and end coincide, for example both zero after a
 			// production change; dividing would give infinity or NaN.
-			if(remainingDouble == 0.0)
+			if(rangeDouble == 0.0)
 			{
 				progressBarValue = 0.0f;
 			}
 			else
 			{
-				progressBarValue = (float)(fromStart / remainingDouble);
+				progressBarValue = (float)(fromStart / rangeDouble);
 			}
 			// The bar is kept at a small positive minimum so it never shows fully empty, including
 			// when the clock is before startTime and fromStart is negative.
