@@ -565,7 +565,7 @@ public class ProvinceViewDialog : MonoBehaviour
 
 		foreach(KeyValuePair<int, ProvinceUpgrade> upgrade  in currentProvModel._provinceState._upgrades)
 		{
-			if(upgrade.Value._itemId == (int)Province_upgrade_t.PROVINCE_UPGRADE_FACTORY_LEVEL)
+			if(upgrade.Value._itemId == Province_upgrade_t.PROVINCE_UPGRADE_FACTORY_LEVEL)
 			{
 				if(upgrade.Value._condition > 0)
 				{
@@ -584,7 +584,7 @@ public class ProvinceViewDialog : MonoBehaviour
 					}
 				}
 			}
-			else if(upgrade.Value._itemId == (int)Province_upgrade_t.PROVINCE_UPGRADE_FORTRESS_LEVEL)
+			else if(upgrade.Value._itemId == Province_upgrade_t.PROVINCE_UPGRADE_FORTRESS_LEVEL)
 			{
 				if(upgrade.Value._condition > 0)
 				{
