@@ -182,9 +182,9 @@ public class ProvinceListCell : MonoBehaviour
 		// A zero event time means nothing is scheduled, so the row isn't refreshed.
 		if(state._productionEventTime!=0 )
 		{
-			// The integer division applies to the lag after the cast, so milliseconds are
+			// The integer division applies to the lag, so milliseconds are
 			// converted to whole seconds. now is the estimated server time in seconds.
-			long now = System.DateTime.UtcNow.ToUnixTimestamp() - (long)DateExtension.EstimatedLag()/1000;
+			long now = System.DateTime.UtcNow.ToUnixTimestamp() - DateExtension.EstimatedLag()/1000;
 			// The event time is in milliseconds. Dividing by 1000 puts it in the same unit as now.
 			long endTime = state._productionEventTime/1000;
 			long remaining = endTime - now;
@@ -201,7 +201,7 @@ public class ProvinceListCell : MonoBehaviour
 	public void UpdateView()
 	{
 		ProvinceState state = gameState.mapState._provinceStates[selectedProvince._uid];
-		long now = System.DateTime.UtcNow.ToUnixTimestamp() - (long)DateExtension.EstimatedLag()/1000;
+		long now = System.DateTime.UtcNow.ToUnixTimestamp() - DateExtension.EstimatedLag()/1000;
 		long endTime = state._productionEventTime/1000;
 		long remaining = endTime - now;
 

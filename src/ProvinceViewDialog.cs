@@ -464,9 +464,9 @@ public class ProvinceViewDialog : MonoBehaviour
 			// estimated lag (also milliseconds, divided by 1000) so they line up with the local
 			// UTC clock used in Update.
 			startTime = currentProvModel._provinceState._productionEventStartTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			endTime = currentProvModel._provinceState._productionEventTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			currentTime = ToUnixTimestamp(DateTime.UtcNow); 
 			building = Localization.Instance.Get("Fortress");
 			action = Localization.Instance.Get("Building");
@@ -480,9 +480,9 @@ public class ProvinceViewDialog : MonoBehaviour
 			isProduction = true;
 
 			startTime = currentProvModel._provinceState._productionEventStartTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			endTime = currentProvModel._provinceState._productionEventTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			currentTime = ToUnixTimestamp(DateTime.UtcNow);
 			building = Localization.Instance.Get("Factory");
 			action = Localization.Instance.Get("Building");
@@ -496,9 +496,9 @@ public class ProvinceViewDialog : MonoBehaviour
 			isProduction = true;
 
 			startTime = currentProvModel._provinceState._productionEventStartTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			endTime = currentProvModel._provinceState._productionEventTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			currentTime = ToUnixTimestamp(DateTime.UtcNow); 
 			building = Localization.Instance.Get("Infantry");
 			action = Localization.Instance.Get("Training");
@@ -512,9 +512,9 @@ public class ProvinceViewDialog : MonoBehaviour
 			isProduction = true;
 
 			startTime = currentProvModel._provinceState._productionEventStartTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			endTime = currentProvModel._provinceState._productionEventTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			currentTime = ToUnixTimestamp(DateTime.UtcNow); 
 			building = Localization.Instance.Get("Tank");
 			action = Localization.Instance.Get("Production");
@@ -735,7 +735,7 @@ public class ProvinceViewDialog : MonoBehaviour
 			return;
 		}
 		ProvinceState provinceState = currentState.mapState._provinceStates[currentProvModel._uid];
-		long currentTime = DateExtension.ToUnixTimestamp(DateTime.UtcNow) - (long)(DateExtension.EstimatedLag()/1000);
+		long currentTime = DateExtension.ToUnixTimestamp(DateTime.UtcNow) - DateExtension.EstimatedLag()/1000;
 		long endTime = provinceState._productionEventTime/1000 + (long)currentState.mapState.serverLag;
 		long startTime = provinceState._productionEventStartTime/1000 + (long)currentState.mapState.serverLag;
 		long remaining = endTime - currentTime;

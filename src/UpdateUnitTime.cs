@@ -52,7 +52,7 @@ public class UpdateUnitTime : MonoBehaviour {
       currentTime = DateTime.UtcNow.ToUnixTimestamp();
       // Arrival time and lag are each divided by 1000 to match currentTime, and each division
       // truncates: 125999 and 1999 give 125 + 1 = 126.
-      long targetTime = army._targetArrivalTime / 1000 + (long)DateExtension.EstimatedLag() / 1000;
+      long targetTime = army._targetArrivalTime / 1000 + DateExtension.EstimatedLag() / 1000;
       long rest = targetTime - currentTime;
       // Clamped so an overdue army shows 00:00:00 rather than a negative time.
       if (rest <= 0) {
