@@ -105,7 +105,7 @@ public class ArmyAttackView : MonoBehaviour
     void OnInfantryValueChanged()
     {
         float ccount = (float)currentInfantryCount;
-        float cval = (float)(ccount * iSlider.value);
+        float cval = ccount * iSlider.value;
         int val = Mathf.RoundToInt(cval);
         changedInfantryCount = val;
         iCountLabel.text = val.ToString();
