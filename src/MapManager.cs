@@ -513,8 +513,8 @@ public class MapManager : MonoBehaviour
 
 				// Midpoint of the two armies. Map y grows the other way from world y, hence the
 				// division by -2. Z is one unit behind the army's own marker.
-				Vector3 pos = new Vector3((float)(army1._drawPosition.x + army2._drawPosition.x)/2, 
-									  (float)(army1._drawPosition.y + army2._drawPosition.y)/-2, 
+				Vector3 pos = new Vector3((army1._drawPosition.x + army2._drawPosition.x)/2, 
+									  (army1._drawPosition.y + army2._drawPosition.y)/-2, 
 									  armyObjs[army1._unitId].transform.position.z+1);
 				
 				// A battle with a garrison is placed on the garrison's own spot, not the midpoint,
@@ -652,7 +652,7 @@ public class MapManager : MonoBehaviour
                             TimeSpan time = TimeSpan.FromSeconds(rest);
                             string str = string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours, time.Minutes, time.Seconds);
 
-                            TextMesh m = (TextMesh)b.transform.FindChild("Time").GetComponent<TextMesh>();
+                            TextMesh m = b.transform.FindChild("Time").GetComponent<TextMesh>();
                             m.renderer.sortingLayerName = "MapObjects";
 							m.renderer.sortingOrder = 1;
                             TextMesh tm = m.gameObject.GetComponent<TextMesh>();
