@@ -655,8 +655,7 @@ public class MapManager : MonoBehaviour
                             TextMesh m = b.transform.FindChild("Time").GetComponent<TextMesh>();
                             m.renderer.sortingLayerName = "MapObjects";
 							m.renderer.sortingOrder = 1;
-                            TextMesh tm = m.gameObject.GetComponent<TextMesh>();
-                            tm.text = str;
+                            m.text = str;
                         }
 
                         // isStart is true only until the first DrawArmy pass ends. Only markers
