@@ -415,7 +415,7 @@ public class ProvinceListCell : MonoBehaviour
 			// The offer price is divided by 100, scaled by the hours remaining, rounded up to a
 			// whole unit, and multiplied by 100 again. For example, a price of 500 with 1800 s
 			// left gives 5 × 0.5 = 2.5, then 3, then 300.
-			double price = (double)(premiumOffer.price) / 100;
+			double price = premiumOffer.price / 100;
 			price *= (double)remaining / 3600;
 			
 			price = System.Math	.Ceiling(price)*100;

@@ -1023,7 +1023,7 @@ public class ProvinceViewDialog : MonoBehaviour
 			// The offer price is treated as a cost per hour in hundredths. It is scaled by the
 			// remaining hours, rounded up to a whole unit, with a minimum of 100. Example: a price
 			// of 300 with 5400 s left gives 3 × 1.5 = 4.5, which rounds up to 5 and becomes 500.
-			double rate = ((double)offer.price/100.0);
+			double rate = offer.price/100.0;
 			rate *= ((double)remaining/3600.0);
 			rate = System.Math.Ceiling(rate) * 100.0;
 			if(rate < 100.0)
