@@ -274,7 +274,7 @@ public class ProvinceListCell : MonoBehaviour
 
 			// The label shows _productionRepetition plus one. For example, 0 shows "x1" and 2
 			// shows "x3". D1 only sets a minimum of one digit.
-			repetitionsFortress.text = (string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 )).ToString();
+			repetitionsFortress.text = string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 );
 			fortressStatus.spriteName = "Province_button_production_active";
 
 		}
@@ -283,7 +283,7 @@ public class ProvinceListCell : MonoBehaviour
 			NGUITools.SetActive(activeImageFactory.gameObject,true);
 			NGUITools.SetActive(repetitionsFactory.gameObject,true);
 
-			repetitionsFactory.text = (string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 )).ToString();
+			repetitionsFactory.text = string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 );
 			factoryStatus.spriteName = "Province_button_production_active";
 		}
 		else if(selectedProvince._provinceState._production == (int)Province_production_t.PROVINCE_PRODUCTION_INFANTRY)
@@ -291,7 +291,7 @@ public class ProvinceListCell : MonoBehaviour
 			NGUITools.SetActive(activeImageInfantry.gameObject,true);
 			NGUITools.SetActive(repetitionsInfantry.gameObject,true);
 
-			repetitionsInfantry.text = (string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 )).ToString();
+			repetitionsInfantry.text = string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 );
 			infantryStatus.spriteName = "Province_button_production_active";
 		}
 		else if(selectedProvince._provinceState._production == (int)Province_production_t.PROVINCE_PRODUCTION_TANK)
@@ -299,7 +299,7 @@ public class ProvinceListCell : MonoBehaviour
 			NGUITools.SetActive(activeImageTank.gameObject,true);
 			NGUITools.SetActive(repetitionsTank.gameObject,true);
 
-			repetitionsTank.text = (string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 )).ToString();
+			repetitionsTank.text = string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 );
 			tankStatus.spriteName = "Province_button_production_active";
 		}
 	}
