@@ -216,12 +216,12 @@ public class ProvincesManager : MonoBehaviour {
         int[] _indexList = _tesselation.m_VertexIndexList.ToArray();
         Vector3[] _verts = _tesselation.verts.ToArray();
 
-        Vector2[] _provinceVertices = new Vector2[provinceVertices.Length];
+        Vector2[] _uvs = new Vector2[provinceVertices.Length];
 
         for (int i = 0; i < provinceVertices.Length; i ++) {
             // UVs are taken from the unflipped coordinates scaled down by UV_FACTOR, for example x
             // of 250 gives u of 2.5.
-            _provinceVertices[i] = new Vector2(provinceVertices[i].x/UV_FACTOR, provinceVertices[i].y/UV_FACTOR);
+            _uvs[i] = new Vector2(provinceVertices[i].x/UV_FACTOR, provinceVertices[i].y/UV_FACTOR);
 
             // reverse y points
             provinceVertices[i].y *= -1;
@@ -234,7 +234,7 @@ public class ProvincesManager : MonoBehaviour {
         // forward after the y flip.
         _mesh.vertices = provinceVertices;
         _mesh.triangles = _indexList;
-        _mesh.uv = _provinceVertices;
+        _mesh.uv = _uvs;
         _mesh.RecalculateNormals ();
 
         return _mesh;
