@@ -159,7 +159,7 @@ public class Province : Node{
     	ArrayList neighSeap = new ArrayList();
     	ArrayList routes = new ArrayList();
     
-    	Route route = new Route((Node)this);
+    	Route route = new Route(this);
     	routes.Add(route);
 
     	int routeCheck = 0;
