@@ -182,12 +182,12 @@ public class ProvinceListCell : MonoBehaviour
 		// A zero event time means nothing is scheduled, so the row isn't refreshed.
 		if(state._productionEventTime!=0 )
 		{
-			// The integer division applies to the lag after the cast, so milliseconds are
+			// The integer division applies to the lag, so milliseconds are
 			// converted to whole seconds. now is the estimated server time in seconds.
-			long now = System.DateTime.UtcNow.ToUnixTimestamp() - (long)DateExtension.EstimatedLag()/1000;
+			long now = System.DateTime.UtcNow.ToUnixTimestamp() - DateExtension.EstimatedLag()/1000;
 			// The event time is in milliseconds. Dividing by 1000 puts it in the same unit as now.
-			long bbnow = state._productionEventTime/1000;
-			long remaining = bbnow - now;
+			long endTime = state._productionEventTime/1000;
+			long remaining = endTime - now;
 			// An idle refresh happens only once the event time has passed. Before that, the row
 			// keeps whatever UpdateView last drew.
 			if(remaining < 0)
@@ -201,9 +201,9 @@ public class ProvinceListCell : MonoBehaviour
 	public void UpdateView()
 	{
 		ProvinceState state = gameState.mapState._provinceStates[selectedProvince._uid];
-		long now = System.DateTime.UtcNow.ToUnixTimestamp() - (long)DateExtension.EstimatedLag()/1000;
-		long bbnow = state._productionEventTime/1000;
-		long remaining = bbnow - now;
+		long now = System.DateTime.UtcNow.ToUnixTimestamp() - DateExtension.EstimatedLag()/1000;
+		long endTime = state._productionEventTime/1000;
+		long remaining = endTime - now;
 
 		SimpleUpdate(state, remaining);
 	}
@@ -221,7 +221,7 @@ public class ProvinceListCell : MonoBehaviour
 		{
 			// 143 is the item id this cell treats as the factory. It is also the factory value of
 			// _production in SetProduction.
-			if(keyValue.Value._itemId == 143)
+			if(keyValue.Value._itemId == Province_upgrade_t.PROVINCE_UPGRADE_FACTORY())
 			{
 			
 				if(keyValue.Value._condition > 0)
@@ -230,7 +230,7 @@ public class ProvinceListCell : MonoBehaviour
 					float factoryLevel = keyValue.Value._condition;
 				}
 			}
-			else if(keyValue.Value._itemId == 144)
+			else if(keyValue.Value._itemId == Province_upgrade_t.PROVINCE_UPGRADE_FORTRESS())
 			{
 				if(keyValue.Value._condition > 0)
 				{
@@ -267,39 +267,39 @@ public class ProvinceListCell : MonoBehaviour
 	private void SetProduction()
 	{
 		SetAllProductionsNotActive();
-		if(selectedProvince._provinceState._production == 144)
+		if(selectedProvince._provinceState._production == (int)Province_production_t.PROVINCE_PRODUCTION_FORTRESS)
 		{
 			NGUITools.SetActive(activeImageFortress.gameObject,true);
 			NGUITools.SetActive(repetitionsFortress.gameObject,true);
 
 			// The label shows _productionRepetition plus one. For example, 0 shows "x1" and 2
 			// shows "x3". D1 only sets a minimum of one digit.
-			repetitionsFortress.text = (string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 )).ToString();
+			repetitionsFortress.text = string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 );
 			fortressStatus.spriteName = "Province_button_production_active";
 
 		}
-		else if(selectedProvince._provinceState._production == 143)
+		else if(selectedProvince._provinceState._production == (int)Province_production_t.PROVINCE_PRODUCTION_FACTORY)
 		{
 			NGUITools.SetActive(activeImageFactory.gameObject,true);
 			NGUITools.SetActive(repetitionsFactory.gameObject,true);
 
-			repetitionsFactory.text = (string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 )).ToString();
+			repetitionsFactory.text = string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 );
 			factoryStatus.spriteName = "Province_button_production_active";
 		}
-		else if(selectedProvince._provinceState._production == 0)
+		else if(selectedProvince._provinceState._production == (int)Province_production_t.PROVINCE_PRODUCTION_INFANTRY)
 		{
 			NGUITools.SetActive(activeImageInfantry.gameObject,true);
 			NGUITools.SetActive(repetitionsInfantry.gameObject,true);
 
-			repetitionsInfantry.text = (string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 )).ToString();
+			repetitionsInfantry.text = string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 );
 			infantryStatus.spriteName = "Province_button_production_active";
 		}
-		else if(selectedProvince._provinceState._production == 1)
+		else if(selectedProvince._provinceState._production == (int)Province_production_t.PROVINCE_PRODUCTION_TANK)
 		{
 			NGUITools.SetActive(activeImageTank.gameObject,true);
 			NGUITools.SetActive(repetitionsTank.gameObject,true);
 
-			repetitionsTank.text = (string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 )).ToString();
+			repetitionsTank.text = string.Format("x{0:D1}", selectedProvince._provinceState._productionRepetition+1 );
 			tankStatus.spriteName = "Province_button_production_active";
 		}
 	}
@@ -308,9 +308,9 @@ public class ProvinceListCell : MonoBehaviour
 	{
 		// This is the factory upgrade's condition, or 0 when the province has none. Infantry needs
 		// it above 0. Tanks need it at or above the mod option "factoryLevelTanks".
-		int tankLevelNotUnlocked = 0;
+		int factoryLevel = 0;
 		if(state._upgrades.ContainsKey(Province_upgrade_t.PROVINCE_UPGRADE_FACTORY()))
-			tankLevelNotUnlocked = state._upgrades[Province_upgrade_t.PROVINCE_UPGRADE_FACTORY()]._condition;
+			factoryLevel = state._upgrades[Province_upgrade_t.PROVINCE_UPGRADE_FACTORY()]._condition;
 
 		
 
@@ -329,7 +329,7 @@ public class ProvinceListCell : MonoBehaviour
 		}
 		else
 		{
-			ActivateButton(infantryButton, tankLevelNotUnlocked>0);
+			ActivateButton(infantryButton, factoryLevel>0);
 			// Without the mod option, tanks stay disabled even in the player's own province.
 			if(gameState.modState._options.ContainsKey("factoryLevelTanks") == false)
 			{
@@ -337,7 +337,7 @@ public class ProvinceListCell : MonoBehaviour
 			}
 			else
 			{
-				ActivateButton(tankButton, tankLevelNotUnlocked>=gameState.modState._options["factoryLevelTanks"]);
+				ActivateButton(tankButton, factoryLevel>=gameState.modState._options["factoryLevelTanks"]);
 			}
 			
 		}
@@ -364,11 +364,11 @@ public class ProvinceListCell : MonoBehaviour
 		// A running infantry or tank order counts as locked when its factory requirement is no
 		// longer met.
 		bool locked = false;
-		if(state._production == 0)
+		if(state._production == (int)Province_production_t.PROVINCE_PRODUCTION_INFANTRY)
 		{
-			locked = tankLevelNotUnlocked <=0;
+			locked = factoryLevel <=0;
 		}
-		else if(state._production == 1)
+		else if(state._production == (int)Province_production_t.PROVINCE_PRODUCTION_TANK)
 		{
 			if(gameState.modState._options.ContainsKey("factoryLevelTanks") == false)
 			{
@@ -376,11 +376,11 @@ public class ProvinceListCell : MonoBehaviour
 			}
 			else
 			{
-				locked = tankLevelNotUnlocked < gameState.modState._options["factoryLevelTanks"];
+				locked = factoryLevel < gameState.modState._options["factoryLevelTanks"];
 			}
 		}
 
-		bool isTankOrInfantry = (state._production == 1 || state._production == 0);
+		bool isTankOrInfantry = (state._production == (int)Province_production_t.PROVINCE_PRODUCTION_TANK || state._production == (int)Province_production_t.PROVINCE_PRODUCTION_INFANTRY);
 
 		// Given the early return above, the first conjunct is false here, so after the negation
 		// the container is shown. A locked order is handled by disabling the button on the next
@@ -396,7 +396,7 @@ public class ProvinceListCell : MonoBehaviour
 		
 	
 		int itemId = 0;
-		if(state._production == 144 || state._production == 143 || state._production == 0 || state._production == 1)
+		if(state._production == (int)Province_production_t.PROVINCE_PRODUCTION_FORTRESS || state._production == (int)Province_production_t.PROVINCE_PRODUCTION_FACTORY || state._production == (int)Province_production_t.PROVINCE_PRODUCTION_INFANTRY || state._production == (int)Province_production_t.PROVINCE_PRODUCTION_TANK)
 			itemId = 191;
 
 		
@@ -415,7 +415,7 @@ public class ProvinceListCell : MonoBehaviour
 			// The offer price is divided by 100, scaled by the hours remaining, rounded up to a
 			// whole unit, and multiplied by 100 again. For example, a price of 500 with 1800 s
 			// left gives 5 × 0.5 = 2.5, then 3, then 300.
-			double price = (double)(premiumOffer.price) / 100;
+			double price = premiumOffer.price / 100;
 			price *= (double)remaining / 3600;
 			
 			price = System.Math	.Ceiling(price)*100;

@@ -347,17 +347,16 @@ public class ProvinceViewDialog : MonoBehaviour
 				remaining = 0;
 			}
 			
-			var remainingDouble = (double)range;
-			var fromStartDouble = (double)fromStart;
+			var rangeDouble = (double)range;
 			// A zero range happens when start and end coincide, for example both zero after a
 			// production change; dividing would give infinity or NaN.
-			if(remainingDouble == 0.0)
+			if(rangeDouble == 0.0)
 			{
 				progressBarValue = 0.0f;
 			}
 			else
 			{
-				progressBarValue = (float)(fromStartDouble / remainingDouble);
+				progressBarValue = (float)(fromStart / rangeDouble);
 			}
 			// The bar is kept at a small positive minimum so it never shows fully empty, including
 			// when the clock is before startTime and fromStart is negative.
@@ -465,9 +464,9 @@ public class ProvinceViewDialog : MonoBehaviour
 			// estimated lag (also milliseconds, divided by 1000) so they line up with the local
 			// UTC clock used in Update.
 			startTime = currentProvModel._provinceState._productionEventStartTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			endTime = currentProvModel._provinceState._productionEventTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			currentTime = ToUnixTimestamp(DateTime.UtcNow); 
 			building = Localization.Instance.Get("Fortress");
 			action = Localization.Instance.Get("Building");
@@ -481,9 +480,9 @@ public class ProvinceViewDialog : MonoBehaviour
 			isProduction = true;
 
 			startTime = currentProvModel._provinceState._productionEventStartTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			endTime = currentProvModel._provinceState._productionEventTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			currentTime = ToUnixTimestamp(DateTime.UtcNow);
 			building = Localization.Instance.Get("Factory");
 			action = Localization.Instance.Get("Building");
@@ -497,9 +496,9 @@ public class ProvinceViewDialog : MonoBehaviour
 			isProduction = true;
 
 			startTime = currentProvModel._provinceState._productionEventStartTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			endTime = currentProvModel._provinceState._productionEventTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			currentTime = ToUnixTimestamp(DateTime.UtcNow); 
 			building = Localization.Instance.Get("Infantry");
 			action = Localization.Instance.Get("Training");
@@ -513,9 +512,9 @@ public class ProvinceViewDialog : MonoBehaviour
 			isProduction = true;
 
 			startTime = currentProvModel._provinceState._productionEventStartTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			endTime = currentProvModel._provinceState._productionEventTime/1000 + 
-						(long)(DateExtension.EstimatedLag()/1000);
+						DateExtension.EstimatedLag()/1000;
 			currentTime = ToUnixTimestamp(DateTime.UtcNow); 
 			building = Localization.Instance.Get("Tank");
 			action = Localization.Instance.Get("Production");
@@ -566,7 +565,7 @@ public class ProvinceViewDialog : MonoBehaviour
 
 		foreach(KeyValuePair<int, ProvinceUpgrade> upgrade  in currentProvModel._provinceState._upgrades)
 		{
-			if(upgrade.Value._itemId == (int)Province_upgrade_t.PROVINCE_UPGRADE_FACTORY_LEVEL)
+			if(upgrade.Value._itemId == Province_upgrade_t.PROVINCE_UPGRADE_FACTORY_LEVEL)
 			{
 				if(upgrade.Value._condition > 0)
 				{
@@ -585,7 +584,7 @@ public class ProvinceViewDialog : MonoBehaviour
 					}
 				}
 			}
-			else if(upgrade.Value._itemId == (int)Province_upgrade_t.PROVINCE_UPGRADE_FORTRESS_LEVEL)
+			else if(upgrade.Value._itemId == Province_upgrade_t.PROVINCE_UPGRADE_FORTRESS_LEVEL)
 			{
 				if(upgrade.Value._condition > 0)
 				{
@@ -736,7 +735,7 @@ public class ProvinceViewDialog : MonoBehaviour
 			return;
 		}
 		ProvinceState provinceState = currentState.mapState._provinceStates[currentProvModel._uid];
-		long currentTime = DateExtension.ToUnixTimestamp(DateTime.UtcNow) - (long)(DateExtension.EstimatedLag()/1000);
+		long currentTime = DateExtension.ToUnixTimestamp(DateTime.UtcNow) - DateExtension.EstimatedLag()/1000;
 		long endTime = provinceState._productionEventTime/1000 + (long)currentState.mapState.serverLag;
 		long startTime = provinceState._productionEventStartTime/1000 + (long)currentState.mapState.serverLag;
 		long remaining = endTime - currentTime;
@@ -1024,7 +1023,7 @@ public class ProvinceViewDialog : MonoBehaviour
 			// The offer price is treated as a cost per hour in hundredths. It is scaled by the
 			// remaining hours, rounded up to a whole unit, with a minimum of 100. Example: a price
 			// of 300 with 5400 s left gives 3 × 1.5 = 4.5, which rounds up to 5 and becomes 500.
-			double rate = ((double)offer.price/100.0);
+			double rate = offer.price/100.0;
 			rate *= ((double)remaining/3600.0);
 			rate = System.Math.Ceiling(rate) * 100.0;
 			if(rate < 100.0)

@@ -18,8 +18,7 @@ public class UpdateUnitTime : MonoBehaviour {
     textMesh = transform.FindChild ("Time").GetComponent<TextMesh> ();
     mesh = transform.FindChild ("Time").GetComponent<MeshRenderer>();
     background = transform.FindChild ("TimeBackgroundUnit").GetComponent<SpriteRenderer> ();
-    Transform anim = transform.FindChild ("UnitAnimation");
-    this.anim = anim.GetComponent<Animator> ();
+    anim = transform.FindChild ("UnitAnimation").GetComponent<Animator> ();
     // Fixed depths put the countdown text 10 units lower in z than its background.
     background.transform.position = new Vector3(background.transform.position.x, 
                                                 background.transform.position.y, -190.0F);
@@ -53,8 +52,8 @@ public class UpdateUnitTime : MonoBehaviour {
       currentTime = DateTime.UtcNow.ToUnixTimestamp();
       // Arrival time and lag are each divided by 1000 to match currentTime, and each division
       // truncates: 125999 and 1999 give 125 + 1 = 126.
-      long cur = army._targetArrivalTime / 1000 + (long)DateExtension.EstimatedLag() / 1000;
-      long rest = cur - currentTime;
+      long targetTime = army._targetArrivalTime / 1000 + DateExtension.EstimatedLag() / 1000;
+      long rest = targetTime - currentTime;
       // Clamped so an overdue army shows 00:00:00 rather than a negative time.
       if (rest <= 0) {
         rest = 0;
