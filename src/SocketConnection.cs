@@ -65,7 +65,7 @@ public class SocketConnection
 			return false;
 		}
 		isConnecting = true;
-		Socket todo_dummyToFixSharpCompilerError = null;
+		Socket tmpClientSocket = null;
 		try
 		{
 			if(socket != null){
@@ -82,13 +82,13 @@ public class SocketConnection
             
 			IPEndPoint ipEnd = new IPEndPoint(ipv4[0], port);
 			
-			todo_dummyToFixSharpCompilerError = new Socket(ipEnd.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+			tmpClientSocket = new Socket(ipEnd.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 			
-			todo_dummyToFixSharpCompilerError.Connect(ipEnd);
+			tmpClientSocket.Connect(ipEnd);
 			
-			if(todo_dummyToFixSharpCompilerError.Connected)
+			if(tmpClientSocket.Connected)
 			{
-				socket = todo_dummyToFixSharpCompilerError;
+				socket = tmpClientSocket;
 				this.hostname = hostname;
 				this.port = port;
 				numMissingBytes = 0;
@@ -104,8 +104,8 @@ public class SocketConnection
 			}
 			
 		}catch(Exception e){
-			if(todo_dummyToFixSharpCompilerError != null && socket == null){
-				todo_dummyToFixSharpCompilerError.Close();
+			if(tmpClientSocket != null && socket == null){
+				tmpClientSocket.Close();
 			}
 			if(connectionDelegate!=null){
 				connectionDelegate.ConnectionError(this);
