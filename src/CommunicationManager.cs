@@ -660,12 +660,11 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 						bool isClassEqual = checkAction.GetType() == action.GetType() ;
 						bool stateTypeEqual = updatedChekcActionStateType == updatedActionStateType;
 						bool stateHashEqual = updatedChekcActionStateHash == updatedActionStateHash;
-						// Despite its name, this is true for every type except province state.
-						bool IsProvinceState = !(updatedActionStateType == GameStateType.STATE_TYPE_PROVINCE_STATE);
+						bool isNotProvinceState = !(updatedActionStateType == GameStateType.STATE_TYPE_PROVINCE_STATE);
 					
 						if (isClassEqual && stateTypeEqual)
 						{
-							if (IsProvinceState || stateHashEqual)
+							if (isNotProvinceState || stateHashEqual)
 							{
 								bShouldQueueCommand = false;
 								break;
