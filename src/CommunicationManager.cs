@@ -240,7 +240,7 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 					if (act.stateTypes != null && act.stateTypes.Count == 1)
 					{
 						//Get updated state id
-						GameStateType stateID = (GameStateType)(int)System.Enum.Parse( typeof(GameStateType), act.stateTypes[0].ToString() );
+						GameStateType stateID = (GameStateType)System.Enum.Parse( typeof(GameStateType), act.stateTypes[0].ToString() );
 
 						//Get state object of the state id
 						PersistantState state = gameState.GetSubstateOfType( stateID );
@@ -644,7 +644,7 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 			{
 				UpdateGameStateAction updatedAction = (UpdateGameStateAction)action;
 			
-				GameStateType updatedActionStateType = (GameStateType)(int)updatedAction.stateTypes[0];
+				GameStateType updatedActionStateType = (GameStateType)updatedAction.stateTypes[0];
 				long updatedActionStateHash = (long)updatedAction.stateHashes[0];
 			
 				foreach (Action checkAction in updateRequestQueue)
@@ -654,7 +654,7 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 					
 						UpdateGameStateAction updatedChekcAction = (UpdateGameStateAction)checkAction;
 					
-						GameStateType updatedChekcActionStateType = (GameStateType)(int)updatedChekcAction.stateTypes[0];
+						GameStateType updatedChekcActionStateType = (GameStateType)updatedChekcAction.stateTypes[0];
 						long updatedChekcActionStateHash = (long)updatedChekcAction.stateHashes[0];
 					
 						bool isClassEqual = checkAction.GetType() == action.GetType() ;
