@@ -12,7 +12,7 @@ using System.Timers;
 public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 {
 	protected bool isShowLoading = false;
-	protected int ProtocolMajorVersion = 5;
+	protected int ProtocolMajorVersion = (int)ProtocolVersion.V5;
 	protected int ProtocolMinorVersion;
 	/// <summary>
 	/// True from the moment a blocking request is sent until its response is processed. While true,
