@@ -200,7 +200,7 @@ public class GameState: PersistantState {
 	      Army nestedArmy = null;
 		  // A stationary army id with no matching army leaves the province with no garrison.
 		  if (armyState._armies.ContainsKey(entry.Value._stationaryArmyId))
-		  	nestedArmy = (Army)armyState._armies[entry.Value._stationaryArmyId];
+		  	nestedArmy = armyState._armies[entry.Value._stationaryArmyId];
 	      if (nestedArmy != null) {
 	        nestedArmy._isGarrison = true;
 	        entry.Value._garrison = nestedArmy;
@@ -217,7 +217,7 @@ public class GameState: PersistantState {
 				Army newArmy = newArmyEntry.Value;
 	        
         		if (!armyState._armies.ContainsKey(newArmy._unitId)) {
-	          		Army oldArmy = (Army)state._armies[newArmyEntry.Key];
+	          		Army oldArmy = state._armies[newArmyEntry.Key];
 	          		if (oldArmy != null && oldArmy.isMoving()) {
 	            		oldArmy._shouldEmitBubble = true;
 	          		}
@@ -251,7 +251,7 @@ public class GameState: PersistantState {
 		// state objects.
 		if (mapState != null && map != null) {
 			foreach(KeyValuePair<int, Province> entry in map._provinces) {
-				entry.Value._provinceState = (ProvinceState)mapState.ProvinceStateWithId(entry.Value._uid);
+				entry.Value._provinceState = mapState.ProvinceStateWithId(entry.Value._uid);
 			}	
 		}
   	}
