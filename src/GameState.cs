@@ -163,10 +163,7 @@ public class GameState: PersistantState {
 			              int amount = inventory.GetAmountOfItem(itemId);
 			              // GetAmountOfItem returns -1 for a missing item, which leaves the balance unchanged.
 			              if (amount >= 0) {
-							int oldGoldmarks = UserManager.Instance.goldmarks;
 							UserManager.Instance.goldmarks = amount;
-							int newGoldmarks = UserManager.Instance.goldmarks;
-							int coinDifference = newGoldmarks - oldGoldmarks;
 
 							Messenger<string>.Broadcast("OnGoldDollarsChanged", amount.ToString()); 
 			              }
