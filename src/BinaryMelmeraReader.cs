@@ -78,18 +78,18 @@ public class BinaryMelmeraReader {
 	}
 	
 	public char ConsumeChar16() {
-		if (RemainingLength() < 2) {
+		if (RemainingLength() < CODING_LENGTH_WORD) {
 			throw new DecodingException("Unexpected end of packet while consuming int");
 		}
 		// Bytes are reversed because the wire is big-endian and BitConverter reads host order,
 		// assumed little-endian here.
-		byte[] bytes = reader.ReadBytes(2);
+		byte[] bytes = reader.ReadBytes(CODING_LENGTH_WORD);
 		Array.Reverse(bytes);
 		return BitConverter.ToChar(bytes, 0);
 	}
 	
 	public int ConsumeInt() {
-		if (RemainingLength() < 4) {
+		if (RemainingLength() < CODING_LENGTH_INT) {
 			throw new DecodingException("Unexpected end of packet while consuming int");
 		}
 		// NetworkToHostOrder swaps bytes only on little-endian hosts, so this is correct on
@@ -98,14 +98,14 @@ public class BinaryMelmeraReader {
 	}
 	
 	public long ConsumeLong() {
-		if (RemainingLength() < 8) {
+		if (RemainingLength() < CODING_LENGTH_LONG) {
 			throw new DecodingException("Unexpected end of packet while consuming long");
 		}
 		return IPAddress.NetworkToHostOrder(reader.ReadInt64());
 	}
 	
 	public int ConsumeWord() {
-		if (RemainingLength() < 2) {
+		if (RemainingLength() < CODING_LENGTH_WORD) {
 			throw new DecodingException("Unexpected end of packet while consuming word");
 		}
 		// Unsigned, so lengths from 32768 to 65535 stay positive.
@@ -113,7 +113,7 @@ public class BinaryMelmeraReader {
 	}
 	
 	public double ConsumeDouble() {
-		if (RemainingLength() < 8) {
+		if (RemainingLength() < CODING_LENGTH_DOUBLE) {
 			throw new DecodingException("Unexpected end of packet while consuming double");
 		}
 		long bits = IPAddress.NetworkToHostOrder(reader.ReadInt64());
@@ -164,10 +164,10 @@ public class BinaryMelmeraReader {
 	}
 	
 	public float ConsumeFloat() {
-		if (RemainingLength() < 4) {
+		if (RemainingLength() < CODING_LENGTH_FLOAT) {
 			throw new DecodingException("Unexpected end of packet while trying to consume a float.");
 		}
-		byte[] bytes = reader.ReadBytes(4);
+		byte[] bytes = reader.ReadBytes(CODING_LENGTH_FLOAT);
 		Array.Reverse(bytes);
 		float retval = BitConverter.ToSingle(bytes, 0);
 		return retval;
