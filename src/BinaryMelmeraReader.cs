@@ -169,8 +169,7 @@ public class BinaryMelmeraReader {
 		}
 		byte[] bytes = reader.ReadBytes(CODING_LENGTH_FLOAT);
 		Array.Reverse(bytes);
-		float retval = BitConverter.ToSingle(bytes, 0);
-		return retval;
+		return BitConverter.ToSingle(bytes, 0);
 	}
 	
 	public bool ConsumeBool() {

@@ -96,8 +96,7 @@ public class BinaryMelmeraWriter
 	{
 		// The raw IEEE bit pattern goes through WriteLong, so it is big-endian too: 1.0 goes out
 		// as 3F F0 00 00 00 00 00 00.
-		Int64 conved = BitConverter.DoubleToInt64Bits (value);
-		this.WriteLong (conved);
+		this.WriteLong (BitConverter.DoubleToInt64Bits (value));
 	}
 
 	public void WritePoint (PointI point)
