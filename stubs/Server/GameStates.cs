@@ -158,7 +158,7 @@ public static class GameStates
 				// Still marching after its arrival: it fights until Advance settles the battle.
 				w.WriteInt(defender != null && a.arrival <= now ? Unit_fightstatus_t.UNIT_FIGHTSTATUS_ATTACK : Unit_fightstatus_t.UNIT_FIGHTSTATUS_NONE);
 				w.WriteLong(target == null ? 0 : a.arrival);
-				int[][] units = new[] { new[] { 0, a.infantry }, new[] { 1, a.tanks } }.Where(u => u[1] > 0).ToArray();
+				int[][] units = new[] { new[] { Unit_t.UNIT_INFANTRY(), a.infantry }, new[] { Unit_t.UNIT_ARMOR(), a.tanks } }.Where(u => u[1] > 0).ToArray();
 				w.WriteInt(units.Length);
 				foreach (int[] unit in units) {
 					w.WriteInt(unit[0]);
