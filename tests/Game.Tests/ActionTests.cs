@@ -83,6 +83,6 @@ public class ActionTests
 	[Fact]
 	public void UnregisteredActionTypeThrows ()
 	{
-		Assert.Throws<KeyNotFoundException> (() => new ActionEncoding ().EncodeAction (new UnregisteredAction (), null, 1, 1, 5, 0));
+		Assert.Throws<KeyNotFoundException> (() => new ActionEncoding ().EncodeAction (new UnregisteredAction (), null, 1, 1, (int)ProtocolVersion.V5, 0));
 	}
 }

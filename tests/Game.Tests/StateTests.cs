@@ -44,7 +44,7 @@ static class Replies
 	{
 		GameServerResponse response = new ResponseDecoder ().decodeResponse (reply);
 		Assert.Equal (ResponseType.PERSISTANT_STATES, response.responseType);
-		return new GameStateDecoder ().DecodeGameStates ((BinaryMelmeraReader)response.payload, 5, 0);
+		return new GameStateDecoder ().DecodeGameStates ((BinaryMelmeraReader)response.payload, (int)ProtocolVersion.V5, 0);
 	}
 
 	public static Content Mod (string option, int value)
@@ -171,7 +171,7 @@ public class ResponseDecoderTests
 		Replies.Province (w, 7, 2, 11);
 		GameServerResponse province = new ResponseDecoder ().decodeResponse (w.GetBuffer ());
 		Assert.Equal (ResponseType.PROVINCE, province.responseType);
-		ProvinceState state = new MapStateDecoder ().DecodeProvinceState ((BinaryMelmeraReader)province.payload, 5, 0);
+		ProvinceState state = new MapStateDecoder ().DecodeProvinceState ((BinaryMelmeraReader)province.payload, (int)ProtocolVersion.V5, 0);
 		Assert.Equal (new object[] { 7, 2, 0, 5000L, 65000L, 2, 11 },
 			new object[] { state._locationId, state._ownerId, state._production, state._productionEventStartTime, state._productionEventTime, state._productionRepetition, state._stationaryArmyId });
 		Assert.Equal (3, state._upgrades [Province_upgrade_t.PROVINCE_UPGRADE_FACTORY_LEVEL]._condition);
@@ -287,7 +287,7 @@ public class GameStateImportTests
 		w.WriteInt (0);
 		Replies.Province (w, id, owner, army);
 		GameServerResponse response = new ResponseDecoder ().decodeResponse (w.GetBuffer ());
-		return new MapStateDecoder ().DecodeProvinceState ((BinaryMelmeraReader)response.payload, 5, 0);
+		return new MapStateDecoder ().DecodeProvinceState ((BinaryMelmeraReader)response.payload, (int)ProtocolVersion.V5, 0);
 	}
 
 	[Fact]
