@@ -12,7 +12,7 @@ using System.Timers;
 public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 {
 	protected bool isShowLoading = false;
-	protected int ProtocolMajorVersion = 5;
+	protected int ProtocolMajorVersion = (int)ProtocolVersion.V5;
 	protected int ProtocolMinorVersion;
 	/// <summary>
 	/// True from the moment a blocking request is sent until its response is processed. While true,
@@ -240,7 +240,7 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 					if (act.stateTypes != null && act.stateTypes.Count == 1)
 					{
 						//Get updated state id
-						GameStateType stateID = (GameStateType)(int)System.Enum.Parse( typeof(GameStateType), act.stateTypes[0].ToString() );
+						GameStateType stateID = (GameStateType)System.Enum.Parse( typeof(GameStateType), act.stateTypes[0].ToString() );
 
 						//Get state object of the state id
 						PersistantState state = gameState.GetSubstateOfType( stateID );
@@ -644,7 +644,7 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 			{
 				UpdateGameStateAction updatedAction = (UpdateGameStateAction)action;
 			
-				GameStateType updatedActionStateType = (GameStateType)(int)updatedAction.stateTypes[0];
+				GameStateType updatedActionStateType = (GameStateType)updatedAction.stateTypes[0];
 				long updatedActionStateHash = (long)updatedAction.stateHashes[0];
 			
 				foreach (Action checkAction in updateRequestQueue)
@@ -654,18 +654,17 @@ public class CommunicationManager : MonoBehaviour, ISocketConnectionDelegate
 					
 						UpdateGameStateAction updatedChekcAction = (UpdateGameStateAction)checkAction;
 					
-						GameStateType updatedChekcActionStateType = (GameStateType)(int)updatedChekcAction.stateTypes[0];
+						GameStateType updatedChekcActionStateType = (GameStateType)updatedChekcAction.stateTypes[0];
 						long updatedChekcActionStateHash = (long)updatedChekcAction.stateHashes[0];
 					
 						bool isClassEqual = checkAction.GetType() == action.GetType() ;
 						bool stateTypeEqual = updatedChekcActionStateType == updatedActionStateType;
 						bool stateHashEqual = updatedChekcActionStateHash == updatedActionStateHash;
-						// Despite its name, this is true for every type except province state.
-						bool IsProvinceState = !(updatedActionStateType == GameStateType.STATE_TYPE_PROVINCE_STATE);
+						bool isNotProvinceState = !(updatedActionStateType == GameStateType.STATE_TYPE_PROVINCE_STATE);
 					
 						if (isClassEqual && stateTypeEqual)
 						{
-							if (IsProvinceState || stateHashEqual)
+							if (isNotProvinceState || stateHashEqual)
 							{
 								bShouldQueueCommand = false;
 								break;
