@@ -743,7 +743,7 @@ public class MapManager : MonoBehaviour
         {
             foreach (KeyValuePair<int, ProvinceUpgrade> upgrade in item.Value._provinceState._upgrades)
             {
-                if (upgrade.Value._itemId == Province_upgrade_t.PROVINCE_UPGRADE_FACTORY()) // FACTORY
+                if (upgrade.Value._itemId == Province_upgrade_t.PROVINCE_UPGRADE_FACTORY())
                 {
                     if (!factoryObjs.ContainsKey(item.Value._uid))
                     {
@@ -762,7 +762,7 @@ public class MapManager : MonoBehaviour
                     }
                     
                 }
-                else if (upgrade.Value._itemId == Province_upgrade_t.PROVINCE_UPGRADE_FORTRESS()) // FORTRESS
+                else if (upgrade.Value._itemId == Province_upgrade_t.PROVINCE_UPGRADE_FORTRESS())
                 {
                     if (!fortressObjs.ContainsKey(item.Value._uid))
                     {
